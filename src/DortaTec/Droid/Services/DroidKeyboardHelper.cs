@@ -1,0 +1,27 @@
+using Android.App;
+using Android.Content;
+using Android.Views.InputMethods;
+using DortaTec.Interfaces;
+
+namespace DortaTec.Droid.Services
+{
+    public class DroidKeyboardHelper: IKeyboardHelper
+    {
+        public void HideKeyboard()
+        {
+            var context = global::Android.App.Application.Context;
+            var inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
+            // If the application context is not an Activity, the method does nothing, so the
+            // keyboard stays open.
+            if (inputMethodManager != null && context is Activity)
+            {
+                var activity = context as Activity;
+                // With no focused view the token is null.
+                var token = (context as Activity).CurrentFocus?.WindowToken;
+                inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.ImplicitOnly);
+                // Clearing focus keeps a focused field from reopening the keyboard.
+                activity.Window.DecorView.ClearFocus();
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace DortaTec.Interfaces
+{
+    /// <summary>
+    /// Platform service that hides the soft keyboard.
+    /// </summary>
+    public interface IKeyboardHelper
+    {
+        void HideKeyboard();
+      
+    }
+}

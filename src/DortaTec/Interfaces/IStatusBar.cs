@@ -1,0 +1,11 @@
+namespace DortaTec.Interfaces
+{
+    /// <summary>
+    /// Returns the status bar height from the platform.
+    /// </summary>
+    public interface IStatusBar
+    {
+        int GetHeight();
+
+    }
+}

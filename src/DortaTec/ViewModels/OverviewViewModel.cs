@@ -1,0 +1,74 @@
+using EvdaVex.GlobalValues.Enumerations;
+using Xamarin.Forms;
+using System;
+using EvdaVex.TorleLixBase;
+using DortaTec.Views;
+using EvdaVex.Exceptions;
+using EvdaVex.Connect;
+using Xamarin.Essentials;
+using EvdaVex.Connect.XMPP;
+using EvdaVex.Helpers;
+using DortaTec.GlobalModules;
+using DortaTec.GlobalResources;
+using DortaTec.Controls;
+using EvdaVex.DevicePlugIns;
+using EvdaVex.TorleLixBase.Worker;
+using static EvdaVex.TorleLixBase.Settings;
+using EvdaVex.GlobalValues;
+
+namespace DortaTec.ViewModels
+{
+    /// <summary>
+    /// Overview entry for one device, with group and identifiers.
+    /// </summary>
+    public class OverviewViewModel : DeviceBaseViewModel
+    {
+        /// <summary>
+        /// Holds another OverviewViewModel that the KeyValue property exposes with change
+        /// notification.
+        /// </summary>
+        OverviewViewModel key;
+        public OverviewViewModel KeyValue
+        {
+            get => key;
+            set => SetProperty(ref key, value);
+        }
+
+        private DeviceType deviceType = DeviceType.Unknown;
+        #region public properties
+        public string GroupID { get; set; }
+        public string InternalId { get; set; }
+        public string GroupInternalId { get; set; }
+
+
+        public Xamarin.Forms.Grid ContainerGrid { get; set; }
+
+
+
+        /// <summary>
+        /// Hides the base Type member with "new", so code holding a DeviceBaseViewModel reference
+        /// does not see this value.
+        /// </summary>
+        public new DeviceType Type
+        {
+            get { return deviceType; }
+            set { SetProperty(ref deviceType, value); }
+        }
+        #endregion
+
+
+
+        public OverviewViewModel()
+        {
+        }
+
+        /// <summary>
+        /// Uses the current thread culture, so the output can differ between devices, for example
+        /// "Line1, Line2 - Line3".
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format(System.Threading.Thread.CurrentThread.CurrentCulture, "{0}, {1} - {2}", Line1, Line2, Line3);
+        }
+    }
+}

@@ -1,0 +1,270 @@
+using DortaTec.GlobalResources;
+using EvdaVex.GlobalValues;
+using EvdaVex.GlobalValues.Enumerations;
+using EvdaVex.GlobalValues.JSONModels;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using EvdaVex.TorleLixBase;
+using EvdaVex.GlobalValues.DataModel;
+using EvdaVex.GlobalValues.EventClasses;
+using Xamarin.Forms;
+using DortaTec.Services;
+
+namespace DortaTec.ViewModels
+{
+    /// <summary>
+    /// Overview list of facilities grouped by server, with one header entry per server and one
+    /// entry per machine.
+    /// </summary>
+    public class OverviewViewModelCollection : BaseViewModel
+    {
+        private int infoWidth;
+        private bool isRefreshing;
+        private object selectedItem;
+
+        public OverviewViewModelCollection()
+        {
+            this.DataStore = new List<object>();
+        }
+
+        public event System.EventHandler ReadFinished;
+
+        public ICommand TappedCommand { get; set; }
+
+        public ICommand HoldCommand { get; set; }
+
+        public ICommand RefreshCommand
+        {
+            get
+            {
+                // A new Command is created on every read of RefreshCommand.
+                return new Command(async () =>
+                {
+                    this.IsRefreshing = true;
+
+                    await ReadData().ConfigureAwait(true);
+                });
+            }
+        }
+
+        public bool IsRefreshing
+        {
+            get
+            {
+                return this.isRefreshing;
+            }
+
+            set
+            {
+                this.isRefreshing = value;
+                // The refresh state is also mirrored into the app-wide flag.
+                App.IsRefreshingRunning = this.isRefreshing;
+                OnPropertyChanged(nameof(IsRefreshing));
+            }
+        }
+
+        public int InfoWidth
+        {
+            get => this.infoWidth;
+
+            set
+            {
+                SetProperty(ref infoWidth, value);
+            }
+        }
+
+        public List<object> DataStore { get; }
+
+        public List<object> GroupStore { get; private set; }
+
+        public object SelectedItem
+        {
+            get => this.selectedItem;
+
+            set
+            {
+                SetProperty(ref selectedItem, value);
+            }
+        }
+
+        public async Task<bool> ReadData()
+        {
+            // App.Reload prevents overlapping loads; a second call while a load is running returns
+            // false at once.
+            if (App.Reload)
+            {
+                return false;
+            }
+
+            List<OverviewViewModel> newData = new List<OverviewViewModel>();
+
+            try
+            {
+                App.Reload = true;
+                await WebRequesterFactory.DefaultWebRequester.ReadFacilities(true).ConfigureAwait(false);
+
+                // The flag is cleared right after the download, and again in finally, so it is
+                // also reset if ReadFacilities throws.
+                App.Reload = false;
+
+                GroupStore = new List<object>();
+
+                if (FacilitiesRoot.Instance.Status == FacilityState.Success)
+                {
+                    foreach (var item in FacilitiesRoot.Instance.FilteredFacilities)
+                    {
+                        string text3 = ResourceContainer.AppResources["Server.Offline.Text"].ToString();
+
+                        if (item.ServerState == ServerState.Online)
+                        {
+                            text3 = ResourceContainer.AppResources["Server.Online.Text"].ToString();
+                        }
+
+                        // Only servers whose trimmed upper-case name starts with one of these
+                        // prefixes are listed; other facilities are skipped, along with their
+                        // machines.
+                        if (item.ServerName.ToUpper().TrimStart().StartsWith("KBOX") || item.ServerName.ToUpper().TrimStart().StartsWith("ANTBOX") || item.ServerName.ToUpper().TrimStart().StartsWith("NET-I") ||
+                            item.ServerName.ToUpper().TrimStart().StartsWith("LEXBOX"))
+                        {
+                            // The group key joins customer, server and online text with line
+                            // breaks; this same string is also shown as the group header.
+                            string Key = string.Format(CultureInfo.CurrentCulture, "{0}" + System.Environment.NewLine + "{1}" + System.Environment.NewLine + "{2}", item.CustomerName, item.ServerName, text3);
+
+                            OverviewViewModel keyVM = new OverviewViewModel()
+                            {
+                                AdditionalDevices = false,
+                                DeviceCounter = string.Empty,
+                                DeviceImage = null,
+                                DeviceImageSelected = null,
+                                DeviceStateImageSource = null,
+                                Type = DeviceType.Box,
+                                HasNotAllCompliance = false,
+                                HasNoContract = false,
+                                HasRequests = false,
+                                HasAlarms = false,
+                                AlarmCounter = 0,
+                                RequestCounter = 0,
+                                Line1 = item.CustomerName,
+                                Line2 = item.ServerName,
+                                Line3 = text3,
+                                MachineImage = ImageSource.FromFile(item.ServerStateImage),
+                                ProductionStateImageSource = null,
+                                TechnicanConnected = false,
+                                GroupID = Key,
+                                InternalId = item.ServerName,
+                                GroupInternalId = item.ServerName
+                            };
+
+                            // The header refers to itself as its own key, so it matches the key of
+                            // its machine rows.
+                            keyVM.KeyValue = keyVM;
+
+                            this.GroupStore.Add(keyVM);
+
+                            foreach (var device in item.MachineList)
+                            {
+                                CreateItemsData(keyVM, device, newData);
+                            }
+                        }
+                    }
+
+                    return true;
+                }
+
+                return false;
+            }
+            finally
+            {
+                // Grouping is by the header object's reference. Servers without machines add no
+                // group to DataStore, even though their header is still in GroupStore.
+                var grouped = newData.Cast<OverviewViewModel>().GroupBy(r => r.KeyValue);
+
+                this.DataStore.Clear();
+
+                foreach (var item in grouped.ToList())
+                {
+                    this.DataStore.Add(item);
+                }
+
+                OnPropertyChanged(nameof(DataStore));
+                this.IsRefreshing = false;
+                App.Reload = false;
+                ReadFinished?.Invoke(this, System.EventArgs.Empty);
+            }
+        }
+
+        private void CreateItemsData(OverviewViewModel key, EvdaVex.GlobalValues.JSONModels.Device device, List<OverviewViewModel> list)
+        {
+            ImageSource dereaultimage;
+            ImageSource selectedimage;
+
+            switch (device.DeviceType)
+            {
+                case DeviceType.Machine:
+                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Default"].ToString());
+                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Selected"].ToString());
+                    break;
+
+                case DeviceType.Robot:
+                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Default"].ToString());
+                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Selected"].ToString());
+                    break;
+
+                default:
+                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Default"].ToString());
+                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Selected"].ToString());
+                    break;
+            }
+
+            OverviewViewModel mvm = new OverviewViewModel()
+            {
+                AdditionalDevices = device.DeviceList.Count > 1 || Settings.Instance.GetBoolean("Filter.IsFilterOnlineBox"),
+                GroupID = key.GroupID,
+                GroupInternalId = key.GroupInternalId,
+                InternalId = device.BaseID,
+                KeyValue = key,
+                DeviceCounter = device.DeviceList.Count.ToString(CultureInfo.CurrentCulture),
+                DeviceImage = dereaultimage,
+                DeviceImageSelected = selectedimage,
+                DeviceStateImageSource = null,
+                Type = device.DeviceType,
+                HasNotAllCompliance = device.ComplianceState != ComplianceState.AllReleases,
+                HasNoContract = device.ContractState == ContractState.No,
+                HasRequests = device.HasRequests,
+                TechnicanConnected = device.TechnicianConnected,
+                HasAlarms = device.Alarms.Count > 0,
+                AlarmCounter = device.Alarms.Count,
+                RequestCounter = device.Requests.Count,
+                Line1 = device.BaseName,
+                Line2 = device.BaseType,
+                Line3 = device.BaseID,
+                MachineImage = device.Image,
+                ProductionStateImageSource = device.ProductionStateImage,
+                TextColorLine1 = Color.Black,
+                TextColorLine2 = Color.Black,
+                TextColorLine3 = Color.Black
+            };
+
+            if (device.Alarms != null)
+            {
+                foreach (var item in device.Alarms)
+                {
+                    mvm.Alarms.Add(item);
+                }
+            }
+
+            if (device.Requests != null)
+            {
+                foreach (var item in device.Requests)
+                {
+                    mvm.Requests.Add(item);
+                }
+            }
+
+            list.Add(mvm);
+        }
+    }
+}

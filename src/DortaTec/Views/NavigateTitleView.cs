@@ -1,0 +1,60 @@
+using System;
+using Xamarin.Forms;
+
+namespace DortaTec.Views
+{
+    /// <summary>
+    /// Label showing a back-style title whose text alone is tappable through its span.
+    /// </summary>
+    public class NavigateTitleView : Label
+    {
+        /// <summary>
+        /// Static, so one tap on any instance reaches every subscriber.
+        /// </summary>
+        public static event EventHandler TitleClicked;
+
+        Span span1 = new Span() { ForegroundColor = Xamarin.Forms.Color.White, FontSize = 14 };
+
+        public NavigateTitleView()
+        {
+            this.TitleText = string.Empty;
+            var formattedString = new FormattedString();
+           
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += OnTextClicked;
+            // The recognizer sits on the span, not the label, so only the text area responds.
+            span1.GestureRecognizers.Add(tap);
+            
+            formattedString.Spans.Add(span1);
+            this.FormattedText = formattedString;
+        }
+
+        public string TitleText
+        {
+            get
+            {
+                return this.span1.Text;
+            }
+
+            set
+            {
+                // A null or empty value gives an empty span with no "< " prefix.
+                if (string.IsNullOrEmpty(value))
+                {
+                    this.span1.Text = string.Empty;
+                }
+                else
+                {
+                    // The getter returns the prefixed text, so reading TitleText and assigning it
+                    // back adds a second "< ".
+                    this.span1.Text = "< " + value;
+                }
+            }
+        }
+
+        private static void OnTextClicked(object sender, EventArgs e)
+        {
+            TitleClicked?.Invoke(sender, e);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace EvdaVex.Connection
+{
+    /// <summary>
+    /// Carries the connection status, and a title and error text for the user.
+    /// </summary>
+    public class ConnectionMessage
+    {
+        public bool ConnectionState { get; set; }
+
+        public string TitleMessage { get; set; }
+
+        public string ErrrorMessage { get; set; }
+    }
+}

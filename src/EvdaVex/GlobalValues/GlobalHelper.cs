@@ -1,0 +1,22 @@
+using System;
+using System.ComponentModel;
+
+namespace EvdaVex.GlobalValues
+{
+    public static class GlobalHelper
+    {
+        public static string GetEnumDescription(Enum value)
+        {
+            // A flags combination or undefined value has no matching field, so element is null
+            // here.
+            var element = value.GetType().GetField(value.ToString());
+            DescriptionAttribute[] decriptionAttributes = (DescriptionAttribute[])element.GetCustomAttributes(typeof(DescriptionAttribute), false);
+
+            // Enum members without a DescriptionAttribute fall back to the member name, so every
+            // enum value yields some text.
+            return decriptionAttributes.Length > 0
+                ? decriptionAttributes[0].Description
+                : value.ToString();
+        }
+    }
+}

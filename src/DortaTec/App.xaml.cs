@@ -7,6 +7,7 @@ using DortaTec.GlobalResources;
 using DortaTec.Interfaces;
 using DortaTec.Services;
 using DortaTec.Views;
+using EvdaVex.GlobalValues;
 using EvdaVex.TorleLixBase;
 using Firebase;
 using Newtonsoft.Json;

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using DortaTec.DataObjects;
 using DortaTec.ViewModels;
+using DortaTec.Views;
 using Xamarin.Forms;
 
 namespace DortaTec.Controls

@@ -1,4 +1,5 @@
 using System;
+using DortaTec.Views;
 using Xamarin.Forms;
 
 namespace DortaTec.Controls

@@ -9,7 +9,7 @@ namespace DortaTec.Extensions
         /// Returns false when either string is null or empty, so an empty search term never
         /// matches, unlike IndexOf which finds an empty string at 0.
         /// </summary>
-        public static bool ContainsForAll(this string source, string toCheck, StringComparison comp)
+        public static bool ContainsForAll(this string source, string toCheck, StringComparison comp = StringComparison.Ordinal)
         {
             if (string.IsNullOrEmpty(toCheck) || string.IsNullOrEmpty(source))
             {

@@ -3,7 +3,6 @@ using System.Globalization;
 using System;
 using Xamarin.Forms;
 using DortaTec.Extensions;
-using DortaTec.Globals.Strings;
 
 namespace DortaTec.GlobalResources
 {

@@ -1,12 +1,7 @@
-using DortaTec.Constants;
 using DortaTec.TorleLixBase;
 using DortaTec.Extensions;
 using DortaTec.GlobalResources;
-using DortaTec.Messaging;
-using DortaTec.Utils;
-using EvdaVex.BusinessLogic.TorleLixApi.Tasks;
 using EvdaVex.GlobalValues.JSONModels;
-using EvdaVex.GlobalValues.Resources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -86,7 +81,7 @@ namespace DortaTec.ViewModels
         {
             // Both branches set the same indicator colours. These replace the resource values
             // loaded by the field initialisers.
-            if (App.SeledtedTheme == SelectedTheme.Normal)
+            if (App.SeledtedTheme == DortaTec.Interfaces.Theme.Light)
             {
                 IndicatorBackground = Color.WhiteSmoke;
                 IndicatorForeground = Color.Black;
@@ -747,7 +742,7 @@ namespace DortaTec.ViewModels
 
         #region event call methods
 
-        public void SetBusyState(object sender, bool isBusy, string message, int waitSeconds = 0)
+        public void SetBusyState(object sender, bool isBusy, string message = "", int waitSeconds = 0)
         {
             // Does nothing when no handler is attached to BusyChanged. In that case no timer
             // starts and no dialog is cleared.

@@ -5,7 +5,6 @@ namespace DortaTec.ViewModels
     using System.Collections.ObjectModel;
     using System.Linq;
     using DortaTec.GlobalResources;
-    using DortaTec.Utils;
     using DortaTec.Views;
     using EvdaVex.GlobalValues;
     using EvdaVex.GlobalValues.DataModel;
@@ -791,7 +790,7 @@ namespace DortaTec.ViewModels
             }
             else
             {
-                switch (Device.Idiom)
+                switch (Xamarin.Forms.Device.Idiom)
                 {
                     case TargetIdiom.Phone:
                         length = 24;

@@ -9,7 +9,7 @@ using DortaTec.Services;
 using EvdaVex.TorleLixBase;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 
 namespace DortaTec.ViewModels

@@ -1,6 +1,5 @@
 using System;
 using EvdaVex.TorleLixBase;
-using EvdaVex.GlobalValues.Enumerations;
 using Xamarin.Forms;
 
 namespace DortaTec.ViewModels

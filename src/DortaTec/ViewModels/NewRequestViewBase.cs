@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using Xamarin.Forms;
 using DortaTec.GlobalResources;
 using System.IO;

@@ -8,7 +8,6 @@ using DortaTec.GlobalResources;
 using DortaTec.Services;
 using DortaTec.Views;
 using DortaTec.ViewModels;
-using DortaTec.ViewModels.IssueBase;
 using EvdaVex.TorleLixBase;
 using Plugin.CurrentActivity;
 using Plugin.Media;

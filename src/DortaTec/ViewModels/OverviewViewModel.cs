@@ -1,18 +1,11 @@
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using Xamarin.Forms;
 using System;
 using EvdaVex.TorleLixBase;
 using DortaTec.Views;
-using EvdaVex.Exceptions;
-using EvdaVex.Connect;
 using Xamarin.Essentials;
-using EvdaVex.Connect.XMPP;
-using EvdaVex.Helpers;
-using DortaTec.GlobalModules;
 using DortaTec.GlobalResources;
 using DortaTec.Controls;
-using EvdaVex.DevicePlugIns;
-using EvdaVex.TorleLixBase.Worker;
 using static EvdaVex.TorleLixBase.Settings;
 using EvdaVex.GlobalValues;
 

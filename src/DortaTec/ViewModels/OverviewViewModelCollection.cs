@@ -1,6 +1,6 @@
 using DortaTec.GlobalResources;
 using EvdaVex.GlobalValues;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using EvdaVex.TorleLixBase;
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.EventClasses;
 using Xamarin.Forms;
 using DortaTec.Services;
 
@@ -112,7 +111,7 @@ namespace DortaTec.ViewModels
 
                 GroupStore = new List<object>();
 
-                if (FacilitiesRoot.Instance.Status == FacilityState.Success)
+                if (FacilitiesRoot.Instance.Status == StatusCode.Ok)
                 {
                     foreach (var item in FacilitiesRoot.Instance.FilteredFacilities)
                     {

@@ -1,5 +1,4 @@
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 using System.Collections;
 using System.IO;

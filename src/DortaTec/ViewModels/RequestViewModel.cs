@@ -1,9 +1,7 @@
 namespace DortaTec.ViewModels
 {
     using System.Collections.Generic;
-    using Common.Extensions;
     using DortaTec.GlobalResources;
-    using DortaTec.Utils;
     using DortaTec.Views;
     using EvdaVex.GlobalValues;
     using EvdaVex.GlobalValues.DataModel;

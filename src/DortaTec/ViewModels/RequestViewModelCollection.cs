@@ -4,7 +4,6 @@ namespace DortaTec.ViewModels
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using System.Windows.Input;
-    using Common;
     using EvdaVex.GlobalValues;
     using EvdaVex.GlobalValues.DataModel;
     using Xamarin.Forms;

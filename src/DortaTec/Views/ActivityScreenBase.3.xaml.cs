@@ -4,6 +4,14 @@ namespace DortaTec.Views
 
     public partial class ActivityScreenBase : ContentPage
     {
+        private AbsoluteLayout absoluteLayout;
+        private Frame abs0, attachment, recorder, activityFrame;
+        private StackLayout absInput, absInputStack, activityStack;
+        private Label absInputCaption, absInputCancelButtonBase, absInputOkButtonBase, abs4;
+        private Label dlgCaption, dlgButton1, dlgButton2, dlgButton3, dlgButton4, dlgCancelButton;
+        private ActivityIndicator absInputActivity, abs3;
+        private Editor absInputEditor;
+
         /// <summary>
         /// Builds every overlay in code; all are stacked centred and the viewmodel's bindings
         /// decide which one shows.

@@ -380,7 +380,7 @@ namespace DortaTec.Views
             });
         }
 
-        private void ShowChoiceDialogFrame(object sender, TorleLixBase.ChoiceEventArgs e)
+        private void ShowChoiceDialogFrame(object sender, DortaTec.TorleLixBase.ChoiceEventArgs e)
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
@@ -512,7 +512,7 @@ namespace DortaTec.Views
             BaseModel.DialogCancelText = ResourceContainer.AppResources["PhotoDialog.CancelText"].ToString();
         }
 
-        private void SetChoiceDialogText(TorleLixBase.ChoiceEventArgs eventArgs)
+        private void SetChoiceDialogText(DortaTec.TorleLixBase.ChoiceEventArgs eventArgs)
         {
             this.dlgCaption.HorizontalOptions = LayoutOptions.CenterAndExpand;
             this.dlgButton1.HorizontalOptions = LayoutOptions.CenterAndExpand;

@@ -5,7 +5,7 @@ using System.Timers;
 using DortaTec.ViewModels;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
@@ -366,7 +366,7 @@ namespace DortaTec.Views
                 AlarmsRoot.Instance.Alarms = empty.Alarms;
                 RequestsRoot.Instance.Requests = empty.Requests;
 
-                if (empty.DeviceType == DeviceType.OperatingPanel || empty.DeviceType == DeviceType.Robot)
+                if (empty.DeviceType == DeviceType.Machine || empty.DeviceType == DeviceType.Robot)
                 {
                     await WebRequesterFactory.DefaultWebRequester.ReadAlarms(empty.Servername, empty.BaseID, true);
 

@@ -85,7 +85,7 @@ namespace DortaTec.Views
         {
             View zenvarelViewCell = StackLayoutFactory.CreateCommentsListLayout();
             // The background follows the bound item's LineBackgroundColor.
-            zenvarelViewCell.SetBinding(BackgroundColorProperty, "LineBackgroundColor");
+            zenvarelViewCell.SetBinding(VisualElement.BackgroundColorProperty, "LineBackgroundColor");
             this.View = zenvarelViewCell;
         }
     }

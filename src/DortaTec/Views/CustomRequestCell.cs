@@ -1,9 +1,9 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Dortatec.Controls;
+using DortaTec.Controls;
 
-namespace Dortatec.Views
+namespace DortaTec.Views
 {
     /// <summary>
     /// Stops the linker from stripping any member of this cell.

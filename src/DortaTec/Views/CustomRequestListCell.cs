@@ -34,7 +34,7 @@ namespace DortaTec.Views
             // then replaces it.
             zenvarelGrid.BackgroundColor = (Color)ResourceContainer.AppResources["ZENVARELLightGrey"];
             // The binding targets the Grid, not the inner layout.
-            zenvarelGrid.SetBinding(BackgroundColorProperty, "LineBackgroundColor");
+            zenvarelGrid.SetBinding(VisualElement.BackgroundColorProperty, "LineBackgroundColor");
             this.View = zenvarelGrid;
         }
     }

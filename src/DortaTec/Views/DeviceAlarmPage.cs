@@ -1,4 +1,3 @@
-using DortaTec.CustomRenderer;
 using DortaTec.GlobalResources;
 using DortaTec.Interfaces;
 using DortaTec.Services;
@@ -6,7 +5,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using DortaTec.ViewModels;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;

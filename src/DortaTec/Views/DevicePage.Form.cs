@@ -2,7 +2,7 @@ using DortaTec.GlobalResources;
 using DortaTec.ViewModels;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using DortaTec.ViewModels;
 using DortaTec.GlobalResources;
 using EvdaVex.GlobalValues.JSONModels;
 using DortaTec.Interfaces;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;
 
@@ -243,7 +243,7 @@ namespace DortaTec.Views
             // built only on the first load; later calls refresh the lists and raise DataLoaded
             // without rebuilding. On the first load, DataLoaded fires before CreateControl, so
             // handlers still see content as null.
-            Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 FinishDataLoaded();
                 DataLoaded?.Invoke(this, EventArgs.Empty);

@@ -11,7 +11,7 @@ using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.JSONModels;
 using DortaTec.Services;
 using DortaTec.ViewModels;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using Xamarin.Forms.Platform.Android;
 using EvdaVex.GlobalValues.DataModel;
 using ImageSource = Xamarin.Forms.ImageSource;

@@ -3,7 +3,6 @@ using System.Globalization;
 
 using Xamarin.Forms;
 
-using DortaTec.Views.Card;
 using DortaTec.ViewModels;
 
 namespace DortaTec.Views

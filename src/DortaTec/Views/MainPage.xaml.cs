@@ -10,7 +10,6 @@ using DortaTec.GlobalResources;
 using DortaTec.Services;
 using DortaTec.Interfaces;
 using DortaTec.ViewModels;
-using DortaTec.REST;
 
 namespace DortaTec.Views
 {

@@ -11,7 +11,7 @@ using DortaTec.Services;
 using DortaTec.ViewModels;
 using EvdaVex.GlobalValues;
 using EvdaVex.GlobalValues.DataModel;
-using EvdaVex.GlobalValues.Enumerations;
+using static EvdaVex.GlobalValues.Enumerations;
 using EvdaVex.GlobalValues.JSONModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -1439,7 +1439,7 @@ namespace DortaTec.Views
 			Task.Run(async () =>
 			{
 				await WebRequesterFactory.DefaultWebRequester.ReadFacilities(true).ConfigureAwait(false);
-				if (deviceType == DeviceType.MachineDevice)
+				if (deviceType == DeviceType.Machine)
 				{
 					await WebRequesterFactory.DefaultWebRequester.ReadMachine(serverName, deviceNumber, true).ConfigureAwait(false);
 				}

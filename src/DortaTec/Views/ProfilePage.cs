@@ -4,7 +4,6 @@ using DortaTec.GlobalResources;
 using DortaTec.Services;
 using DortaTec.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace DortaTec.Views
 {

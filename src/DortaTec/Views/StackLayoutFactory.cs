@@ -1,3 +1,4 @@
+using DortaTec.Controls;
 using DortaTec.GlobalResources;
 using Xamarin.Forms;
 

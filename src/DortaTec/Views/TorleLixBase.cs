@@ -8,8 +8,6 @@ using Newtonsoft.Json;
 using EvdaVex.GlobalValues.JSONModels;
 using DortaTec.Services;
 using Xamarin.Forms;
-using EvdaVex.GlobalValues.Enumerations;
-using DortaTec.Services.Interfaces;
 using Plugin.CurrentActivity;
 
 namespace DortaTec.Views

@@ -120,11 +120,11 @@ namespace DortaTec.Views
             // The negative top margin equal to the header height pulls the logo up over the
             // background image, since the StackLayout would otherwise place it underneath.
             zenvarelImage.Margin = new Thickness(4, -1 * itemheight, 0, 0);
-            unserName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = TorleLixBase.Settings.Instance.GetUserNameInfo(), Margin = new Thickness(15, 0) };
-            serverName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = TorleLixBase.Settings.Instance.GetServerNameInfo(), Margin = new Thickness(15, 0) };
-            languageName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = TorleLixBase.Settings.Instance.GetLanguageInfo(), Margin = new Thickness(15, 0) };
+            unserName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetUserNameInfo(), Margin = new Thickness(15, 0) };
+            serverName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetServerNameInfo(), Margin = new Thickness(15, 0) };
+            languageName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetLanguageInfo(), Margin = new Thickness(15, 0) };
             // Unlike the other labels, this one has no right margin.
-            version = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = TorleLixBase.Settings.Instance.GetVersionInfo(), Margin = new Thickness(15, 0, 0, 0) };
+            version = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetVersionInfo(), Margin = new Thickness(15, 0, 0, 0) };
 
             // The green background shows behind the user, server, language and version labels
             // below the image.

@@ -8,7 +8,6 @@ using DortaTec.Services;
 using DortaTec.Views;
 using Android.Graphics;
 using Android.Widget;
-using Android.Webkit;
 
 [assembly: ExportRenderer(typeof(global::DortaTec.Views.OverviewPage), typeof(CustomOverviewPageRenderer))]
 

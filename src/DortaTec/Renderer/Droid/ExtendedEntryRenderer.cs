@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 using DortaTec.GlobalResources;
-using DortaTec.Utility;
 using Android.Views;
 
 namespace DortaTec.Renderer.Droid

@@ -187,7 +187,7 @@ namespace EvdaVex.GlobalValues.JSONModels
 
 
         [JsonIgnore]
-        public object StartTime
+        public string StartTime
         {
             // RawTime holds Unix epoch milliseconds, parsed with the current culture. A value of 0
             // or null yields an empty string.

@@ -25,7 +25,7 @@ namespace DortaTec.Droid
     /// Listed configuration changes do not recreate the activity, so OnCreate and its push-data
     /// capture do not rerun on rotation or resize.
     /// </summary>
-    [Activity(ScreenOrientation = ScreenOrientation.Portrait, Label = "DortaTec", Icon = "@mipmap/icon", Theme = "@style/TorleLix", MainLauncher = false, ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize)]
+    [Activity(ScreenOrientation = ScreenOrientation.Portrait, Label = "DortaTec", Icon = "@mipmap/icon", Theme = "@style/TorleLix", MainLauncher = true, ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         private string[] PermissionsArray { get; set; }

@@ -2,6 +2,8 @@ using DortaTec.Interfaces;
 using System;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evironment.Services.EnvironmentAndroid))]
+
 namespace Evironment.Services
 {
     public class EnvironmentAndroid : IEnvironment

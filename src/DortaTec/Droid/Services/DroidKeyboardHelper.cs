@@ -3,6 +3,8 @@ using Android.Content;
 using Android.Views.InputMethods;
 using DortaTec.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DortaTec.Droid.Services.DroidKeyboardHelper))]
+
 namespace DortaTec.Droid.Services
 {
     public class DroidKeyboardHelper: IKeyboardHelper

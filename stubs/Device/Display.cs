@@ -1,0 +1,130 @@
+// Stand-in for the phone's screen: writes the shown pages as text and numbers what a finger can use.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.Stubs;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Device
+{
+    public class Display
+    {
+        /// <summary>The usable items of the last drawn screen, by number.</summary>
+        public List<object> Items { get; } = new List<object>();
+
+        public string Draw()
+        {
+            Items.Clear();
+            var text = new StringBuilder();
+            var pages = Screen.VisiblePages();
+            foreach (Page page in pages)
+            {
+                if (!string.IsNullOrEmpty(page.Title) && !(page is NavigationPage))
+                {
+                    text.AppendLine("== " + page.Title + " ==");
+                }
+                if (page is CarouselPage carousel)
+                {
+                    text.AppendLine($"   (slide {carousel.Children.IndexOf(carousel.CurrentPage) + 1} of {carousel.Children.Count})");
+                }
+            }
+            // The toolbar items that Forms gathers for the shown navigation bar.
+            var navigation = pages.OfType<NavigationPage>().LastOrDefault();
+            if (navigation != null)
+            {
+                var tracker = new ToolbarTracker { Target = navigation };
+                foreach (ToolbarItem item in tracker.ToolbarItems)
+                {
+                    text.AppendLine($"[{Add(item)}] <{item.Text}>");
+                }
+            }
+            foreach (Page page in pages)
+            {
+                if (page is ContentPage content && content.Content != null)
+                {
+                    Write(content.Content, text, 0);
+                }
+            }
+            return text.ToString();
+        }
+
+        private int Add(object item)
+        {
+            Items.Add(item);
+            return Items.Count;
+        }
+
+        private static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+
+        private void Write(Element element, StringBuilder text, int depth)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            string indent = new string(' ', depth);
+            switch (element)
+            {
+                case Label label when !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString()):
+                    string value = (label.Text ?? label.FormattedText.ToString()).Replace("\n", " | ");
+                    text.AppendLine(HasTap(label) ? $"{indent}[{Add(label)}] {value}" : indent + value);
+                    break;
+                case Button button:
+                    text.AppendLine($"{indent}[{Add(button)}] ({button.Text})");
+                    break;
+                case Entry entry:
+                    text.AppendLine($"{indent}[{Add(entry)}] entry: {(string.IsNullOrEmpty(entry.Text) ? "<" + entry.Placeholder + ">" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text)}");
+                    break;
+                case Editor editor:
+                    text.AppendLine($"{indent}[{Add(editor)}] editor: {(string.IsNullOrEmpty(editor.Text) ? "<" + editor.Placeholder + ">" : editor.Text)}");
+                    break;
+                case Switch toggle:
+                    text.AppendLine($"{indent}[{Add(toggle)}] switch: {(toggle.IsToggled ? "on" : "off")}");
+                    break;
+                case Picker picker:
+                    text.AppendLine($"{indent}[{Add(picker)}] picker: {picker.SelectedItem?.ToString() ?? "<" + picker.Title + ">"} of {string.Join(", ", picker.Items)}");
+                    break;
+                case ActivityIndicator busy when busy.IsRunning:
+                    text.AppendLine(indent + "(busy)");
+                    break;
+                case ListView list:
+                    text.AppendLine($"{indent}[{Add(list)}] list{(list.IsRefreshing ? " (refreshing)" : "")}:");
+                    foreach (Cell cell in Screen.Rows(list))
+                    {
+                        var row = new StringBuilder();
+                        WriteCell(cell, row);
+                        text.AppendLine($"{indent}  [{Add(cell)}] {row.ToString().Trim()}");
+                    }
+                    return;
+                case View view when HasTap(view) && !(view is Label):
+                    text.AppendLine($"{indent}[{Add(view)}] (tap)");
+                    break;
+            }
+            foreach (Element child in Screen.Children(element))
+            {
+                Write(child, text, depth + 1);
+            }
+        }
+
+        private static void WriteCell(Element element, StringBuilder row)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            if (element is Label label && !string.IsNullOrWhiteSpace(label.Text))
+            {
+                row.Append(label.Text.Replace("\n", " | ")).Append(" · ");
+            }
+            if (element is TextCell cell)
+            {
+                row.Append(cell.Text).Append(" · ").Append(cell.Detail);
+            }
+            foreach (Element child in Screen.Children(element))
+            {
+                WriteCell(child, row);
+            }
+        }
+    }
+}

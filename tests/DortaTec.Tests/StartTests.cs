@@ -1,0 +1,84 @@
+using System.Linq;
+using DortaTec.GlobalResources;
+using DortaTec.Views;
+using EvdaVex.TorleLixBase;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DortaTec.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartShowsTheCarouselWithItsFourSlidesAndGrantsThePermissions()
+        {
+            Phone.Launch();
+
+            Assert.Contains("of 4)", Phone.Screen());
+            Phone.Run(() =>
+            {
+                var carousel = Assert.IsType<MainPage>(Application.Current.MainPage);
+                Assert.Equal(new[] { "Production", "Machine state", "Service", "Alarms" }, carousel.Children.Select(p => p.Title));
+            });
+            Assert.Contains(Android.Manifest.Permission.Camera, Android.Stubs.Phone.GrantedPermissions);
+            Assert.Contains("Camera", Android.Stubs.Phone.GrantedPermissions);
+        }
+
+        [Fact]
+        public void TheCarouselTurnsToTheNextSlideAfterTenSeconds()
+        {
+            Phone.Launch();
+
+            Device.Program.Wait(10.5);
+
+            Assert.Contains("(slide 2 of 4)", Phone.Screen());
+        }
+
+        [Fact]
+        public void DefTxtBesideTheProgramSetsTheServerAndTheTimeout()
+        {
+            Phone.Launch();
+
+            Phone.Run(() =>
+            {
+                Assert.Equal("Server.Individual", Settings.Instance.GetString("Server.CurrentServer"));
+                Assert.Equal("https://localhost:5443", Settings.Instance.GetString("Server.Individual"));
+                Assert.Equal(20000, Settings.Instance.GetInteger("Server.Timeout"));
+            });
+        }
+
+        [Fact]
+        public void LoginOpensFromASlideAndCancelGoesBackToTheTurningCarousel()
+        {
+            Phone.Launch();
+
+            string login = Phone.Do("tap 1");
+            Assert.Contains("[1] entry:", login);
+            Assert.Contains("(Cancel)", login);
+
+            string back = Phone.Do("tap 5");
+            Assert.Contains("(slide", back);
+            Assert.True(MainPage.TimerEnabled);
+        }
+
+        [Fact]
+        public void DarkModeGivesTheNextPagesTheDarkBackground()
+        {
+            Android.Stubs.Phone.NightMode = true;
+            try
+            {
+                Phone.Launch();
+
+                Phone.Run(() =>
+                {
+                    Assert.Equal(DortaTec.Interfaces.Theme.Dark, App.SeledtedTheme);
+                    Assert.Equal((Color)ResourceContainer.AppResources["ZENVARELGrey"], new OverviewPage().BackgroundColor);
+                });
+            }
+            finally
+            {
+                Android.Stubs.Phone.NightMode = false;
+            }
+        }
+    }
+}

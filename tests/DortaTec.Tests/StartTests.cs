@@ -42,7 +42,7 @@ namespace DortaTec.Tests
             Phone.Run(() =>
             {
                 Assert.Equal("Server.Individual", Settings.Instance.GetString("Server.CurrentServer"));
-                Assert.Equal("https://localhost:5443", Settings.Instance.GetString("Server.Individual"));
+                Assert.Equal("localhost:5443", Settings.Instance.GetString("Server.Individual"));
                 Assert.Equal(20000, Settings.Instance.GetInteger("Server.Timeout"));
             });
         }

@@ -54,16 +54,6 @@ namespace DortaTec
 
             MainPage = Views.MainPage.MainPageInstance;
 
-            // At start-up a login needs both waiting push data and the saved auto-logon switch.
-            // AutoStart instead turns the switch on itself.
-            if (PushValuesKeys != null && PushValuesKeys.Count > 0 && IsAutoLogOn)
-            {
-                // StartLogin is async void and AutoLogin runs synchronously up to its first await.
-                // So this login attempt still uses the server stored from earlier runs; def.txt
-                // below is read only after it returns.
-                StartLogin();
-            }
-
             AppInstance = this;
 
             int timeout = 40000;
@@ -135,7 +125,15 @@ namespace DortaTec
             else
             {
                 Current.Properties["Server.Timeout"] = timeout;
-            }           
+            }
+
+            // At start-up a login needs both waiting push data and the saved auto-logon switch.
+            // AutoStart instead turns the switch on itself. It runs after def.txt is read, so it
+            // asks the configured server.
+            if (PushValuesKeys != null && PushValuesKeys.Count > 0 && IsAutoLogOn)
+            {
+                StartLogin();
+            }
         }
 
         /// <summary>
@@ -437,7 +435,7 @@ namespace DortaTec
                 // the login fails.
                 Views.MainPage.TimerEnabled = false;
 
-                if (this.AutoLogin())
+                if (await this.AutoLogin())
                 {
                     this.LoadMain();
 
@@ -497,14 +495,14 @@ namespace DortaTec
         /// </summary>
         /// <returns><c>true</c>, wenn eine gültige Sitzung vorliegt,
         /// anderenfalls <c>false</c></returns>
-        private bool AutoLogin()
+        private async Task<bool> AutoLogin()
         {
             try
             {
                 string sUser = Settings.Instance.GetString("Login.Username", "");
                 string sPass = Settings.Instance.GetString("Login.Password", "");
                 string language = Settings.Instance.GetString("Current.Language", "");
-                EvdaVex.GlobalValues.WebRequesterFactory.DefaultWebRequester.Login(sUser, sPass, language).ConfigureAwait(false);
+                await EvdaVex.GlobalValues.WebRequesterFactory.DefaultWebRequester.Login(sUser, sPass, language).ConfigureAwait(false);
 
                 // A session string shorter than 15 characters counts as no valid session.
                 if (Settings.Instance.GetString("Session.Data", "").Length < 15)

@@ -20,6 +20,18 @@ namespace DortaTec.Tests
         private static readonly Device.Display display = new Device.Display();
         private static readonly Device.Finger finger = new Device.Finger(display);
 
+        /// <summary>The server stand-in the app talks to, started in the test process.</summary>
+        public static Server.Backend Backend { get; private set; }
+
+        private static void StartServer()
+        {
+            if (Backend == null)
+            {
+                Backend = new Server.Backend(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), TimeSpan.FromHours(1));
+                Server.Program.Create(Backend, 5443).StartAsync().Wait();
+            }
+        }
+
         /// <summary>Starts the app once for the tests that only need it running.</summary>
         public static void Start()
         {
@@ -37,12 +49,15 @@ namespace DortaTec.Tests
         {
             lock (started)
             {
+                StartServer();
                 if (freshInstall)
                 {
                     Android.Stubs.Phone.DataFolder = Path.Combine(Path.GetTempPath(), "dortatec-tests-" + Guid.NewGuid().ToString("N"));
                 }
                 if (MainThread.Thread == null)
                 {
+                    // As on the phone program, an exception on the main thread is reported, and the test that meets its effect fails.
+                    MainThread.Crashed += e => Console.Error.WriteLine("[crash] " + e);
                     MainThread.Start(CancellationToken.None);
                 }
                 MainThread.Invoke(() => Device.Launcher.Launch(extras));
@@ -63,6 +78,68 @@ namespace DortaTec.Tests
             string text = null;
             MainThread.Invoke(() => text = display.Draw());
             return text;
+        }
+
+        /// <summary>The number the screen gives the first usable item whose line holds the text.</summary>
+        public static int Find(string text)
+        {
+            foreach (string line in Screen().Split('\n'))
+            {
+                int open = line.IndexOf('[');
+                int close = line.IndexOf(']');
+                if (line.Contains(text) && open >= 0 && close > open)
+                {
+                    return int.Parse(line.Substring(open + 1, close - open - 1));
+                }
+            }
+            throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen()}");
+        }
+
+        /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
+        public static string WaitFor(string text, double seconds = 15)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            string screen;
+            while (!(screen = Screen()).Contains(text) && DateTime.Now < until)
+            {
+                Thread.Sleep(200);
+            }
+            Assert.Contains(text, screen);
+            return screen;
+        }
+
+        /// <summary>Logs in on the login page of a freshly started app.</summary>
+        public static string LogIn(string user = "anna", string password = "Anna-2026")
+        {
+            Launch();
+            Do("tap " + Find("(Login)"));
+            Do("type 1 " + user);
+            Do("type 2 " + password);
+            Do("tap " + Find("(Login)"));
+            return WaitFor("KBOX-1001");
+        }
+
+        /// <summary>Runs the phone program as its own process (a restart of the phone) on a data folder, with commands on its input.</summary>
+        public static string RunProgram(string dataFolder, string commands, params string[] arguments)
+        {
+            StartServer();
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
+            start.ArgumentList.Add("--data");
+            start.ArgumentList.Add(dataFolder);
+            foreach (string argument in arguments)
+            {
+                start.ArgumentList.Add(argument);
+            }
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(commands + "\nquit\n");
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         /// <summary>Does what the phone program does for a command, and lets the app work on it.</summary>

@@ -24,11 +24,12 @@ namespace DortaTec.Services
             // to the caller.
             try
             {
-                // Older pages are removed only when the passed page is itself a NavigationPage.
-                // For any other page the stack is left as it is and the new page is still shown.
+                // Older pages are removed only when the passed page is itself a NavigationPage; its
+                // root page cannot be removed and stays. For any other page the stack is left as it
+                // is and the new page is still shown.
                 foreach (Page page in actualPage.Navigation.NavigationStack)
                 {
-                    if (page != actualPage)
+                    if (page != actualPage && page != (actualPage as NavigationPage)?.RootPage)
                     {
                         NavigationPage np = actualPage as NavigationPage;
                         if (np != null)

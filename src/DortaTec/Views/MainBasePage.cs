@@ -20,11 +20,11 @@ namespace DortaTec.Views
             // instance is registered twice; the translator's handling of duplicates decides
             // whether texts refresh twice.
             Translator.Instance.RegisterPageForTranslate(this);
-            // With automatic login on, navigation to the login screen starts from inside the
-            // constructor, before the derived page has set its title, picture or text.
+            // With automatic login on, navigation to the login screen is queued from the
+            // constructor, so it runs once the app has shown its main page and then replaces it.
             if (App.IsAutoLogOn)
             {
-                LoginClicked(this, EventArgs.Empty);
+                Device.BeginInvokeOnMainThread(() => LoginClicked(this, EventArgs.Empty));
             }
         }
 

@@ -156,6 +156,7 @@ namespace DortaTec.Views
 					{
 						Device.BeginInvokeOnMainThread(() =>
 						{
+							MainPage.TimerEnabled = true;
 							app.MainPage = MainPage.MainPageInstance;
 						});
 					}

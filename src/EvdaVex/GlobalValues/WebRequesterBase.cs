@@ -291,6 +291,7 @@ namespace EvdaVex.GlobalValues {
 
                 var state = JsonConvert.DeserializeObject<RegisterDeviceRoot>(resultString,
                     new JsonSerializerSettings { Error = JsonErrorHandling });
+                RegisterDeviceRoot.Instance.JsonState = state.JsonState;
 
                 if (state.Status == StatusCode.Invalid) {
                     dict["oldregid"] = "";
@@ -302,8 +303,8 @@ namespace EvdaVex.GlobalValues {
                         return;
                     }
 
-                    JsonConvert.DeserializeObject<RegisterDeviceRoot>(resultString,
-                        new JsonSerializerSettings { Error = JsonErrorHandling });
+                    RegisterDeviceRoot.Instance.JsonState = JsonConvert.DeserializeObject<RegisterDeviceRoot>(resultString,
+                        new JsonSerializerSettings { Error = JsonErrorHandling }).JsonState;
                 }
 
                 if (RegisterDeviceRoot.Instance.Status == StatusCode.NoSession)
@@ -331,8 +332,8 @@ namespace EvdaVex.GlobalValues {
                 };
 
                 var resultString = await StartWebserviceRequest("updatepn?", dict);
-                JsonConvert.DeserializeObject<UpdatePnRoot>(resultString,
-                    new JsonSerializerSettings { Error = JsonErrorHandling });
+                UpdatePnRoot.Instance.JsonState = JsonConvert.DeserializeObject<UpdatePnRoot>(resultString,
+                    new JsonSerializerSettings { Error = JsonErrorHandling }).JsonState;
                 if (UpdatePnRoot.Instance.Status == StatusCode.Ok)
                     TorleLixBase.Settings.Instance.SetValue("Push.SendToken", false);
                 TorleLixBase.Settings.Instance.Save();
@@ -360,6 +361,8 @@ namespace EvdaVex.GlobalValues {
                                 new JsonSerializerSettings { Error = JsonErrorHandling });
                         t.Dispose();
                     }, TaskScheduler.Default);
+                    if (parsedJson != null)
+                        LoginRoot.Instance.JsonState = parsedJson.JsonState;
                     if (parsedJson != null && parsedJson.Status == StatusCode.Ok)
                         break;
                     await Task.Delay(500);
@@ -492,6 +495,7 @@ namespace EvdaVex.GlobalValues {
                 MachineDetailsRoot.Instance.MachineDetail =
                     JsonConvert.DeserializeObject<JSONModels.Device>(resultString,
                         new JsonSerializerSettings { Error = JsonErrorHandling });
+                MachineDetailsRoot.Instance.JsonState = MachineDetailsRoot.Instance.MachineDetail?.JsonState ?? 0;
 
                 if (MachineDetailsRoot.Instance.Status != StatusCode.Ok ||
                     MachineDetailsRoot.Instance.MachineDetail == null ||
@@ -526,6 +530,7 @@ namespace EvdaVex.GlobalValues {
                 DeviceDetailsRoot.Instance.DeviceDetail =
                     JsonConvert.DeserializeObject<JSONModels.Device>(resultString,
                         new JsonSerializerSettings { Error = JsonErrorHandling });
+                DeviceDetailsRoot.Instance.JsonState = DeviceDetailsRoot.Instance.DeviceDetail?.JsonState ?? 0;
 
                 if (DeviceDetailsRoot.Instance.Status != StatusCode.Ok) {
                     DeviceDetailsRoot.Instance.DeviceDetail = null;
@@ -571,6 +576,7 @@ namespace EvdaVex.GlobalValues {
                     new JsonSerializerSettings { Error = JsonErrorHandling });
 
                 AlarmsRoot.Instance.Alarms.Clear();
+                AlarmsRoot.Instance.JsonState = alarmsRoot?.JsonState ?? 0;
 
                 if (alarmsRoot != null && alarmsRoot.Alarms != null && alarmsRoot.Alarms.Count > 0 && resultString.Length > 38) {
                     var jResults = JArray.Parse(resultString.Substring(10, resultString.Length - 24));
@@ -616,6 +622,7 @@ namespace EvdaVex.GlobalValues {
 
                 var requestRoot = JsonConvert.DeserializeObject<RequestsRoot>(resultString,
                     new JsonSerializerSettings { Error = JsonErrorHandling });
+                RequestsRoot.Instance.JsonState = requestRoot?.JsonState ?? 0;
 
                 if (requestRoot != null && requestRoot.Requests != null && requestRoot.Requests.Count == 0)
                     if (resultString.Length > 38) {

@@ -92,9 +92,10 @@ namespace Device
                     text.AppendLine($"{indent}[{Add(list)}] list{(list.IsRefreshing ? " (refreshing)" : "")}:");
                     foreach (Cell cell in Screen.Rows(list))
                     {
+                        int number = Add(cell);
                         var row = new StringBuilder();
                         WriteCell(cell, row);
-                        text.AppendLine($"{indent}  [{Add(cell)}] {row.ToString().Trim()}");
+                        text.AppendLine($"{indent}  [{number}] {row.ToString().Trim()}");
                     }
                     return;
                 case View view when HasTap(view) && !(view is Label):
@@ -107,11 +108,16 @@ namespace Device
             }
         }
 
-        private static void WriteCell(Element element, StringBuilder row)
+        /// <summary>A row's texts; what can be tapped inside the row gets its own number before its text.</summary>
+        private void WriteCell(Element element, StringBuilder row)
         {
             if (element is VisualElement visual && !visual.IsVisible)
             {
                 return;
+            }
+            if (element is View view && HasTap(view))
+            {
+                row.Append($"[{Add(view)}]");
             }
             if (element is Label label && !string.IsNullOrWhiteSpace(label.Text))
             {

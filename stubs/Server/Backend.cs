@@ -208,7 +208,7 @@ namespace Server
         private static JsonArray OpenRequests(JsonObject device) =>
             new JsonArray(device["requests"].AsArray().Where(IsOpen).Select(r => (JsonNode)ShownRequest((JsonObject)r)).ToArray());
 
-        /// <summary>A device as the client reads it: templateId first, no alarms, only open requests.</summary>
+        /// <summary>A device as the client reads it: templateId first, only open requests.</summary>
         private static JsonObject Shown(JsonObject device)
         {
             var copy = new JsonObject();
@@ -216,8 +216,6 @@ namespace Server
             {
                 switch (property.Key)
                 {
-                    case "alarms":
-                        break;
                     case "requests":
                         copy["requests"] = OpenRequests(device);
                         break;

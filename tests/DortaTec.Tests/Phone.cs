@@ -16,6 +16,7 @@ namespace DortaTec.Tests
     public static class Phone
     {
         private static readonly object started = new object();
+        private static readonly StringWriter log = new StringWriter();
         private static bool isStarted;
         private static readonly Device.Display display = new Device.Display();
         private static readonly Device.Finger finger = new Device.Finger(display);
@@ -58,7 +59,20 @@ namespace DortaTec.Tests
                 {
                     // As on the phone program, an exception on the main thread is reported, and the test that meets its effect fails.
                     MainThread.Crashed += e => Console.Error.WriteLine("[crash] " + e);
+                    // The app's log (InfoBox writes to standard error) is kept to explain a failure.
+                    Console.SetError(TextWriter.Synchronized(log));
                     MainThread.Start(CancellationToken.None);
+                }
+                // The earlier app of this test process finishes its running read first.
+                for (var until = DateTime.Now.AddSeconds(20); App.Reload && DateTime.Now < until;)
+                {
+                    Thread.Sleep(100);
+                }
+                // A start on a phone is a new process: the settings singleton seeds the new app's properties
+                // again, and the translator knows only the new app's pages.
+                foreach (var singleton in new[] { typeof(EvdaVex.TorleLixBase.Settings), typeof(DortaTec.GlobalResources.Translator) })
+                {
+                    singleton.GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
                 }
                 MainThread.Invoke(() => Device.Launcher.Launch(extras));
                 Device.Program.Wait(0.3);
@@ -95,6 +109,14 @@ namespace DortaTec.Tests
             throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen()}");
         }
 
+        /// <summary>The number of the tappable item that directly precedes the text inside a row.</summary>
+        public static int FindTap(string text)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(Screen(), @"\[(\d+)\]" + System.Text.RegularExpressions.Regex.Escape(text));
+            Assert.True(match.Success, $"no tappable '{text}' on the screen:\n{Screen()}");
+            return int.Parse(match.Groups[1].Value);
+        }
+
         /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
         public static string WaitFor(string text, double seconds = 15)
         {
@@ -104,7 +126,13 @@ namespace DortaTec.Tests
             {
                 Thread.Sleep(200);
             }
-            Assert.Contains(text, screen);
+            if (!screen.Contains(text))
+            {
+                string state = null;
+                MainThread.Invoke(() => state = $"Reload={App.Reload} Main={Xamarin.Forms.Application.Current.MainPage} Session={EvdaVex.TorleLixBase.Settings.Instance.GetString("Session.Data")} Busy={App.IsBusy} LoadMenu={App.LoadMenu}");
+                string tail = log.ToString();
+                throw new Xunit.Sdk.XunitException($"'{text}' not on the screen ({state}):\n{screen}\n{tail.Substring(Math.Max(0, tail.Length - 6000))}");
+            }
             return screen;
         }
 

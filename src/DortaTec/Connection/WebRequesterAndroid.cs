@@ -25,12 +25,13 @@ namespace DortaTec.Connection
 {
 	#region public class WebRequesterAndroid : WebRequesterBase
 	/// <summary>
-	/// Android request sender. Only one request runs at a time per instance, guarded by sendActive.
+	/// Android request sender. Only one request runs at a time per instance; further ones wait for it.
 	/// </summary>
 	public class WebRequesterAndroid : WebRequesterBase
 	{
 		string lastWebCommand = string.Empty;
 		bool sendActive = false;
+		readonly System.Threading.SemaphoreSlim sendLock = new System.Threading.SemaphoreSlim(1, 1);
 		#region protected override async Task<string> InternalStartWebserviceRequest(string requestkey, Dictionary<string, string> parameter)
 		protected async override Task<string> InternalStartWebserviceRequest(string requestkey, Dictionary<string, string> parameter)
 		{
@@ -41,8 +42,7 @@ namespace DortaTec.Connection
 		#region private async Task<string> InternalStartWebserviceRequestAsync(string requestkey, Dictionary<string, string> parameter, int counter=0)
 		private async Task<string> InternalStartWebserviceRequestAsync(string requestkey, Dictionary<string, string> parameter, int counter=0)
 		{
-			// An empty result means either a request was already in flight or the server replied
-			// with an empty body.
+			// An empty result means the server replied with an empty body.
 			string data = await this.SendDataWithStringContent(requestkey, parameter).ConfigureAwait(false);
 			if (data == String.Empty)
 			{
@@ -82,11 +82,8 @@ namespace DortaTec.Connection
 		{
 			byte[] data = new byte[0];
 			string uriData = string.Empty;
-			// A second call while one is running returns empty at once instead of waiting.
-			if (this.sendActive)
-			{
-				return string.Empty;
-			}
+			// A second call while one is running waits for it, so parallel refreshes all get their answer.
+			await this.sendLock.WaitAsync().ConfigureAwait(false);
 
 			ServicePointManager.ServerCertificateValidationCallback = OnValidateCertificate;
 			try
@@ -163,6 +160,7 @@ namespace DortaTec.Connection
 				// can be sent.
 				var infohas = uriData + Encoding.UTF8.GetString( data );
 				this.sendActive = false;
+				this.sendLock.Release();
 				Services.InfoBox.DefaultBox.ShowMessage( infohas, "EXCEPTION" );
 
 			}

@@ -68,7 +68,7 @@ namespace DortaTec.Views
 
                         ViewModel.Requests.Clear();
 
-                        foreach (var request in ViewModel.DeviceDetail.Requests)                              
+                        foreach (var request in RequestsRoot.Instance.Requests)
                             ViewModel.Requests.Add(request);
 
                         listView.ItemsSource = ViewModel.SortedRequests;
@@ -173,6 +173,11 @@ namespace DortaTec.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // The list is built by a posted call of CreateControl and may not exist yet.
+            if (listView == null)
+            {
+                return;
+            }
             if (listView.ItemsSource != null)
             {
                 List<EvdaVex.GlobalValues.JSONModels.Request> selectedList;

@@ -234,18 +234,10 @@ namespace EvdaVex.GlobalValues.JSONModels
         [JsonIgnore]
         public List<Alarm> Alarms {
             get {
-                // Each read empties JsonAlarm and refills it from AlarmsRoot, choosing the robot
-                // or machine set by IsRobot. Whatever the "alarms" key delivered is replaced, and
-                // a list returned earlier changes on the next read.
+                // The device's own alarms: what the "alarms" key delivered, replaced by the
+                // alarm page after it read this device's alarms.
                 if (JsonAlarm == null) {
                     JsonAlarm = new List<Alarm>();
-                }
-
-                JsonAlarm.Clear();
-                if (IsRobot) {   
-                    JsonAlarm.AddRange(AlarmsRoot.Instance.GetRobotAlarms());
-                } else {                    
-                    JsonAlarm.AddRange(AlarmsRoot.Instance.GetMachineAlarms());
                 }
 
                 return JsonAlarm;

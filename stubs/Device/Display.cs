@@ -55,6 +55,27 @@ namespace Device
             return Items.Count;
         }
 
+        /// <summary>How a control that takes input is shown; null for anything else.</summary>
+        private static string Usable(Element element)
+        {
+            switch (element)
+            {
+                case Button button:
+                    return $"({button.Text})";
+                case Entry entry:
+                    return "entry: " + (string.IsNullOrEmpty(entry.Text) ? "<" + entry.Placeholder + ">" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text);
+                case Editor editor:
+                    return "editor: " + (string.IsNullOrEmpty(editor.Text) ? "<" + editor.Placeholder + ">" : editor.Text);
+                case Switch toggle:
+                    return "switch: " + (toggle.IsToggled ? "on" : "off");
+                case Picker picker:
+                    string chosen = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "<" + picker.Title + ">";
+                    return $"picker: {chosen} of {string.Join(", ", picker.Items)}";
+                default:
+                    return null;
+            }
+        }
+
         private static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
         private void Write(Element element, StringBuilder text, int depth)
@@ -70,20 +91,12 @@ namespace Device
                     string value = (label.Text ?? label.FormattedText.ToString()).Replace("\n", " | ");
                     text.AppendLine(HasTap(label) ? $"{indent}[{Add(label)}] {value}" : indent + value);
                     break;
-                case Button button:
-                    text.AppendLine($"{indent}[{Add(button)}] ({button.Text})");
-                    break;
-                case Entry entry:
-                    text.AppendLine($"{indent}[{Add(entry)}] entry: {(string.IsNullOrEmpty(entry.Text) ? "<" + entry.Placeholder + ">" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text)}");
-                    break;
-                case Editor editor:
-                    text.AppendLine($"{indent}[{Add(editor)}] editor: {(string.IsNullOrEmpty(editor.Text) ? "<" + editor.Placeholder + ">" : editor.Text)}");
-                    break;
-                case Switch toggle:
-                    text.AppendLine($"{indent}[{Add(toggle)}] switch: {(toggle.IsToggled ? "on" : "off")}");
-                    break;
-                case Picker picker:
-                    text.AppendLine($"{indent}[{Add(picker)}] picker: {picker.SelectedItem?.ToString() ?? "<" + picker.Title + ">"} of {string.Join(", ", picker.Items)}");
+                case Button _:
+                case Entry _:
+                case Editor _:
+                case Switch _:
+                case Picker _:
+                    text.AppendLine($"{indent}[{Add(element)}] {Usable(element)}");
                     break;
                 case ActivityIndicator busy when busy.IsRunning:
                     text.AppendLine(indent + "(busy)");
@@ -118,6 +131,12 @@ namespace Device
             if (element is View view && HasTap(view))
             {
                 row.Append($"[{Add(view)}]");
+            }
+            string usable = Usable(element);
+            if (usable != null)
+            {
+                row.Append($"[{Add(element)}]{usable} · ");
+                return;
             }
             if (element is Label label && !string.IsNullOrWhiteSpace(label.Text))
             {

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -253,9 +252,8 @@ namespace Server
                 ["contactName"] = form("requester_name") ?? string.Empty,
                 ["contactData"] = form("requester_telephone") ?? string.Empty,
                 ["stateDescr"] = form("machine_state") ?? string.Empty,
-                // The client URL-encodes these two texts itself before sending.
-                ["errorDescr"] = WebUtility.UrlDecode(form("error_symptoms") ?? string.Empty),
-                ["actionDescr"] = WebUtility.UrlDecode(form("counteractive_measures") ?? string.Empty),
+                ["errorDescr"] = form("error_symptoms") ?? string.Empty,
+                ["actionDescr"] = form("counteractive_measures") ?? string.Empty,
                 ["comments"] = new JsonArray(),
                 ["attachments"] = new JsonArray(),
             };

@@ -24,12 +24,15 @@ namespace DortaTec.Tests
         /// <summary>The server stand-in the app talks to, started in the test process.</summary>
         public static Server.Backend Backend { get; private set; }
 
-        private static void StartServer()
+        public static void StartServer()
         {
-            if (Backend == null)
+            lock (started)
             {
-                Backend = new Server.Backend(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), TimeSpan.FromHours(1));
-                Server.Program.Create(Backend, 5443).StartAsync().Wait();
+                if (Backend == null)
+                {
+                    Backend = new Server.Backend(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), TimeSpan.FromHours(1));
+                    Server.Program.Create(Backend, 5443).StartAsync().Wait();
+                }
             }
         }
 
@@ -94,16 +97,16 @@ namespace DortaTec.Tests
             return text;
         }
 
-        /// <summary>The number the screen gives the first usable item whose line holds the text.</summary>
+        /// <summary>The number the screen gives the usable item nearest before the text, on the first line that holds it.</summary>
         public static int Find(string text)
         {
             foreach (string line in Screen().Split('\n'))
             {
-                int open = line.IndexOf('[');
-                int close = line.IndexOf(']');
-                if (line.Contains(text) && open >= 0 && close > open)
+                int at = line.IndexOf(text);
+                int open = at < 0 ? -1 : line.LastIndexOf('[', at);
+                if (open >= 0)
                 {
-                    return int.Parse(line.Substring(open + 1, close - open - 1));
+                    return int.Parse(line.Substring(open + 1, line.IndexOf(']', open) - open - 1));
                 }
             }
             throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen()}");

@@ -438,6 +438,9 @@ namespace DortaTec.Views
                 
                 BaseModel.IsEditorOn = true;
                 abs0.IsVisible = true;
+                // Closing the box sets absInput hidden directly, which ends its IsEditorOn binding,
+                // so it is shown again here like abs0.
+                absInput.IsVisible = true;
                 this.activityStack.IsVisible = true;
                 absInputEditor.BackgroundColor = ((Color)ResourceContainer.AppResources["ZENVARELWhite"]);
                 absInputEditor.Placeholder = e.HintText;

@@ -88,7 +88,7 @@ namespace DortaTec.Views
                     RequestViewModel removedRequest = null;
                     foreach (RequestViewModel current in this.viewModel.Requests)
                     {
-                        if (current.RequestIdentifier == App.RemovedRequestID)
+                        if (current.RequestData?.Id == App.RemovedRequestID)
                         {
                             removedRequest = current;
                             break;
@@ -101,6 +101,9 @@ namespace DortaTec.Views
                     }
                 }
 
+                // The list is refilled in place, so the source is detached first to make the list
+                // view build its rows again.
+                this.listView.ItemsSource = null;
                 this.listView.ItemsSource = this.viewModel.Requests;
 
                 if (this.Content is AbsoluteLayout absoluteLayout)

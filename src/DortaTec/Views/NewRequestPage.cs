@@ -1005,6 +1005,7 @@ namespace DortaTec.Views
 						if (foundAttachment != null)
 						{
 							requestModel.Attachments.Remove(foundAttachment);
+							requestData?.Attachments?.Remove(foundAttachment);
 						}
 
 						models.Remove(models[i]);

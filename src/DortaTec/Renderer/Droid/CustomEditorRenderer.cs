@@ -13,6 +13,7 @@ using Android.Views;
 using DortaTec.Views;
 using DortaTec.ViewModels;
 
+[assembly: ExportRenderer(typeof(DortaTec.Views.CustomEditor), typeof(DortaTec.Renderer.Droid.CustomEditorRenderer))]
 namespace DortaTec.Renderer.Droid
 {
     /// <summary>

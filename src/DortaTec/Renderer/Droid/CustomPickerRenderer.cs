@@ -13,6 +13,7 @@ using Android.Views;
 using DortaTec.Views;
 using DortaTec.ViewModels;
 
+[assembly: ExportRenderer(typeof(DortaTec.Views.CustomPicker), typeof(DortaTec.Renderer.Droid.CustomPickerRenderer))]
 namespace DortaTec.Renderer.Droid
 {
     /// <summary>

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace DortaTec.Tests
+{
+    /// <summary>
+    /// The phone program (stubs/Device) run as its own process, as the start script runs it, driven
+    /// command by command: each test gets a phone of its own, as a user does.
+    /// </summary>
+    public sealed class PhoneProcess : IDisposable
+    {
+        private const string Rule = "----------------------------------------";
+        private readonly Process process;
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        public PhoneProcess(params string[] arguments)
+        {
+            Phone.StartServer();
+            DataFolder = Path.Combine(Path.GetTempPath(), "dortatec-phone-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
+            start.ArgumentList.Add("--data");
+            start.ArgumentList.Add(DataFolder);
+            foreach (string argument in arguments)
+            {
+                start.ArgumentList.Add(argument);
+            }
+            process = Process.Start(start);
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginErrorReadLine();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            Screen = ReadScreen();
+        }
+
+        public string DataFolder { get; }
+
+        /// <summary>The screen the phone printed last.</summary>
+        public string Screen { get; private set; }
+
+        private string ReadScreen()
+        {
+            var text = new StringBuilder();
+            bool inside = false;
+            foreach (string line in lines.GetConsumingEnumerable())
+            {
+                if (line == Rule)
+                {
+                    if (inside)
+                    {
+                        return text.ToString();
+                    }
+                    inside = true;
+                    continue;
+                }
+                if (inside)
+                {
+                    text.AppendLine(line);
+                }
+            }
+            throw new Xunit.Sdk.XunitException("the phone program ended:\n" + text);
+        }
+
+        /// <summary>Types a command on the phone, lets the app work on it for a while, and returns the screen.</summary>
+        public string Do(string command, double seconds = 0.5)
+        {
+            process.StandardInput.WriteLine(command);
+            Screen = ReadScreen();
+            if (seconds > 0)
+            {
+                process.StandardInput.WriteLine("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                Screen = ReadScreen();
+            }
+            return Screen;
+        }
+
+        /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
+        public string WaitFor(string text, double seconds = 15)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); !Screen.Contains(text) && DateTime.Now < until;)
+            {
+                Do("wait 0.3", 0);
+            }
+            Assert.True(Screen.Contains(text), $"'{text}' is not on the screen:\n{Screen}");
+            return Screen;
+        }
+
+        /// <summary>The number of the usable item nearest before the text, on the first line that holds it.</summary>
+        public int Find(string text)
+        {
+            foreach (string line in Screen.Split('\n'))
+            {
+                int at = line.IndexOf(text, StringComparison.Ordinal);
+                int open = at < 0 ? -1 : line.LastIndexOf('[', at);
+                if (open >= 0)
+                {
+                    return int.Parse(line.Substring(open + 1, line.IndexOf(']', open) - open - 1));
+                }
+            }
+            throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen}");
+        }
+
+        /// <summary>Finds the text and does the command with its number.</summary>
+        public string Do(string command, string text, double seconds = 0.5) => Do(command + " " + Find(text), seconds);
+
+        /// <summary>Logs in as a user of the server's data and waits for the overview.</summary>
+        public string LogIn(string user = "anna", string password = "Anna-2026")
+        {
+            Do("tap", "(Login)");
+            Do("type 1 " + user, 0);
+            Do("type 2 " + password, 0);
+            Do("tap", "(Login)");
+            return WaitFor("KBOX-1001");
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                if (!process.WaitForExit(10000))
+                {
+                    process.Kill();
+                }
+            }
+            finally
+            {
+                process.Dispose();
+            }
+        }
+    }
+}

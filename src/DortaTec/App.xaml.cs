@@ -50,6 +50,8 @@ namespace DortaTec
             Translator.Instance.CreateCulture(false);
 
             ResourceContainer.AddAppXamlResources();
+            // Pages that look resources up in the application's dictionary find the same ones.
+            Resources.MergedDictionaries.Add(ResourceContainer.AppResources);
             ResourceContainer.LoadFontResources();
 
             MainPage = Views.MainPage.MainPageInstance;

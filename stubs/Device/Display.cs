@@ -112,7 +112,8 @@ namespace Device
                     }
                     return;
                 case View view when HasTap(view) && !(view is Label):
-                    text.AppendLine($"{indent}[{Add(view)}] (tap)");
+                    string picture = (view as Image)?.Source is FileImageSource file ? " " + System.IO.Path.GetFileName(file.File) : string.Empty;
+                    text.AppendLine($"{indent}[{Add(view)}] (tap{picture})");
                     break;
             }
             foreach (Element child in Screen.Children(element))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -19,11 +20,20 @@ namespace DortaTec.Tests
         private readonly Process process;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
-        public PhoneProcess(params string[] arguments)
+        public PhoneProcess(params string[] arguments) : this(null, true, arguments)
+        {
+        }
+
+        /// <summary>A phone on a data folder (null for a new install), trusting the server's test CA or not.</summary>
+        public PhoneProcess(string dataFolder, bool trustServer, params string[] arguments)
         {
             Phone.StartServer();
-            DataFolder = Path.Combine(Path.GetTempPath(), "dortatec-phone-" + Guid.NewGuid().ToString("N"));
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "dortatec-phone-" + Guid.NewGuid().ToString("N"));
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
+            if (!trustServer)
+            {
+                start.Environment.Remove("SSL_CERT_FILE");
+            }
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.ArgumentList.Add("--data");
             start.ArgumentList.Add(DataFolder);
@@ -111,6 +121,20 @@ namespace DortaTec.Tests
                 }
             }
             throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen}");
+        }
+
+        /// <summary>The number of the first usable item on the lines after the one that holds the text (a switch under its label).</summary>
+        public int After(string text)
+        {
+            foreach (string line in Screen.Split('\n').SkipWhile(l => !l.Contains(text)).Skip(1))
+            {
+                int open = line.IndexOf('[');
+                if (open >= 0)
+                {
+                    return int.Parse(line.Substring(open + 1, line.IndexOf(']', open) - open - 1));
+                }
+            }
+            throw new Xunit.Sdk.XunitException($"nothing usable after '{text}':\n{Screen}");
         }
 
         /// <summary>Finds the text and does the command with its number.</summary>

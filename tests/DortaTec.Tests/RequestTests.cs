@@ -32,7 +32,7 @@ namespace DortaTec.Tests
         }
 
         /// <summary>A 1200 x 900 picture for the phone's camera and gallery.</summary>
-        private static string Picture()
+        internal static string Picture()
         {
             string path = Path.Combine(Path.GetTempPath(), "dortatec-picture-" + Guid.NewGuid().ToString("N") + ".png");
             using (var bitmap = new SKBitmap(1200, 900))

@@ -232,25 +232,26 @@ namespace DortaTec.ViewModels
 
         /// <summary>
         /// ServerSwitch1 to 3 act as one radio group: each getter compares the single stored server
-        /// name with its own index. Any assignment, true or false, selects that switch's server and
-        /// refreshes all three.
+        /// name with its own index. An assignment that differs from the getter selects that
+        /// switch's server and refreshes all three; the value a switch only takes over from the
+        /// getter when it is bound changes nothing.
         /// </summary>
         public bool ServerSwitch1
         {
             get => GetActualServerIndex() == 1; 
-            set => SetActualServer(1); 
+            set { if (value != ServerSwitch1) SetActualServer(1); }
         }
 
         public bool ServerSwitch2
         {
             get => GetActualServerIndex() == 2; 
-            set => SetActualServer(2); 
+            set { if (value != ServerSwitch2) SetActualServer(2); }
         }
 
         public bool ServerSwitch3
         {
             get => GetActualServerIndex() == 3; 
-            set => SetActualServer(3); 
+            set { if (value != ServerSwitch3) SetActualServer(3); }
         }
 
         public bool ServerSwitchAutoLogOn

@@ -81,6 +81,8 @@ namespace EvdaVex.GlobalValues {
 
         public static bool OnValidateCertificate(object sender, X509Certificate certificate, X509Chain chain,
             SslPolicyErrors sslPolicyErrors) {
+            if (IgnoreCertificateErrors)
+                return true;
             switch (sslPolicyErrors) {
                 case SslPolicyErrors.None:
                     return true;

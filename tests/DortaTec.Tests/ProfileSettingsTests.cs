@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace DortaTec.Tests
+{
+    public class ProfileSettingsTests
+    {
+        private static string ServicePassword()
+        {
+            var now = DateTime.UtcNow;
+            return now.Day.ToString("00") + (now.Day + now.Month + now.Year) + now.Month.ToString("00");
+        }
+
+        /// <summary>A stored setting of the phone's app, read from its data folder.</summary>
+        private static string Stored(PhoneProcess phone, string key)
+        {
+            var entries = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(phone.DataFolder, "PropertyStore.forms")));
+            return entries.TryGetValue(key, out var entry) ? JsonSerializer.Deserialize<JsonNode>(entry[1]).ToString() : null;
+        }
+
+        [Fact]
+        public void TheProfileIsKeptAfterARestartAndFillsTheContactOfANewRequest()
+        {
+            string data;
+            using (var phone = new PhoneProcess())
+            {
+                data = phone.DataFolder;
+                phone.LogIn();
+                phone.Do("menu");
+                phone.Do("select", "Profile ·");
+                phone.Do("type 3 Jörg Müller", 0);
+                phone.Do("type 4 +49 170 1", 0);
+                phone.Do("type 5 joerg@example.com");
+            }
+
+            using (var restarted = new PhoneProcess(data, true))
+            {
+                restarted.LogIn();
+                restarted.Do("menu");
+                string profile = restarted.Do("select", "Profile ·");
+                Assert.Contains("entry: Jörg Müller", profile);
+                Assert.Contains("entry: +49 170 1", profile);
+                Assert.Contains("entry: joerg@example.com", profile);
+
+                restarted.Do("menu");
+                restarted.Do("select", "Overview ·", 2);
+                restarted.Do("tap", "Press B");
+                restarted.WaitFor("Cycle time");
+                restarted.Do("swipe left");
+                restarted.Do("swipe left", 2);
+                string form = restarted.Do("tap", "<New request>", 2);
+                Assert.Contains("editor: Jörg Müller", form);
+                Assert.Contains("editor: +49 170 1", form);
+            }
+        }
+
+        [Fact]
+        public void TheProfilePhotoIsTakenRemovedAndTheProfileReset()
+        {
+            using var phone = new PhoneProcess("--picture", RequestTests.Picture());
+            phone.LogIn();
+            phone.Do("menu");
+            phone.Do("select", "Profile ·");
+            phone.Do("type 3 Jörg Müller");
+
+            phone.Do("tap", "(tap placeholder.png)", 1);
+            Assert.Matches(@"\(tap EC\d+_\d+\.jpg\)", phone.Do("tap", "Take photo", 2));
+            phone.Do("tap", "(tap EC", 1);
+            Assert.Contains("(tap placeholder.png)", phone.Do("tap", "Remove photo", 2));
+            phone.Do("tap", "(tap placeholder.png)", 1);
+            Assert.Contains("(tap dortatec-picture-", phone.Do("tap", "Choose photo", 2));
+
+            phone.Do("tap", "(tap dortatec-picture-", 1);
+            string reset = phone.Do("tap", "Reset profile", 2);
+            Assert.Contains("(tap placeholder.png)", reset);
+            Assert.DoesNotContain("Jörg Müller", reset);
+        }
+
+        [Fact]
+        public void ThePushCategoriesAreStoredAndSentForThisPhone()
+        {
+            using var phone = new PhoneProcess();
+            phone.LogIn();
+            phone.Do("menu");
+            phone.Do("select", "Settings ·");
+
+            phone.Do("toggle " + phone.After("Service requests"));
+            phone.Do("toggle " + phone.After("Alarms"), 2);
+
+            string token = File.ReadAllText(Path.Combine(phone.DataFolder, "firebase.token")).Trim();
+            var registration = JsonNode.Parse(Phone.Backend.Dump())["registrations"].AsArray().Single(r => (string)r["regid"] == token);
+            Assert.True((bool)registration["sr"]);
+            Assert.False((bool)registration["breakdown"]);
+            Assert.True((bool)registration["alarms"]);
+            Assert.Equal("True", Stored(phone, "Push.ServiceRequest"), StringComparer.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void TheAdministratorChoosesTheServerAndTheFilters()
+        {
+            using var phone = new PhoneProcess();
+            phone.Do("tap", "(Login)");
+            phone.Do("type 1 Administrator", 0);
+            phone.Do("type 2 " + ServicePassword(), 0);
+            phone.Do("tap", "(Login)", 3);
+            phone.WaitFor("<Refresh>");
+            phone.Do("menu");
+            phone.Do("select", "Settings ·", 2);
+
+            Assert.Contains("switch: on", phone.Do("toggle " + phone.After("Development"), 1).Split('\n').SkipWhile(l => !l.Contains("Development")).ElementAt(1));
+            Assert.Equal("Server.Develop", Stored(phone, "Server.CurrentServer"));
+            phone.Do("toggle " + phone.After("Production"), 1);
+            Assert.Equal("Server.Productive", Stored(phone, "Server.CurrentServer"));
+
+            phone.Do("toggle " + phone.After("Hide offline boxes"), 1);
+            phone.Do("menu");
+            phone.Do("select", "Logout ·", 2);
+
+            using var restarted = new PhoneProcess(phone.DataFolder, true);
+            string overview = restarted.LogIn();
+            Assert.DoesNotContain("ANTBOX-2002", overview);
+            Assert.Contains("KBOX-1001", overview);
+        }
+
+        [Fact]
+        public void WithoutTheSslCheckTheAppTalksToAServerItDoesNotTrust()
+        {
+            using (var untrusted = new PhoneProcess(null, false))
+            {
+                untrusted.Do("tap", "(Login)");
+                untrusted.Do("type 1 anna", 0);
+                untrusted.Do("type 2 Anna-2026", 0);
+                untrusted.Do("tap", "(Login)");
+                untrusted.WaitFor("Login failed");
+            }
+
+            using var phone = new PhoneProcess();
+            phone.Do("tap", "(Login)");
+            phone.Do("type 1 Administrator", 0);
+            phone.Do("type 2 " + ServicePassword(), 0);
+            phone.Do("tap", "(Login)", 3);
+            phone.WaitFor("<Refresh>");
+            phone.Do("menu");
+            phone.Do("select", "Settings ·", 2);
+            phone.Do("toggle " + phone.After("No SSL check"), 1);
+            Assert.Equal("True", Stored(phone, "Filter.SSLNotActive"), StringComparer.OrdinalIgnoreCase);
+            phone.Do("menu");
+            phone.Do("select", "Logout ·", 2);
+
+            using var withoutCheck = new PhoneProcess(phone.DataFolder, false);
+            Assert.Contains("KBOX-1001", withoutCheck.LogIn());
+        }
+    }
+}

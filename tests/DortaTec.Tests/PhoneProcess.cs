@@ -19,6 +19,7 @@ namespace DortaTec.Tests
         private const string Rule = "----------------------------------------";
         private readonly Process process;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        private readonly StringBuilder log = new StringBuilder();
 
         public PhoneProcess(params string[] arguments) : this(null, true, arguments)
         {
@@ -42,7 +43,7 @@ namespace DortaTec.Tests
                 start.ArgumentList.Add(argument);
             }
             process = Process.Start(start);
-            process.ErrorDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { lock (log) { log.AppendLine(e.Data); } };
             process.BeginErrorReadLine();
             new Thread(() =>
             {
@@ -58,12 +59,28 @@ namespace DortaTec.Tests
 
         public string DataFolder { get; }
 
+        /// <summary>What the phone wrote to its log (standard error) so far.</summary>
+        public string Log
+        {
+            get
+            {
+                lock (log)
+                {
+                    return log.ToString();
+                }
+            }
+        }
+
+        /// <summary>What the phone printed between the last command and its screen (the notification list).</summary>
+        public string Printed { get; private set; }
+
         /// <summary>The screen the phone printed last.</summary>
         public string Screen { get; private set; }
 
         private string ReadScreen()
         {
             var text = new StringBuilder();
+            var printed = new StringBuilder();
             bool inside = false;
             foreach (string line in lines.GetConsumingEnumerable())
             {
@@ -71,15 +88,13 @@ namespace DortaTec.Tests
                 {
                     if (inside)
                     {
+                        Printed = printed.ToString();
                         return text.ToString();
                     }
                     inside = true;
                     continue;
                 }
-                if (inside)
-                {
-                    text.AppendLine(line);
-                }
+                (inside ? text : printed).AppendLine(line);
             }
             throw new Xunit.Sdk.XunitException("the phone program ended:\n" + text);
         }

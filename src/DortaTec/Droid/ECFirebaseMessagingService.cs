@@ -205,10 +205,11 @@ namespace DortaTec.Droid
             intent.PutExtra("message", message);
 
             intent.AddFlags(ActivityFlags.ClearTop);
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);
             NotificationCompat.BigTextStyle notBigStyle = new NotificationCompat.BigTextStyle();
             NotificationCompat.BigTextStyle BigText = notBigStyle.BigText(message);
             NotificationCompat.Builder builder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID_LOW);
-            using (Notification notification = builder.SetContentTitle("INFORMATION").SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(message).SetAutoCancel(true).SetWhen(0).SetStyle(BigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).Build())
+            using (Notification notification = builder.SetContentTitle("INFORMATION").SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(message).SetAutoCancel(true).SetWhen(0).SetStyle(BigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
             {
                 // Plain messages always use id 0, so each one replaces the previous one.
                 notificationManager.Notify(0, notification);
@@ -262,7 +263,7 @@ namespace DortaTec.Droid
             try
             {
                 // Register with Notification Hubs
-                hub = new NotificationHub("zenvarel-e-connect.24.hub", "YOUR_HUB_LISTEN_CONNECTION_STRING", this);
+                hub = new NotificationHub(EvdaVex.GlobalValues.Constants.NotificationHubName, EvdaVex.GlobalValues.Constants.ListenConnectionString, this);
 
                 // The registration is tagged with the app identifier and a shared tag. This lets
                 // the hub target this device or all devices.

@@ -71,6 +71,13 @@ namespace DortaTec.Tests
             }
         }
 
+        /// <summary>A setting the app has stored in its data folder, as text.</summary>
+        public string Stored(string key)
+        {
+            var entries = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(DataFolder, "PropertyStore.forms")));
+            return entries.TryGetValue(key, out var entry) ? System.Text.Json.Nodes.JsonNode.Parse(entry[1]).ToString() : null;
+        }
+
         /// <summary>What the phone printed between the last command and its screen (the notification list).</summary>
         public string Printed { get; private set; }
 

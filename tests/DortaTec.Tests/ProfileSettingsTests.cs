@@ -15,11 +15,16 @@ namespace DortaTec.Tests
             return now.Day.ToString("00") + (now.Day + now.Month + now.Year) + now.Month.ToString("00");
         }
 
-        /// <summary>A stored setting of the phone's app, read from its data folder.</summary>
-        private static string Stored(PhoneProcess phone, string key)
+        /// <summary>Logs in with the service login and opens the settings page.</summary>
+        private static void OpenAdministratorSettings(PhoneProcess phone)
         {
-            var entries = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(phone.DataFolder, "PropertyStore.forms")));
-            return entries.TryGetValue(key, out var entry) ? JsonSerializer.Deserialize<JsonNode>(entry[1]).ToString() : null;
+            phone.Do("tap", "(Login)");
+            phone.Do("type 1 Administrator", 0);
+            phone.Do("type 2 " + ServicePassword(), 0);
+            phone.Do("tap", "(Login)", 3);
+            phone.WaitFor("<Refresh>");
+            phone.Do("menu");
+            phone.Do("select", "Settings ·", 2);
         }
 
         [Fact]
@@ -96,25 +101,19 @@ namespace DortaTec.Tests
             Assert.True((bool)registration["sr"]);
             Assert.False((bool)registration["breakdown"]);
             Assert.True((bool)registration["alarms"]);
-            Assert.Equal("True", Stored(phone, "Push.ServiceRequest"), StringComparer.OrdinalIgnoreCase);
+            Assert.Equal("True", phone.Stored("Push.ServiceRequest"), StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]
         public void TheAdministratorChoosesTheServerAndTheFilters()
         {
             using var phone = new PhoneProcess();
-            phone.Do("tap", "(Login)");
-            phone.Do("type 1 Administrator", 0);
-            phone.Do("type 2 " + ServicePassword(), 0);
-            phone.Do("tap", "(Login)", 3);
-            phone.WaitFor("<Refresh>");
-            phone.Do("menu");
-            phone.Do("select", "Settings ·", 2);
+            OpenAdministratorSettings(phone);
 
             Assert.Contains("switch: on", phone.Do("toggle " + phone.After("Development"), 1).Split('\n').SkipWhile(l => !l.Contains("Development")).ElementAt(1));
-            Assert.Equal("Server.Develop", Stored(phone, "Server.CurrentServer"));
+            Assert.Equal("Server.Develop", phone.Stored("Server.CurrentServer"));
             phone.Do("toggle " + phone.After("Production"), 1);
-            Assert.Equal("Server.Productive", Stored(phone, "Server.CurrentServer"));
+            Assert.Equal("Server.Productive", phone.Stored("Server.CurrentServer"));
 
             phone.Do("toggle " + phone.After("Hide offline boxes"), 1);
             phone.Do("menu");
@@ -139,15 +138,9 @@ namespace DortaTec.Tests
             }
 
             using var phone = new PhoneProcess();
-            phone.Do("tap", "(Login)");
-            phone.Do("type 1 Administrator", 0);
-            phone.Do("type 2 " + ServicePassword(), 0);
-            phone.Do("tap", "(Login)", 3);
-            phone.WaitFor("<Refresh>");
-            phone.Do("menu");
-            phone.Do("select", "Settings ·", 2);
+            OpenAdministratorSettings(phone);
             phone.Do("toggle " + phone.After("No SSL check"), 1);
-            Assert.Equal("True", Stored(phone, "Filter.SSLNotActive"), StringComparer.OrdinalIgnoreCase);
+            Assert.Equal("True", phone.Stored("Filter.SSLNotActive"), StringComparer.OrdinalIgnoreCase);
             phone.Do("menu");
             phone.Do("select", "Logout ·", 2);
 

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -8,12 +7,6 @@ namespace DortaTec.Tests
 {
     public class PushTests
     {
-        private static string StoredSession(PhoneProcess phone)
-        {
-            var entries = JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(phone.DataFolder, "PropertyStore.forms")));
-            return JsonSerializer.Deserialize<string>(entries["Session.Data"][1]);
-        }
-
         [Fact]
         public void TheTokenIsRegisteredAndAPushBecomesANotificationWithItsLocalizedTitle()
         {
@@ -58,14 +51,14 @@ namespace DortaTec.Tests
             phone.Do("toggle " + phone.Find("switch:"), 0);
             phone.Do("tap", "(Login)");
             phone.WaitFor("KBOX-1001");
-            string session = StoredSession(phone);
+            string session = phone.Stored("Session.Data");
             phone.Do("push loc-key=Alarm;machinename=Press A;machinetype=VICTORY 200/80;timestamp=now", 1);
 
             phone.Do("open 1", 0);
 
             phone.WaitFor("KBOX-1001");
             phone.Do("wait 1", 0);
-            Assert.NotEqual(session, StoredSession(phone));
+            Assert.NotEqual(session, phone.Stored("Session.Data"));
             Assert.Contains("User: anna", phone.Do("menu"));
         }
     }

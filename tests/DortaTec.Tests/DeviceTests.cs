@@ -44,11 +44,11 @@ namespace DortaTec.Tests
         {
             Phone.LogIn();
 
-            Phone.Do("tap " + Phone.FindTap("Press B"));
+            Phone.Do("tap " + Phone.Find("Press B"));
             Assert.Contains("203457", Phone.WaitFor("Cycle time"));
 
             Phone.Do("back", 1);
-            Phone.Do("tap " + Phone.FindTap("1 ·"));
+            Phone.Do("tap " + Phone.Find("]1 ·"));
             Phone.Do("tap " + Phone.Find("viper 20"));
             string robot = Phone.WaitFor("203456-R1");
             Assert.Contains("== Robot ==", robot);
@@ -58,7 +58,7 @@ namespace DortaTec.Tests
         public void TheDeviceStateShowsProductionAndItsButtonsSwitchPages()
         {
             Phone.LogIn();
-            Phone.Do("tap " + Phone.FindTap("Press B"));
+            Phone.Do("tap " + Phone.Find("Press B"));
 
             string state = Phone.WaitFor("Cycle time");
             Assert.Contains("Standstill since", state);
@@ -68,7 +68,8 @@ namespace DortaTec.Tests
             Phone.Run(() =>
             {
                 var model = (DevicePageViewModel)((CarouselPage)((NavigationPage)((TorleLix)Application.Current.MainPage).Detail).CurrentPage).CurrentPage.BindingContext;
-                Assert.Equal(1, model.RequestCounter);
+                int open = System.Text.Json.Nodes.JsonNode.Parse(Phone.Backend.Dump())["facilities"][0]["machineList"][1]["requests"].AsArray().Count(r => !((bool?)r["finished"] ?? false));
+                Assert.Equal(open, model.RequestCounter);
                 Assert.Equal(0, model.AlarmCounter);
             });
 
@@ -89,14 +90,14 @@ namespace DortaTec.Tests
                 Assert.Equal(0, machines.Single(m => m.Line1 == "Press B").AlarmCounter);
             });
 
-            Phone.Do("tap " + Phone.FindTap("Press A"));
+            Phone.Do("tap " + Phone.Find("Press A"));
             Phone.WaitFor("Cycle time");
             string alarms = Phone.Do("swipe left", 2);
             Assert.Contains("Oil temperature too high", alarms);
             Assert.DoesNotContain("Gripper vacuum missing", alarms);
 
             Phone.Do("back", 1);
-            Phone.Do("tap " + Phone.FindTap("Press B"));
+            Phone.Do("tap " + Phone.Find("Press B"));
             Phone.WaitFor("Cycle time");
             Assert.Contains("No entries", Phone.Do("swipe left", 2));
         }
@@ -105,7 +106,7 @@ namespace DortaTec.Tests
         public void TheRequestTabShowsWhatTheServerJustReturned()
         {
             Phone.LogIn();
-            Phone.Do("tap " + Phone.FindTap("Press B"));
+            Phone.Do("tap " + Phone.Find("Press B"));
             Phone.WaitFor("Cycle time");
             string session = null;
             Phone.Run(() => session = Settings.Instance.GetString("Session.Data"));

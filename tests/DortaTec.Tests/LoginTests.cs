@@ -131,15 +131,23 @@ namespace DortaTec.Tests
             Assert.Equal("{\"status\":3}", Phone.Backend.Handle("facilities", name => name == "session" ? session : null));
         }
 
+        /// <summary>Logs in with "stay logged in" on, on a phone of its own, and gives its data folder.</summary>
+        private static string LogInStayingLoggedIn()
+        {
+            using var phone = new PhoneProcess();
+            foreach (string command in new[] { "tap 1", "type 1 anna", "type 2 Anna-2026", "toggle 3", "tap 6", "wait 3" })
+            {
+                phone.Do(command, 0);
+            }
+            return phone.DataFolder;
+        }
+
         [Fact]
         public void StayLoggedInPrefillsThePasswordAndOpensTheLoginAtTheNextStart()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dortatec-phone-" + Guid.NewGuid().ToString("N"));
-            Phone.RunProgram(data, "tap 1\ntype 1 anna\ntype 2 Anna-2026\ntoggle 3\ntap 6\nwait 3");
+            using var restart = new PhoneProcess(LogInStayingLoggedIn(), true);
 
-            string restart = Phone.RunProgram(data, "show");
-
-            string first = restart.Split("> show")[1];
+            string first = restart.Do("show", 0);
             Assert.Contains("entry: anna", first);
             Assert.Contains("entry: *********", first);
             Assert.Contains("switch: on", first);
@@ -148,12 +156,10 @@ namespace DortaTec.Tests
         [Fact]
         public void StartedFromPushDataTheAppLogsInByItselfAndOpensTheMenu()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dortatec-phone-" + Guid.NewGuid().ToString("N"));
-            Phone.RunProgram(data, "tap 1\ntype 1 anna\ntype 2 Anna-2026\ntoggle 3\ntap 6\nwait 3");
+            using var opened = new PhoneProcess(LogInStayingLoggedIn(), true, "loc-key=Alarm", "machinename=Press A");
 
-            string opened = Phone.RunProgram(data, "wait 4\nshow", "loc-key=Alarm", "machinename=Press A");
-
-            Assert.Contains("Musterkunde GmbH · KBOX-1001 · Online", opened.Split("> show")[1]);
+            opened.Do("wait 4", 0);
+            Assert.Contains("Musterkunde GmbH · KBOX-1001 · Online", opened.Do("show", 0));
         }
     }
 }

@@ -112,14 +112,6 @@ namespace DortaTec.Tests
             throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen()}");
         }
 
-        /// <summary>The number of the tappable item that directly precedes the text inside a row.</summary>
-        public static int FindTap(string text)
-        {
-            var match = System.Text.RegularExpressions.Regex.Match(Screen(), @"\[(\d+)\]" + System.Text.RegularExpressions.Regex.Escape(text));
-            Assert.True(match.Success, $"no tappable '{text}' on the screen:\n{Screen()}");
-            return int.Parse(match.Groups[1].Value);
-        }
-
         /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
         public static string WaitFor(string text, double seconds = 15)
         {
@@ -148,29 +140,6 @@ namespace DortaTec.Tests
             Do("type 2 " + password);
             Do("tap " + Find("(Login)"));
             return WaitFor("KBOX-1001");
-        }
-
-        /// <summary>Runs the phone program as its own process (a restart of the phone) on a data folder, with commands on its input.</summary>
-        public static string RunProgram(string dataFolder, string commands, params string[] arguments)
-        {
-            StartServer();
-            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
-            start.ArgumentList.Add("--data");
-            start.ArgumentList.Add(dataFolder);
-            foreach (string argument in arguments)
-            {
-                start.ArgumentList.Add(argument);
-            }
-            using (var process = System.Diagnostics.Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                process.StandardInput.Write(commands + "\nquit\n");
-                process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
         }
 
         /// <summary>Does what the phone program does for a command, and lets the app work on it.</summary>

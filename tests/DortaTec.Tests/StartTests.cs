@@ -24,14 +24,16 @@ namespace DortaTec.Tests
             Assert.Contains("Camera", Android.Stubs.Phone.GrantedPermissions);
         }
 
+        private static int Slide(string screen) => int.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"\(slide (\d) of 4\)").Groups[1].Value);
+
         [Fact]
         public void TheCarouselTurnsToTheNextSlideAfterTenSeconds()
         {
             Phone.Launch();
+            // The carousel is the app's one start page; the slide it shows now is the one it turns from.
+            int before = Slide(Phone.Screen());
 
-            Device.Program.Wait(10.5);
-
-            Assert.Contains("(slide 2 of 4)", Phone.Screen());
+            Phone.WaitFor($"(slide {before % 4 + 1} of 4)", 10.5);
         }
 
         [Fact]

@@ -1,8 +1,5 @@
 using System.Linq;
-using DortaTec.ViewModels;
-using DortaTec.Views;
-using EvdaVex.TorleLixBase;
-using Xamarin.Forms;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace DortaTec.Tests
@@ -10,106 +7,84 @@ namespace DortaTec.Tests
     public class DeviceTests
     {
         [Fact]
-        public void TheOverviewGroupsTheBoxesWithTheirMachinesAndItsFiltersTakeEffect()
+        public void TheOverviewGroupsTheBoxesWithTheirMachines()
         {
-            string overview = Phone.LogIn();
+            using var phone = new PhoneProcess();
+            string overview = phone.LogIn();
+
             Assert.True(overview.Contains("Beispiel AG · ANTBOX-2002 · Offline"), overview);
             Assert.Contains("Press A · VICTORY 200/80 · 203456 · [", overview);
             Assert.Contains("Press C · E-MAC 100 · 310001", overview);
-
-            try
-            {
-                Phone.Run(() =>
-                {
-                    Settings.Instance.SetValue("Filter.IsFilterOnlineBox", true);
-                    Settings.Instance.SetValue("Filter.ShowOffline", false);
-                });
-                string filtered = Phone.Do("refresh " + Phone.Find("list:"), 2);
-
-                Assert.DoesNotContain("ANTBOX-2002", filtered);
-                Assert.Contains("Press B", filtered);
-            }
-            finally
-            {
-                Phone.Run(() =>
-                {
-                    Settings.Instance.SetValue("Filter.IsFilterOnlineBox", false);
-                    Settings.Instance.SetValue("Filter.ShowOffline", true);
-                });
-            }
         }
 
         [Fact]
         public void AMachineTapOpensItsPagesAndTheBadgeOffersItsSubDevices()
         {
-            Phone.LogIn();
+            using var phone = new PhoneProcess();
+            phone.LogIn();
 
-            Phone.Do("tap " + Phone.Find("Press B"));
-            Assert.Contains("203457", Phone.WaitFor("Cycle time"));
+            phone.Do("tap", "Press B");
+            Assert.Contains("203457", phone.WaitFor("Cycle time"));
 
-            Phone.Do("back", 1);
-            Phone.Do("tap " + Phone.Find("]1 ·"));
-            Phone.Do("tap " + Phone.Find("viper 20"));
-            string robot = Phone.WaitFor("203456-R1");
-            Assert.Contains("== Robot ==", robot);
+            phone.Do("back");
+            phone.WaitFor("]1 ·");
+            phone.Do("tap", "]1 ·");
+            phone.WaitFor("viper 20");
+            phone.Do("tap", "viper 20");
+            Assert.Contains("== Robot ==", phone.WaitFor("203456-R1"));
         }
 
         [Fact]
         public void TheDeviceStateShowsProductionAndItsButtonsSwitchPages()
         {
-            Phone.LogIn();
-            Phone.Do("tap " + Phone.Find("Press B"));
+            using var phone = new PhoneProcess();
+            phone.LogIn();
+            phone.Do("tap", "Press B");
 
-            string state = Phone.WaitFor("Cycle time");
+            // The production values come with the device read, after the page's labels.
+            string state = phone.WaitFor("788");
             Assert.Contains("Standstill since", state);
-            Assert.Contains("788", state);
             Assert.Contains("Good parts", state);
+            Assert.Contains("Cycle time", state);
             Assert.Contains("45.5 s", state);
-            Phone.Run(() =>
-            {
-                var model = (DevicePageViewModel)((CarouselPage)((NavigationPage)((TorleLix)Application.Current.MainPage).Detail).CurrentPage).CurrentPage.BindingContext;
-                int open = System.Text.Json.Nodes.JsonNode.Parse(Phone.Backend.Dump())["facilities"][0]["machineList"][1]["requests"].AsArray().Count(r => !((bool?)r["finished"] ?? false));
-                Assert.Equal(open, model.RequestCounter);
-                Assert.Equal(0, model.AlarmCounter);
-            });
 
-            Assert.Contains("(slide 2 of 3)", Phone.Do("tap " + Phone.Find("(Alarms)")));
-            Phone.Do("swipe right");
-            Assert.Contains("(slide 3 of 3)", Phone.Do("tap " + Phone.Find("(Requests)")));
+            phone.Do("tap", "(Alarms)");
+            phone.WaitFor("(slide 2 of 3)");
+            phone.Do("swipe right");
+            phone.Do("tap", "(Requests)");
+            phone.WaitFor("(slide 3 of 3)");
+            string requests = phone.WaitFor("Max Mustermann");
+            int open = JsonNode.Parse(Phone.Backend.Dump())["facilities"][0]["machineList"][1]["requests"].AsArray().Count(r => !((bool?)r["finished"] ?? false));
+            Assert.Equal(open, requests.Split('\n').SkipWhile(l => !l.Contains("] list:")).Skip(1).Count(l => l.Contains(" · ")));
         }
 
         [Fact]
         public void EachDeviceShowsItsOwnAlarms()
         {
-            Phone.LogIn();
-            Phone.Run(() =>
-            {
-                var overview = (OverviewPage)((NavigationPage)((TorleLix)Application.Current.MainPage).Detail).CurrentPage;
-                var machines = ((OverviewViewModelCollection)overview.BindingContext).DataStore.Cast<System.Linq.IGrouping<OverviewViewModel, OverviewViewModel>>().SelectMany(g => g).ToList();
-                Assert.Equal(1, machines.Single(m => m.Line1 == "Press A").AlarmCounter);
-                Assert.Equal(0, machines.Single(m => m.Line1 == "Press B").AlarmCounter);
-            });
+            using var phone = new PhoneProcess();
+            phone.LogIn();
 
-            Phone.Do("tap " + Phone.Find("Press A"));
-            Phone.WaitFor("Cycle time");
-            string alarms = Phone.Do("swipe left", 2);
-            Assert.Contains("Oil temperature too high", alarms);
-            Assert.DoesNotContain("Gripper vacuum missing", alarms);
+            phone.Do("tap", "Press A");
+            phone.WaitFor("Cycle time");
+            phone.Do("swipe left");
+            Assert.DoesNotContain("Gripper vacuum missing", phone.WaitFor("Oil temperature too high"));
 
-            Phone.Do("back", 1);
-            Phone.Do("tap " + Phone.Find("Press B"));
-            Phone.WaitFor("Cycle time");
-            Assert.Contains("No entries", Phone.Do("swipe left", 2));
+            phone.Do("back");
+            phone.WaitFor("KBOX-1001");
+            phone.Do("tap", "Press B");
+            phone.WaitFor("Cycle time");
+            phone.Do("swipe left");
+            phone.WaitFor("No entries");
         }
 
         [Fact]
         public void TheRequestTabShowsWhatTheServerJustReturned()
         {
-            Phone.LogIn();
-            Phone.Do("tap " + Phone.Find("Press B"));
-            Phone.WaitFor("Cycle time");
-            string session = null;
-            Phone.Run(() => session = Settings.Instance.GetString("Session.Data"));
+            using var phone = new PhoneProcess();
+            phone.LogIn();
+            phone.Do("tap", "Press B");
+            phone.WaitFor("Cycle time");
+            string session = phone.Stored("Session.Data");
             Phone.Backend.Handle("newrequest", name => name switch
             {
                 "session" => session,
@@ -121,11 +96,10 @@ namespace DortaTec.Tests
                 _ => null,
             });
 
-            Phone.Do("swipe left");
-            string requests = Phone.Do("swipe left", 2);
+            phone.Do("swipe left");
+            phone.Do("swipe left");
 
-            Assert.Contains("Olga Neu", requests);
-            Assert.Contains("Max Mustermann", requests);
+            Assert.Contains("Max Mustermann", phone.WaitFor("Olga Neu"));
         }
     }
 }

@@ -1,10 +1,7 @@
 using System;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using DortaTec.GlobalResources;
 using DortaTec.Views;
-using EvdaVex.TorleLixBase;
 using Xamarin.Forms;
 using Xunit;
 
@@ -15,10 +12,11 @@ namespace DortaTec.Tests
         [Fact]
         public void LoginOpensTheMenuWithTheOverviewAndTheHeaderNamesUserServerLanguageAndVersion()
         {
-            Phone.LogIn();
+            using var phone = new PhoneProcess();
+            phone.LogIn();
 
-            Phone.Run(() => Assert.IsType<TorleLix>(Application.Current.MainPage));
-            string menu = Phone.Do("menu");
+            string menu = phone.Do("menu");
+            Assert.Contains("== Menu ==", menu);
             Assert.Contains("User: anna", menu);
             Assert.Contains("Server: localhost:5443", menu);
             Assert.Contains("Language: en", menu);
@@ -28,13 +26,13 @@ namespace DortaTec.Tests
         [Fact]
         public void AWrongPasswordShowsTheFailureWithTheServerAndStaysOnTheLoginPage()
         {
-            Phone.Launch();
-            Phone.Do("tap " + Phone.Find("(Login)"));
-            Phone.Do("type 1 anna");
-            Phone.Do("type 2 wrong");
-            Phone.Do("tap " + Phone.Find("(Login)"));
+            using var phone = new PhoneProcess();
+            phone.Do("tap", "(Login)");
+            phone.Do("type 1 anna", 0);
+            phone.Do("type 2 wrong", 0);
+            phone.Do("tap", "(Login)");
 
-            string screen = Phone.WaitFor("Login failed");
+            string screen = phone.WaitFor("Login failed");
             Assert.Contains("'localhost:5443'", screen);
             Assert.Contains("entry: anna", screen);
         }
@@ -42,70 +40,56 @@ namespace DortaTec.Tests
         [Fact]
         public void ChoosingGermanTranslatesThePagesAndLogsInInGerman()
         {
-            Phone.Launch();
-            Phone.Do("tap " + Phone.Find("(Login)"));
+            using var phone = new PhoneProcess();
+            phone.Do("tap", "(Login)");
 
-            string german = Phone.Do("pick " + Phone.Find("picker:") + " 1");
-            Assert.Contains("(Abbrechen)", german);
-            Assert.Contains("picker: Deutsch of English, Deutsch", german);
+            phone.Do("pick " + phone.Find("picker:") + " 1");
+            Assert.Contains("picker: Deutsch of English, Deutsch", phone.WaitFor("(Abbrechen)"));
 
-            Phone.Do("type 1 anna");
-            Phone.Do("type 2 Anna-2026");
-            Phone.Do("tap " + Phone.Find("(Anmelden)"));
-            Phone.WaitFor("KBOX-1001");
-            Assert.Contains("Sprache: de", Phone.Do("menu"));
-            Phone.Run(() =>
-            {
-                Settings.Instance.SetValue("Current.Language", "en");
-                Translator.Instance.CreateCulture(true);
-            });
+            phone.Do("type 1 anna", 0);
+            phone.Do("type 2 Anna-2026", 0);
+            phone.Do("tap", "(Anmelden)");
+            phone.WaitFor("KBOX-1001");
+            Assert.Contains("Sprache: de", phone.Do("menu"));
         }
 
         [Fact]
         public void TheServiceLoginOpensTheMenuInAdministrationModeWithoutTheServer()
         {
-            Phone.Launch();
-            Phone.Do("tap " + Phone.Find("(Login)"));
-            var now = DateTime.UtcNow;
-            string password = now.Day.ToString("00", CultureInfo.InvariantCulture) + (now.Day + now.Month + now.Year) + now.Month.ToString("00", CultureInfo.InvariantCulture);
-            Phone.Do("type 1 Administrator");
-            Phone.Do("type 2 " + password);
-            Phone.Do("tap " + Phone.Find("(Login)"));
+            using var phone = new PhoneProcess();
+            ProfileSettingsTests.OpenAdministratorSettings(phone);
 
-            Phone.WaitFor("<Refresh>");
-            Assert.Contains("Logout", Phone.Do("menu"));
-            Phone.Run(() =>
-            {
-                Assert.True(App.IsAdministration);
-                Assert.IsType<TorleLix>(Application.Current.MainPage);
-                Assert.Equal(string.Empty, Settings.Instance.GetString("Session.Data"));
-            });
+            // Only the administration mode shows the server rows of the settings.
+            phone.WaitFor("Development");
+            Assert.Contains("Logout", phone.Do("menu"));
+            Assert.Equal(string.Empty, phone.Stored("Session.Data"));
         }
 
         [Fact]
         public void AnEndedSessionIsRenewedWithTheStoredUserAndTheReadIsRepeated()
         {
-            Phone.LogIn();
-            string before = null;
-            Phone.Run(() => before = Settings.Instance.GetString("Session.Data"));
+            using var phone = new PhoneProcess();
+            phone.LogIn();
+            string before = phone.Stored("Session.Data");
 
             Phone.Backend.EndSessions();
-            string screen = Phone.Do("tap " + Phone.Find("<Refresh>"), 3);
+            phone.Do("tap", "<Refresh>");
 
-            Assert.Contains("Press A", screen);
-            Phone.Run(() => Assert.NotEqual(before, Settings.Instance.GetString("Session.Data")));
+            phone.WaitForStored("Session.Data", before);
+            phone.WaitFor("Press A");
         }
 
         [Fact]
         public void TheSideMenuOpensItsPagesAndHighlightsTheChosenEntry()
         {
+            // In the test process, as the highlight is a colour that the phone's screen does not print.
             Phone.LogIn();
 
-            foreach (var (entry, title) in new[] { ("Requests", "== Requests =="), ("Profile", "== Profile =="), ("Overview", "KBOX-1001") })
+            foreach (var (entry, title, loaded) in new[] { ("Requests", "== Requests ==", "Press E"), ("Profile", "== Profile ==", "== Profile =="), ("Overview", "KBOX-1001", "KBOX-1001") })
             {
                 Phone.Do("menu");
-                Phone.Do("select " + Phone.Find(entry + " ·"), 1);
-                Assert.Contains(title, Phone.Screen());
+                Phone.Do("select " + Phone.Find(entry + " ·"));
+                Assert.Contains(title, Phone.WaitFor(loaded));
             }
             Phone.Run(() =>
             {
@@ -118,16 +102,17 @@ namespace DortaTec.Tests
         [Fact]
         public void LogoutEndsTheSessionAndTheCarouselTurnsAgain()
         {
-            Phone.LogIn();
-            string session = null;
-            Phone.Run(() => session = Settings.Instance.GetString("Session.Data"));
+            using var phone = new PhoneProcess();
+            phone.LogIn();
+            string session = phone.Stored("Session.Data");
+            Assert.False(string.IsNullOrEmpty(session));
 
-            Phone.Do("menu");
-            Phone.Do("select " + Phone.Find("Logout ·"), 1);
+            phone.Do("menu");
+            phone.Do("select", "Logout ·");
 
-            Assert.Contains("(slide", Phone.Screen());
-            Assert.True(MainPage.TimerEnabled);
-            Phone.Run(() => Assert.False(Settings.Instance.GetBoolean("Server.AutoLogOn")));
+            int slide = StartTests.Slide(phone.WaitFor("(slide"));
+            phone.WaitFor($"(slide {slide % 4 + 1} of 4)", 10.5);
+            Assert.Equal("false", phone.Stored("Server.AutoLogOn"), StringComparer.OrdinalIgnoreCase);
             Assert.Equal("{\"status\":3}", Phone.Backend.Handle("facilities", name => name == "session" ? session : null));
         }
 
@@ -135,10 +120,11 @@ namespace DortaTec.Tests
         private static string LogInStayingLoggedIn()
         {
             using var phone = new PhoneProcess();
-            foreach (string command in new[] { "tap 1", "type 1 anna", "type 2 Anna-2026", "toggle 3", "tap 6", "wait 3" })
+            foreach (string command in new[] { "tap 1", "type 1 anna", "type 2 Anna-2026", "toggle 3", "tap 6" })
             {
                 phone.Do(command, 0);
             }
+            phone.WaitFor("KBOX-1001");
             return phone.DataFolder;
         }
 
@@ -147,9 +133,8 @@ namespace DortaTec.Tests
         {
             using var restart = new PhoneProcess(LogInStayingLoggedIn(), true);
 
-            string first = restart.Do("show", 0);
+            string first = restart.WaitFor("entry: *********");
             Assert.Contains("entry: anna", first);
-            Assert.Contains("entry: *********", first);
             Assert.Contains("switch: on", first);
         }
 
@@ -158,8 +143,7 @@ namespace DortaTec.Tests
         {
             using var opened = new PhoneProcess(LogInStayingLoggedIn(), true, "loc-key=Alarm", "machinename=Press A");
 
-            opened.Do("wait 4", 0);
-            Assert.Contains("Musterkunde GmbH · KBOX-1001 · Online", opened.Do("show", 0));
+            opened.WaitFor("Musterkunde GmbH · KBOX-1001 · Online");
         }
     }
 }

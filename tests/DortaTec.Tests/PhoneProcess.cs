@@ -74,8 +74,26 @@ namespace DortaTec.Tests
         /// <summary>A setting the app has stored in its data folder, as text.</summary>
         public string Stored(string key)
         {
-            var entries = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(DataFolder, "PropertyStore.forms")));
-            return entries.TryGetValue(key, out var entry) ? System.Text.Json.Nodes.JsonNode.Parse(entry[1]).ToString() : null;
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    var entries = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, string[]>>(File.ReadAllText(Path.Combine(DataFolder, "PropertyStore.forms")));
+                    return entries.TryGetValue(key, out var entry) ? System.Text.Json.Nodes.JsonNode.Parse(entry[1]).ToString() : null;
+                }
+                catch (Exception e) when ((e is IOException || e is System.Text.Json.JsonException) && attempt < 20)
+                {
+                    // The app is writing the file just now.
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        /// <summary>Waits until the stored setting is no longer the value given, and returns it.</summary>
+        public string WaitForStored(string key, string before, double seconds = 15)
+        {
+            Assert.True(Until(() => Stored(key) != before, seconds), $"{key} is still {before}");
+            return Stored(key);
         }
 
         /// <summary>What the phone printed between the last command and its screen (the notification list).</summary>
@@ -122,12 +140,29 @@ namespace DortaTec.Tests
         /// <summary>Waits until the screen shows the text, and returns the screen.</summary>
         public string WaitFor(string text, double seconds = 15)
         {
-            for (var until = DateTime.Now.AddSeconds(seconds); !Screen.Contains(text) && DateTime.Now < until;)
+            Assert.True(Until(() => Screen.Contains(text), seconds), $"'{text}' is not on the screen:\n{Screen}");
+            return Screen;
+        }
+
+        /// <summary>Lets the phone work until the condition holds or the time is up, and tells whether it holds.</summary>
+        private bool Until(Func<bool> condition, double seconds)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); !condition() && DateTime.Now < until;)
             {
                 Do("wait 0.3", 0);
             }
-            Assert.True(Screen.Contains(text), $"'{text}' is not on the screen:\n{Screen}");
-            return Screen;
+            return condition();
+        }
+
+        /// <summary>
+        /// Waits until the app has had the server's answer to a request key (e.g. "requests") as often as
+        /// given, as its log shows, and lets it work on the last one.
+        /// </summary>
+        public void WaitForAnswers(string key, int count, double seconds = 15)
+        {
+            int Answers() => Log.Split('\n').Count(l => l.Contains("EXCEPTION: https://") && l.Contains("/json/" + key + "?"));
+            Assert.True(Until(() => Answers() >= count, seconds), $"{Answers()} answers to {key}:\n{Log}");
+            Do("wait 0.5", 0);
         }
 
         /// <summary>The number of the usable item nearest before the text, on the first line that holds it.</summary>

@@ -16,15 +16,16 @@ namespace DortaTec.Tests
         }
 
         /// <summary>Logs in with the service login and opens the settings page.</summary>
-        private static void OpenAdministratorSettings(PhoneProcess phone)
+        internal static void OpenAdministratorSettings(PhoneProcess phone)
         {
             phone.Do("tap", "(Login)");
             phone.Do("type 1 Administrator", 0);
             phone.Do("type 2 " + ServicePassword(), 0);
-            phone.Do("tap", "(Login)", 3);
+            phone.Do("tap", "(Login)");
             phone.WaitFor("<Refresh>");
             phone.Do("menu");
-            phone.Do("select", "Settings ·", 2);
+            phone.Do("select", "Settings ·");
+            phone.WaitFor("Development");
         }
 
         [Fact]
@@ -37,6 +38,7 @@ namespace DortaTec.Tests
                 phone.LogIn();
                 phone.Do("menu");
                 phone.Do("select", "Profile ·");
+                phone.WaitFor("== Profile ==");
                 phone.Do("type 3 Jörg Müller", 0);
                 phone.Do("type 4 +49 170 1", 0);
                 phone.Do("type 5 joerg@example.com");
@@ -46,19 +48,21 @@ namespace DortaTec.Tests
             {
                 restarted.LogIn();
                 restarted.Do("menu");
-                string profile = restarted.Do("select", "Profile ·");
-                Assert.Contains("entry: Jörg Müller", profile);
+                restarted.Do("select", "Profile ·");
+                string profile = restarted.WaitFor("entry: Jörg Müller");
                 Assert.Contains("entry: +49 170 1", profile);
                 Assert.Contains("entry: joerg@example.com", profile);
 
                 restarted.Do("menu");
-                restarted.Do("select", "Overview ·", 2);
+                restarted.Do("select", "Overview ·");
+                restarted.WaitFor("Press B");
                 restarted.Do("tap", "Press B");
                 restarted.WaitFor("Cycle time");
                 restarted.Do("swipe left");
-                restarted.Do("swipe left", 2);
-                string form = restarted.Do("tap", "<New request>", 2);
-                Assert.Contains("editor: Jörg Müller", form);
+                restarted.Do("swipe left");
+                restarted.WaitFor("<New request>");
+                restarted.Do("tap", "<New request>");
+                string form = restarted.WaitFor("editor: Jörg Müller");
                 Assert.Contains("editor: +49 170 1", form);
             }
         }
@@ -70,18 +74,26 @@ namespace DortaTec.Tests
             phone.LogIn();
             phone.Do("menu");
             phone.Do("select", "Profile ·");
+            phone.WaitFor("== Profile ==");
             phone.Do("type 3 Jörg Müller");
 
-            phone.Do("tap", "(tap placeholder.png)", 1);
-            Assert.Matches(@"\(tap EC\d+_\d+\.jpg\)", phone.Do("tap", "Take photo", 2));
-            phone.Do("tap", "(tap EC", 1);
-            Assert.Contains("(tap placeholder.png)", phone.Do("tap", "Remove photo", 2));
-            phone.Do("tap", "(tap placeholder.png)", 1);
-            Assert.Contains("(tap dortatec-picture-", phone.Do("tap", "Choose photo", 2));
+            phone.Do("tap", "(tap placeholder.png)");
+            phone.WaitFor("Take photo");
+            phone.Do("tap", "Take photo");
+            Assert.Matches(@"\(tap EC\d+_\d+\.jpg\)", phone.WaitFor("(tap EC"));
+            phone.Do("tap", "(tap EC");
+            phone.WaitFor("Remove photo");
+            phone.Do("tap", "Remove photo");
+            phone.WaitFor("(tap placeholder.png)");
+            phone.Do("tap", "(tap placeholder.png)");
+            phone.WaitFor("Choose photo");
+            phone.Do("tap", "Choose photo");
+            phone.WaitFor("(tap dortatec-picture-");
 
-            phone.Do("tap", "(tap dortatec-picture-", 1);
-            string reset = phone.Do("tap", "Reset profile", 2);
-            Assert.Contains("(tap placeholder.png)", reset);
+            phone.Do("tap", "(tap dortatec-picture-");
+            phone.WaitFor("Reset profile");
+            phone.Do("tap", "Reset profile");
+            string reset = phone.WaitFor("(tap placeholder.png)");
             Assert.DoesNotContain("Jörg Müller", reset);
         }
 
@@ -116,13 +128,14 @@ namespace DortaTec.Tests
             Assert.Equal("Server.Productive", phone.Stored("Server.CurrentServer"));
 
             phone.Do("toggle " + phone.After("Hide offline boxes"), 1);
+            phone.Do("toggle " + phone.After("Show offline machines"), 1);
             phone.Do("menu");
             phone.Do("select", "Logout ·", 2);
 
             using var restarted = new PhoneProcess(phone.DataFolder, true);
             string overview = restarted.LogIn();
             Assert.DoesNotContain("ANTBOX-2002", overview);
-            Assert.Contains("KBOX-1001", overview);
+            Assert.Contains("Press B", overview);
         }
 
         [Fact]

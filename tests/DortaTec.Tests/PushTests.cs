@@ -36,9 +36,9 @@ namespace DortaTec.Tests
             phone.LogIn();
             phone.Do("push message=Maintenance on Monday", 1);
 
-            string opened = phone.Do("open 1", 2);
+            phone.Do("open 1");
 
-            Assert.Contains("(slide", opened);
+            phone.WaitFor("(slide");
         }
 
         [Fact]
@@ -56,9 +56,8 @@ namespace DortaTec.Tests
 
             phone.Do("open 1", 0);
 
+            phone.WaitForStored("Session.Data", session);
             phone.WaitFor("KBOX-1001");
-            phone.Do("wait 1", 0);
-            Assert.NotEqual(session, phone.Stored("Session.Data"));
             Assert.Contains("User: anna", phone.Do("menu"));
         }
     }

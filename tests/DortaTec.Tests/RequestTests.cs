@@ -51,13 +51,17 @@ namespace DortaTec.Tests
             phone.Do("tap", machine);
             phone.WaitFor("Cycle time");
             phone.Do("swipe left");
-            phone.Do("swipe left", 2);
+            phone.Do("swipe left");
+            // The tab reads the requests again when it is shown; the end of that read closes any dialog.
+            phone.WaitForAnswers("requests", 2);
+            phone.WaitFor("Max Mustermann");
         }
 
         private static void OpenNewRequest(PhoneProcess phone)
         {
             OpenRequestTab(phone);
-            phone.Do("tap", "<New request>", 2);
+            phone.Do("tap", "<New request>");
+            phone.WaitFor("Add attachment");
         }
 
         [Fact]
@@ -83,10 +87,10 @@ namespace DortaTec.Tests
             phone.Do("select", "Requests ·");
             phone.WaitFor("Press E");
 
-            phone.Do("select", "Press C");
+            phone.Do("select", "Press C", 0);
             phone.WaitFor("There is no service contract for this device.");
             phone.Do("wait 5.5", 0);
-            phone.Do("select", "Press E");
+            phone.Do("select", "Press E", 0);
             phone.WaitFor("Not all releases are given for this device.");
             phone.Do("wait 5.5", 0);
 
@@ -126,7 +130,8 @@ namespace DortaTec.Tests
             OpenNewRequest(phone);
             string before = Phone.Backend.Dump();
 
-            phone.Do("tap", "<Send>", 1);
+            // The mistake shows for 3 s, so the screen right after the tap is looked at first.
+            phone.Do("tap", "<Send>", 0);
 
             phone.WaitFor("Please fill in all required fields.");
             Assert.Equal(before, Phone.Backend.Dump());
@@ -147,8 +152,10 @@ namespace DortaTec.Tests
             using var phone = new PhoneProcess("--picture", Picture());
             OpenNewRequest(phone);
 
-            phone.Do("tap", "Add attachment", 1);
-            string attached = phone.Do("tap", "Take photo", 2);
+            phone.Do("tap", "Add attachment");
+            phone.WaitFor("Take photo");
+            phone.Do("tap", "Take photo");
+            string attached = phone.WaitFor(".jpg · ");
             Assert.Matches(@"EC\d+_\d+\.jpg · \d+/\d+/\d+ · \d+ KB", attached);
 
             phone.Do("type " + phone.Find("<Contact*>") + " Photo Sender", 0);
@@ -171,8 +178,10 @@ namespace DortaTec.Tests
         {
             using var phone = new PhoneProcess("--picture", Picture());
             OpenNewRequest(phone);
-            phone.Do("tap", "Add attachment", 1);
-            phone.Do("tap", "Take photo", 2);
+            phone.Do("tap", "Add attachment");
+            phone.WaitFor("Take photo");
+            phone.Do("tap", "Take photo");
+            phone.WaitFor(".jpg · ");
 
             string row = phone.Do("select", ".jpg · ", 1).Split('\n').Single(l => l.Contains(".jpg · "));
             string bin = row.Substring(row.LastIndexOf('[') + 1, row.LastIndexOf(']') - row.LastIndexOf('[') - 1);
@@ -180,7 +189,8 @@ namespace DortaTec.Tests
             Assert.DoesNotContain(".jpg · ", removed);
             Assert.Contains("Add attachment", removed);
 
-            phone.Do("tap", "Add attachment", 1);
+            phone.Do("tap", "Add attachment");
+            phone.WaitFor("Take photo");
             Assert.DoesNotContain(".jpg · ", phone.Do("tap", "(Cancel)", 1));
         }
 
@@ -190,7 +200,8 @@ namespace DortaTec.Tests
             using var phone = new PhoneProcess();
             OpenRequestTab(phone);
 
-            string form = phone.Do("select", "Max Mustermann", 2);
+            phone.Do("select", "Max Mustermann");
+            string form = phone.WaitFor("editor: Max Mustermann");
 
             Assert.Contains("editor: Max Mustermann", form);
             Assert.Contains("editor: +49 170 1234567", form);
@@ -207,7 +218,8 @@ namespace DortaTec.Tests
             string id = CreateOnServer("Carl Comment");
             using var phone = new PhoneProcess();
             OpenRequestTab(phone);
-            phone.Do("select", "Carl Comment", 2);
+            phone.Do("select", "Carl Comment");
+            phone.WaitFor("<Comment>");
 
             phone.Do("tap", "<Comment>");
             phone.Do("tap", "Send", 2);
@@ -226,7 +238,8 @@ namespace DortaTec.Tests
             string id = CreateOnServer("Fiona Finish");
             using var phone = new PhoneProcess();
             OpenRequestTab(phone);
-            phone.Do("select", "Fiona Finish", 2);
+            phone.Do("select", "Fiona Finish");
+            phone.WaitFor("<Finish>");
             phone.Do("tap", "<Finish>");
             phone.Do("type " + phone.Find("editor: <Please enter a text>") + " Dichtung getauscht", 0);
             phone.Do("tap", "Send", 4);

@@ -24,7 +24,7 @@ namespace DortaTec.Tests
             Assert.Contains("Camera", Android.Stubs.Phone.GrantedPermissions);
         }
 
-        private static int Slide(string screen) => int.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"\(slide (\d) of 4\)").Groups[1].Value);
+        internal static int Slide(string screen) => int.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"\(slide (\d) of 4\)").Groups[1].Value);
 
         [Fact]
         public void TheCarouselTurnsToTheNextSlideAfterTenSeconds()
@@ -54,12 +54,11 @@ namespace DortaTec.Tests
         {
             Phone.Launch();
 
-            string login = Phone.Do("tap 1");
-            Assert.Contains("[1] entry:", login);
-            Assert.Contains("(Cancel)", login);
+            Phone.Do("tap 1");
+            Assert.Contains("(Cancel)", Phone.WaitFor("[1] entry:"));
 
-            string back = Phone.Do("tap 5");
-            Assert.Contains("(slide", back);
+            Phone.Do("tap 5");
+            Phone.WaitFor("(slide");
             Assert.True(MainPage.TimerEnabled);
         }
 

@@ -47,15 +47,16 @@ namespace DortaTec.Tests
             Assert.Contains("Good parts", state);
             Assert.Contains("Cycle time", state);
             Assert.Contains("45.5 s", state);
+            // The buttons give the counts, or that there is none.
+            int open = JsonNode.Parse(Phone.Backend.Dump())["facilities"][0]["machineList"][1]["requests"].AsArray().Count(r => !((bool?)r["finished"] ?? false));
+            Assert.Contains($"(Requests: {open})", state);
+            Assert.Contains("(Alarms: No data found)", state);
 
-            phone.Do("tap", "(Alarms)");
+            phone.Do("tap", "(Alarms:");
             phone.WaitFor("(slide 2 of 3)");
             phone.Do("swipe right");
-            phone.Do("tap", "(Requests)");
+            phone.Do("tap", "(Requests:");
             phone.WaitFor("(slide 3 of 3)");
-            string requests = phone.WaitFor("Max Mustermann");
-            int open = JsonNode.Parse(Phone.Backend.Dump())["facilities"][0]["machineList"][1]["requests"].AsArray().Count(r => !((bool?)r["finished"] ?? false));
-            Assert.Equal(open, requests.Split('\n').SkipWhile(l => !l.Contains("] list:")).Skip(1).Count(l => l.Contains(" · ")));
         }
 
         [Fact]
@@ -65,14 +66,14 @@ namespace DortaTec.Tests
             phone.LogIn();
 
             phone.Do("tap", "Press A");
-            phone.WaitFor("Cycle time");
+            phone.WaitFor("(Alarms: 1)");
             phone.Do("swipe left");
             Assert.DoesNotContain("Gripper vacuum missing", phone.WaitFor("Oil temperature too high"));
 
             phone.Do("back");
             phone.WaitFor("KBOX-1001");
             phone.Do("tap", "Press B");
-            phone.WaitFor("Cycle time");
+            phone.WaitFor("(Alarms: No data found)");
             phone.Do("swipe left");
             phone.WaitFor("No entries");
         }

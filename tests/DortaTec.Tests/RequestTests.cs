@@ -157,6 +157,7 @@ namespace DortaTec.Tests
             phone.Do("tap", "Take photo");
             string attached = phone.WaitFor(".jpg · ");
             Assert.Matches(@"EC\d+_\d+\.jpg · \d+/\d+/\d+ · \d+ KB", attached);
+            Assert.DoesNotContain("(tap si_action_image_camera.png)", attached);
 
             phone.Do("type " + phone.Find("<Contact*>") + " Photo Sender", 0);
             phone.Do("type " + phone.Find("<Phone*>") + " 1", 0);

@@ -126,7 +126,7 @@ namespace DortaTec.Views
 
             // Attachment picker
             attachment = new Frame();
-            attachment.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAddAttachmentScreen", BindingMode.OneWay));
+            attachment.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAddAttachmentScreen", BindingMode.TwoWay));
             attachment.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
             attachment.SetBinding(Frame.OutlineColorProperty, "IndicatorOutline");
             attachment.SetBinding(Frame.BorderColorProperty, "IndicatorBorder");

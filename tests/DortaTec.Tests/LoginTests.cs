@@ -13,7 +13,7 @@ namespace DortaTec.Tests
         public void LoginOpensTheMenuWithTheOverviewAndTheHeaderNamesUserServerLanguageAndVersion()
         {
             using var phone = new PhoneProcess();
-            phone.LogIn();
+            Assert.Contains("== Overview ==", phone.LogIn());
 
             string menu = phone.Do("menu");
             Assert.Contains("== Menu ==", menu);
@@ -85,7 +85,7 @@ namespace DortaTec.Tests
             // In the test process, as the highlight is a colour that the phone's screen does not print.
             Phone.LogIn();
 
-            foreach (var (entry, title, loaded) in new[] { ("Requests", "== Requests ==", "Press E"), ("Profile", "== Profile ==", "== Profile =="), ("Overview", "KBOX-1001", "KBOX-1001") })
+            foreach (var (entry, title, loaded) in new[] { ("Requests", "== Requests ==", "Press E"), ("Profile", "== Profile ==", "== Profile =="), ("Overview", "== Overview ==", "KBOX-1001") })
             {
                 Phone.Do("menu");
                 Phone.Do("select " + Phone.Find(entry + " ·"));

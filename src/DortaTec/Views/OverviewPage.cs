@@ -49,6 +49,8 @@ namespace DortaTec.Views
                 AbsoluteLayout.SetLayoutFlags(gridView, AbsoluteLayoutFlags.All);
                 absoluteLayout.Children.Insert(0, gridView);
             }
+
+            StartTranslate();
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace Device
             }
         }
 
-        private static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+        private static bool HasTap(IGestureRecognizers element) => element.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
         private void Write(Element element, StringBuilder text, int depth)
         {
@@ -88,8 +88,10 @@ namespace Device
             switch (element)
             {
                 case Label label when !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString()):
-                    string value = (label.Text ?? label.FormattedText.ToString()).Replace("\n", " | ");
-                    text.AppendLine(HasTap(label) ? $"{indent}[{Add(label)}] {value}" : indent + value);
+                    string tappable = HasTap(label) ? $"[{Add(label)}] " : string.Empty;
+                    // A span with its own recognizer is numbered where it stands in the line.
+                    string value = label.Text ?? string.Concat(label.FormattedText.Spans.Select(span => HasTap(span) ? $"[{Add(span)}] {span.Text}" : span.Text));
+                    text.AppendLine(indent + tappable + value.Replace("\n", " | "));
                     break;
                 case Button _:
                 case Entry _:

@@ -82,11 +82,12 @@ namespace Device
                         case ToolbarItem item:
                             ((IMenuItemController)item).Activate();
                             break;
+                        case Span span:
+                            // As on Android, the span's recognizers get the label that holds it.
+                            Tap(span.GestureRecognizers, (View)span.Parent.Parent);
+                            break;
                         case View view:
-                            foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                            {
-                                tap.SendTapped(view);
-                            }
+                            Tap(view.GestureRecognizers, view);
                             break;
                     }
                     break;
@@ -165,6 +166,14 @@ namespace Device
                     break;
                 default:
                     throw new ArgumentException("unknown command " + words[0]);
+            }
+        }
+
+        private static void Tap(IList<IGestureRecognizer> recognizers, View sender)
+        {
+            foreach (var tap in recognizers.OfType<TapGestureRecognizer>().ToList())
+            {
+                tap.SendTapped(sender);
             }
         }
 

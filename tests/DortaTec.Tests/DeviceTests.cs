@@ -57,6 +57,11 @@ namespace DortaTec.Tests
             phone.Do("swipe right");
             phone.Do("tap", "(Requests:");
             phone.WaitFor("(slide 3 of 3)");
+            // So do the captions above the pages.
+            phone.Do("tap", "State");
+            phone.WaitFor("(slide 1 of 3)");
+            phone.Do("tap", "Requests");
+            phone.WaitFor("(slide 3 of 3)");
         }
 
         [Fact]

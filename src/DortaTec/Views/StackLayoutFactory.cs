@@ -292,7 +292,7 @@ namespace DortaTec.Views
             }
 
             // Each tab has its own recognizer on its own span, so a tap on one caption raises only
-            // that tab's event. The sender passed on is the tapped span.
+            // that tab's event. The sender passed on is the label that holds the span.
             TapGestureRecognizer tappedHeaderOne = new TapGestureRecognizer();
             tappedHeaderOne.Tapped += OnTab1Clicked;
             TapGestureRecognizer tappedHeaderTwo = new TapGestureRecognizer();

@@ -78,7 +78,8 @@ namespace DortaTec.Tests
             phone.Do("back");
             phone.WaitFor("KBOX-1001");
             phone.Do("tap", "Press B");
-            phone.WaitFor("(Alarms: No data found)");
+            // The alarm count comes with the device read, as the production values do.
+            Assert.Contains("(Alarms: No data found)", phone.WaitFor("788"));
             phone.Do("swipe left");
             phone.WaitFor("No entries");
         }

@@ -60,7 +60,7 @@ namespace DortaTec.Tests
             ProfileSettingsTests.OpenAdministratorSettings(phone);
 
             // Only the administration mode shows the server rows of the settings.
-            phone.WaitFor("Development");
+            Assert.Contains("Development", phone.Screen);
             Assert.Contains("Logout", phone.Do("menu"));
             Assert.Equal(string.Empty, phone.Stored("Session.Data"));
         }

@@ -27,10 +27,7 @@ namespace DortaTec.Tests
         public void AWrongPasswordShowsTheFailureWithTheServerAndStaysOnTheLoginPage()
         {
             using var phone = new PhoneProcess();
-            phone.Do("tap", "(Login)");
-            phone.Do("type 1 anna", 0);
-            phone.Do("type 2 wrong", 0);
-            phone.Do("tap", "(Login)");
+            phone.SendLogin("anna", "wrong");
 
             string screen = phone.WaitFor("Login failed");
             Assert.Contains("'localhost:5443'", screen);

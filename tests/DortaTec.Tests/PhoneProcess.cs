@@ -89,11 +89,10 @@ namespace DortaTec.Tests
             }
         }
 
-        /// <summary>Waits until the stored setting is no longer the value given, and returns it.</summary>
-        public string WaitForStored(string key, string before, double seconds = 15)
+        /// <summary>Waits until the stored setting is no longer the value given.</summary>
+        public void WaitForStored(string key, string before, double seconds = 15)
         {
             Assert.True(Until(() => Stored(key) != before, seconds), $"{key} is still {before}");
-            return Stored(key);
         }
 
         /// <summary>What the phone printed between the last command and its screen (the notification list).</summary>
@@ -200,11 +199,17 @@ namespace DortaTec.Tests
         /// <summary>Logs in as a user of the server's data and waits for the overview.</summary>
         public string LogIn(string user = "anna", string password = "Anna-2026")
         {
+            SendLogin(user, password);
+            return WaitFor("KBOX-1001");
+        }
+
+        /// <summary>Opens the login page from the carousel, enters user and password and taps Login.</summary>
+        public void SendLogin(string user, string password)
+        {
             Do("tap", "(Login)");
             Do("type 1 " + user, 0);
             Do("type 2 " + password, 0);
             Do("tap", "(Login)");
-            return WaitFor("KBOX-1001");
         }
 
         public void Dispose()

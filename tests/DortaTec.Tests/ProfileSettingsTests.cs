@@ -18,10 +18,7 @@ namespace DortaTec.Tests
         /// <summary>Logs in with the service login and opens the settings page.</summary>
         internal static void OpenAdministratorSettings(PhoneProcess phone)
         {
-            phone.Do("tap", "(Login)");
-            phone.Do("type 1 Administrator", 0);
-            phone.Do("type 2 " + ServicePassword(), 0);
-            phone.Do("tap", "(Login)");
+            phone.SendLogin("Administrator", ServicePassword());
             phone.WaitFor("<Refresh>");
             phone.Do("menu");
             phone.Do("select", "Settings ·");
@@ -143,10 +140,7 @@ namespace DortaTec.Tests
         {
             using (var untrusted = new PhoneProcess(null, false))
             {
-                untrusted.Do("tap", "(Login)");
-                untrusted.Do("type 1 anna", 0);
-                untrusted.Do("type 2 Anna-2026", 0);
-                untrusted.Do("tap", "(Login)");
+                untrusted.SendLogin("anna", "Anna-2026");
                 untrusted.WaitFor("Login failed");
             }
 

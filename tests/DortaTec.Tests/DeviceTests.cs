@@ -23,15 +23,12 @@ namespace DortaTec.Tests
             using var phone = new PhoneProcess();
             phone.LogIn();
 
-            phone.Do("tap", "Press B");
-            Assert.Contains("203457", phone.WaitFor("Cycle time"));
+            Assert.Contains("203457", phone.Tap("Press B", "Cycle time"));
 
             phone.Do("back");
             phone.WaitFor("]1 ·");
-            phone.Do("tap", "]1 ·");
-            phone.WaitFor("viper 20");
-            phone.Do("tap", "viper 20");
-            Assert.Contains("== Robot ==", phone.WaitFor("203456-R1"));
+            phone.Tap("]1 ·", "viper 20");
+            Assert.Contains("== Robot ==", phone.Tap("viper 20", "203456-R1"));
         }
 
         [Fact]
@@ -52,16 +49,12 @@ namespace DortaTec.Tests
             Assert.Contains($"(Requests: {open})", state);
             Assert.Contains("(Alarms: No data found)", state);
 
-            phone.Do("tap", "(Alarms:");
-            phone.WaitFor("(slide 2 of 3)");
+            phone.Tap("(Alarms:", "(slide 2 of 3)");
             phone.Do("swipe right");
-            phone.Do("tap", "(Requests:");
-            phone.WaitFor("(slide 3 of 3)");
+            phone.Tap("(Requests:", "(slide 3 of 3)");
             // So do the captions above the pages.
-            phone.Do("tap", "State");
-            phone.WaitFor("(slide 1 of 3)");
-            phone.Do("tap", "Requests");
-            phone.WaitFor("(slide 3 of 3)");
+            phone.Tap("State", "(slide 1 of 3)");
+            phone.Tap("Requests", "(slide 3 of 3)");
         }
 
         [Fact]
@@ -70,8 +63,7 @@ namespace DortaTec.Tests
             using var phone = new PhoneProcess();
             phone.LogIn();
 
-            phone.Do("tap", "Press A");
-            phone.WaitFor("(Alarms: 1)");
+            phone.Tap("Press A", "(Alarms: 1)");
             phone.Do("swipe left");
             Assert.DoesNotContain("Gripper vacuum missing", phone.WaitFor("Oil temperature too high"));
 
@@ -89,8 +81,7 @@ namespace DortaTec.Tests
         {
             using var phone = new PhoneProcess();
             phone.LogIn();
-            phone.Do("tap", "Press B");
-            phone.WaitFor("Cycle time");
+            phone.Tap("Press B", "Cycle time");
             string session = phone.Stored("Session.Data");
             Phone.Backend.Handle("newrequest", name => name switch
             {

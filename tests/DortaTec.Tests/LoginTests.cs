@@ -45,8 +45,7 @@ namespace DortaTec.Tests
 
             phone.Do("type 1 anna", 0);
             phone.Do("type 2 Anna-2026", 0);
-            phone.Do("tap", "(Anmelden)");
-            phone.WaitFor("KBOX-1001");
+            phone.Tap("(Anmelden)", "KBOX-1001");
             Assert.Contains("Sprache: de", phone.Do("menu"));
         }
 

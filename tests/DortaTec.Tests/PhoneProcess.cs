@@ -196,6 +196,13 @@ namespace DortaTec.Tests
         /// <summary>Finds the text and does the command with its number.</summary>
         public string Do(string command, string text, double seconds = 0.5) => Do(command + " " + Find(text), seconds);
 
+        /// <summary>Taps the item of the text and waits until the screen shows what the tap brings, and returns the screen.</summary>
+        public string Tap(string text, string until)
+        {
+            Do("tap", text);
+            return WaitFor(until);
+        }
+
         /// <summary>Logs in as a user of the server's data and waits for the overview.</summary>
         public string LogIn(string user = "anna", string password = "Anna-2026")
         {

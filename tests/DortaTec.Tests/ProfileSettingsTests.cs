@@ -53,13 +53,11 @@ namespace DortaTec.Tests
                 restarted.Do("menu");
                 restarted.Do("select", "Overview ·");
                 restarted.WaitFor("Press B");
-                restarted.Do("tap", "Press B");
-                restarted.WaitFor("Cycle time");
+                restarted.Tap("Press B", "Cycle time");
                 restarted.Do("swipe left");
                 restarted.Do("swipe left");
                 restarted.WaitFor("<New request>");
-                restarted.Do("tap", "<New request>");
-                string form = restarted.WaitFor("editor: Jörg Müller");
+                string form = restarted.Tap("<New request>", "editor: Jörg Müller");
                 Assert.Contains("editor: +49 170 1", form);
             }
         }
@@ -74,23 +72,15 @@ namespace DortaTec.Tests
             phone.WaitFor("== Profile ==");
             phone.Do("type 3 Jörg Müller");
 
-            phone.Do("tap", "(tap placeholder.png)");
-            phone.WaitFor("Take photo");
-            phone.Do("tap", "Take photo");
-            Assert.Matches(@"\(tap EC\d+_\d+\.jpg\)", phone.WaitFor("(tap EC"));
-            phone.Do("tap", "(tap EC");
-            phone.WaitFor("Remove photo");
-            phone.Do("tap", "Remove photo");
-            phone.WaitFor("(tap placeholder.png)");
-            phone.Do("tap", "(tap placeholder.png)");
-            phone.WaitFor("Choose photo");
-            phone.Do("tap", "Choose photo");
-            phone.WaitFor("(tap dortatec-picture-");
+            phone.Tap("(tap placeholder.png)", "Take photo");
+            Assert.Matches(@"\(tap EC\d+_\d+\.jpg\)", phone.Tap("Take photo", "(tap EC"));
+            phone.Tap("(tap EC", "Remove photo");
+            phone.Tap("Remove photo", "(tap placeholder.png)");
+            phone.Tap("(tap placeholder.png)", "Choose photo");
+            phone.Tap("Choose photo", "(tap dortatec-picture-");
 
-            phone.Do("tap", "(tap dortatec-picture-");
-            phone.WaitFor("Reset profile");
-            phone.Do("tap", "Reset profile");
-            string reset = phone.WaitFor("(tap placeholder.png)");
+            phone.Tap("(tap dortatec-picture-", "Reset profile");
+            string reset = phone.Tap("Reset profile", "(tap placeholder.png)");
             Assert.DoesNotContain("Jörg Müller", reset);
         }
 

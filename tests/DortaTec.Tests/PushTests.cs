@@ -49,8 +49,7 @@ namespace DortaTec.Tests
             phone.Do("type 1 anna", 0);
             phone.Do("type 2 Anna-2026", 0);
             phone.Do("toggle " + phone.Find("switch:"), 0);
-            phone.Do("tap", "(Login)");
-            phone.WaitFor("KBOX-1001");
+            phone.Tap("(Login)", "KBOX-1001");
             string session = phone.Stored("Session.Data");
             phone.Do("push loc-key=Alarm;machinename=Press A;machinetype=VICTORY 200/80;timestamp=now", 1);
 

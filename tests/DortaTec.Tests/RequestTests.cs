@@ -48,8 +48,7 @@ namespace DortaTec.Tests
         private static void OpenRequestTab(PhoneProcess phone, string machine = "Press B")
         {
             phone.LogIn();
-            phone.Do("tap", machine);
-            phone.WaitFor("Cycle time");
+            phone.Tap(machine, "Cycle time");
             phone.Do("swipe left");
             phone.Do("swipe left");
             // The tab reads the requests again when it is shown; the end of that read closes any dialog.
@@ -60,8 +59,7 @@ namespace DortaTec.Tests
         private static void OpenNewRequest(PhoneProcess phone)
         {
             OpenRequestTab(phone);
-            phone.Do("tap", "<New request>");
-            phone.WaitFor("Add attachment");
+            phone.Tap("<New request>", "Add attachment");
         }
 
         [Fact]
@@ -111,8 +109,7 @@ namespace DortaTec.Tests
             phone.Do("pick " + phone.Find("picker:") + " 1", 0);
             phone.Do("type " + phone.Find("<Error description*>") + " Hydraulik leckt & Öl: 5+5=10 / 100% sicher", 0);
             phone.Do("type " + phone.Find("<Actions taken>") + " Maschine gestoppt", 0);
-            phone.Do("tap", "<Send>");
-            phone.WaitFor("Your request has been sent.");
+            phone.Tap("<Send>", "Your request has been sent.");
 
             var sent = ServerRequest(r => (string)r["contactName"] == "Jörg Müller");
             Assert.Equal("+49 170 1", (string)sent["contactData"]);
@@ -152,10 +149,8 @@ namespace DortaTec.Tests
             using var phone = new PhoneProcess("--picture", Picture());
             OpenNewRequest(phone);
 
-            phone.Do("tap", "Add attachment");
-            phone.WaitFor("Take photo");
-            phone.Do("tap", "Take photo");
-            string attached = phone.WaitFor(".jpg · ");
+            phone.Tap("Add attachment", "Take photo");
+            string attached = phone.Tap("Take photo", ".jpg · ");
             Assert.Matches(@"EC\d+_\d+\.jpg · \d+/\d+/\d+ · \d+ KB", attached);
             Assert.DoesNotContain("(tap si_action_image_camera.png)", attached);
 
@@ -163,8 +158,7 @@ namespace DortaTec.Tests
             phone.Do("type " + phone.Find("<Phone*>") + " 1", 0);
             phone.Do("pick " + phone.Find("picker:") + " 3", 0);
             phone.Do("type " + phone.Find("<Error description*>") + " See photo", 0);
-            phone.Do("tap", "<Send>");
-            phone.WaitFor("Your request has been sent.");
+            phone.Tap("<Send>", "Your request has been sent.");
 
             var attachment = ServerRequest(r => (string)r["contactName"] == "Photo Sender")["attachments"][0];
             Assert.EndsWith(".jpg", (string)attachment["name"]);
@@ -179,10 +173,8 @@ namespace DortaTec.Tests
         {
             using var phone = new PhoneProcess("--picture", Picture());
             OpenNewRequest(phone);
-            phone.Do("tap", "Add attachment");
-            phone.WaitFor("Take photo");
-            phone.Do("tap", "Take photo");
-            phone.WaitFor(".jpg · ");
+            phone.Tap("Add attachment", "Take photo");
+            phone.Tap("Take photo", ".jpg · ");
 
             string row = phone.Do("select", ".jpg · ", 1).Split('\n').Single(l => l.Contains(".jpg · "));
             string bin = row.Substring(row.LastIndexOf('[') + 1, row.LastIndexOf(']') - row.LastIndexOf('[') - 1);
@@ -190,8 +182,7 @@ namespace DortaTec.Tests
             Assert.DoesNotContain(".jpg · ", removed);
             Assert.Contains("Add attachment", removed);
 
-            phone.Do("tap", "Add attachment");
-            phone.WaitFor("Take photo");
+            phone.Tap("Add attachment", "Take photo");
             Assert.DoesNotContain(".jpg · ", phone.Do("tap", "(Cancel)", 1));
         }
 
@@ -228,8 +219,7 @@ namespace DortaTec.Tests
 
             phone.Do("tap", "<Comment>");
             phone.Do("type " + phone.Find("editor: <Comment>") + " Teil bestellt, IGNORE nicht", 0);
-            phone.Do("tap", "Send");
-            phone.WaitFor("Anna Berger · Teil bestellt, IGNORE nicht");
+            phone.Tap("Send", "Anna Berger · Teil bestellt, IGNORE nicht");
             Assert.Equal("Teil bestellt, IGNORE nicht", (string)ServerRequest(r => (string)r["id"] == id)["comments"][0]["data"]);
         }
 

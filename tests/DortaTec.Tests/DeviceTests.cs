@@ -77,6 +77,22 @@ namespace DortaTec.Tests
         }
 
         [Fact]
+        public void ADeviceReadSelectsOnlyItsMachineAndPublishesItsRequests()
+        {
+            // In the test process, as the selection is not printed on the phone's screen.
+            Phone.LogIn();
+            var root = EvdaVex.GlobalValues.DataModel.FacilitiesRoot.Instance;
+            var machines = root.Facilities.SelectMany(f => f.MachineList).ToList();
+
+            Assert.Equal("203457", root.GetSelectedDevice("203457", "KBOX-1001").Result.BaseID);
+            Assert.Contains(EvdaVex.GlobalValues.DataModel.RequestsRoot.Instance.Requests, r => r.Id == "100001");
+
+            root.GetSelectedDevice("203456", "KBOX-1001").Wait();
+            Assert.Equal(new[] { "203456" }, machines.Where(m => m.IsSelected).Select(m => m.BaseID));
+            Assert.Empty(EvdaVex.GlobalValues.DataModel.RequestsRoot.Instance.Requests);
+        }
+
+        [Fact]
         public void TheRequestTabShowsWhatTheServerJustReturned()
         {
             using var phone = new PhoneProcess();

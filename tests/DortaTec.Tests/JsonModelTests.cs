@@ -34,6 +34,33 @@ namespace DortaTec.Tests
         }
 
         [Fact]
+        public void ARequestGetsItsIconLayoutAndItsCommentsWithoutTimeTheirText()
+        {
+            Phone.Run(() =>
+            {
+                var request = JsonConvert.DeserializeObject<Request>("{\"id\":\"7\",\"state\":0,\"starttime\":1717920000000," +
+                    "\"comments\":[{\"user\":\"Hotline\",\"data\":\"Called back\"}]}");
+
+                Assert.Equal(60, request.IconStackHeight);
+                Assert.Equal(System.DateTime.MinValue.ToString(string.Empty, System.Globalization.CultureInfo.CurrentCulture), request.Comments[0].DateTimeValue);
+            });
+        }
+
+        [Fact]
+        public void AFlexsealGetsItsOwnPicturesAndAMachineWithoutProductionNoStatePicture()
+        {
+            Phone.Run(() =>
+            {
+                var device = JsonConvert.DeserializeObject<EvdaVex.GlobalValues.JSONModels.Device>("{\"templateId\":\"MACHINE_F\",\"machineId\":\"500\",\"machineName\":\"Press F\"," +
+                    "\"machineType\":\"FLEXSEAL 50\",\"complianceState\":3,\"contractState\":1}");
+
+                Assert.Equal("flexseal.png", ((Xamarin.Forms.FileImageSource)device.Image).File);
+                Assert.Equal("zenvarel_flexseal.png", device.DetailImage);
+                Assert.Equal(string.Empty, ((Xamarin.Forms.FileImageSource)device.ProductionStateImage).File);
+            });
+        }
+
+        [Fact]
         public void ServerUriJoinsTheParametersInTheirOrder()
         {
             Phone.Run(() =>

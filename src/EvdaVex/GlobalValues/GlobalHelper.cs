@@ -8,9 +8,9 @@ namespace EvdaVex.GlobalValues
         public static string GetEnumDescription(Enum value)
         {
             // A flags combination or undefined value has no matching field, so element is null
-            // here.
+            // here and the value's name or number is the text.
             var element = value.GetType().GetField(value.ToString());
-            DescriptionAttribute[] decriptionAttributes = (DescriptionAttribute[])element.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            DescriptionAttribute[] decriptionAttributes = (DescriptionAttribute[])element?.GetCustomAttributes(typeof(DescriptionAttribute), false) ?? new DescriptionAttribute[0];
 
             // Enum members without a DescriptionAttribute fall back to the member name, so every
             // enum value yields some text.

@@ -159,10 +159,12 @@ namespace EvdaVex.GlobalValues {
 
         private async Task<bool> StartRequest(Dictionary<string, string> dic) {
             WebServerVersion parsedJson = null;
+            var noInternet = false;
             var countd = 0;
             do {
                 await StartWebserviceRequest("version", dic).ContinueWith(t => {
-                    if (t.IsCompleted) {
+                    noInternet = t.Exception?.InnerException is NoInternetException;
+                    if (t.Status == TaskStatus.RanToCompletion) {
                         parsedJson =
                             JsonConvert.DeserializeObject<WebServerVersion>(t.Result,
                                 new JsonSerializerSettings { Error = JsonErrorHandling });
@@ -177,6 +179,9 @@ namespace EvdaVex.GlobalValues {
                 countd++;
             }
             while (countd < 3);
+
+            if (parsedJson == null && noInternet)
+                throw new NoInternetException();
 
             if (parsedJson == null)
                 return false;
@@ -216,7 +221,7 @@ namespace EvdaVex.GlobalValues {
             }
         }
 
-        public async void FinishRequest(string requestId, string note) {
+        public async Task<bool> FinishRequest(string requestId, string note) {
             try {
                 var dict = new Dictionary<string, string> {
                     {
@@ -231,17 +236,19 @@ namespace EvdaVex.GlobalValues {
                 };
                 if (string.IsNullOrEmpty(dict["session"])) {
                     InfoBox.DefaultBox.ShowMessage("Session data empty!!!", "MESSAGE");
-                    return;
+                    return false;
                 }
 
                 var resultString = await StartWebserviceRequest("finishrequest?", dict);
-                JsonConvert.DeserializeObject<FinishRequestRoot>(resultString,
-                    new JsonSerializerSettings { Error = JsonErrorHandling });
+                return JsonConvert.DeserializeObject<FinishRequestRoot>(resultString,
+                    new JsonSerializerSettings { Error = JsonErrorHandling })?.Status == StatusCode.Ok;
             } catch (NoInternetException) {
                 InfoBox.DefaultBox.ShowMessage("No Internet!", "FINISHREQUEST");
             } catch (Exception e) {
                 InfoBox.DefaultBox.ShowMessage(e);
             }
+
+            return false;
         }
 
         public async Task Installation(bool rtorlelix = true) {
@@ -293,6 +300,8 @@ namespace EvdaVex.GlobalValues {
 
                 var state = JsonConvert.DeserializeObject<RegisterDeviceRoot>(resultString,
                     new JsonSerializerSettings { Error = JsonErrorHandling });
+                if (state == null)
+                    throw new NoInternetException();
                 RegisterDeviceRoot.Instance.JsonState = state.JsonState;
 
                 if (state.Status == StatusCode.Invalid) {
@@ -310,7 +319,7 @@ namespace EvdaVex.GlobalValues {
                 }
 
                 if (RegisterDeviceRoot.Instance.Status == StatusCode.NoSession)
-                    if (rtorlelix && RtorleLix().Result) {
+                    if (rtorlelix && await RtorleLix()) {
                         await Installation(false).ConfigureAwait(false);
                         return;
                     }
@@ -358,7 +367,7 @@ namespace EvdaVex.GlobalValues {
 
                 for (var i = 0; i < 3; i++) {
                     await StartWebserviceRequest("login?", data).ContinueWith(t => {
-                        if (t.IsCompleted)
+                        if (t.Status == TaskStatus.RanToCompletion)
                             parsedJson = JsonConvert.DeserializeObject<LoginRoot>(t.Result,
                                 new JsonSerializerSettings { Error = JsonErrorHandling });
                         t.Dispose();
@@ -402,7 +411,7 @@ namespace EvdaVex.GlobalValues {
             await Login(dict).ConfigureAwait(false);
         }
 
-        public async void Logout() {
+        public async Task Logout() {
             try {
                 var dict = new Dictionary<string, string> {
                     {"session", TorleLixBase.Settings.Instance.GetString("Session.Data", "")}
@@ -447,7 +456,7 @@ namespace EvdaVex.GlobalValues {
                             new JsonSerializerSettings { Error = JsonErrorHandling }));
 
                     if (FacilitiesRoot.Instance.Status != StatusCode.Ok) {
-                        if (rtorlelix && RtorleLix().Result) {
+                        if (rtorlelix && await RtorleLix()) {
                             await ReadFacilities(false).ConfigureAwait(false);
                             return;
                         }
@@ -504,7 +513,7 @@ namespace EvdaVex.GlobalValues {
                     string.IsNullOrEmpty(MachineDetailsRoot.Instance.MachineDetail.BaseID))
                     if (rtorlelix) {
                         errors.Clear();
-                        if (RtorleLix().Result) {
+                        if (await RtorleLix()) {
                             MachineDetailsRoot.Instance.MachineDetail = null;
                             await ReadMachine(server, machine, false).ConfigureAwait(false);
                             return;
@@ -538,12 +547,12 @@ namespace EvdaVex.GlobalValues {
                     DeviceDetailsRoot.Instance.DeviceDetail = null;
                     if (rtorlelix) {
                         errors.Clear();
-                        if (RtorleLix().Result)
+                        if (await RtorleLix())
                             return await ReadDevice(server, device, false).ConfigureAwait(false);
                     }
                 }
 
-                return DeviceDetailsRoot.Instance.DeviceDetail.BaseType;
+                return DeviceDetailsRoot.Instance.DeviceDetail?.BaseType ?? string.Empty;
             } catch (NoInternetException) {
                 InfoBox.DefaultBox.ShowMessage("No Internet!", "READDEVICE");
             } catch (Exception e) {
@@ -594,7 +603,7 @@ namespace EvdaVex.GlobalValues {
                 }
 
                 if (AlarmsRoot.Instance.Status != StatusCode.Ok) {
-                    if (rtorlelix && RtorleLix().Result) {
+                    if (rtorlelix && await RtorleLix()) {
                         await ReadAlarms(server, device, false).ConfigureAwait(false);
                         return;
                     }
@@ -792,7 +801,7 @@ namespace EvdaVex.GlobalValues {
                 InfoBox.DefaultBox.ShowMessage(" E R R O R  Receive Message Internal", "MESSAGE");
                 InfoBox.DefaultBox.ShowMessage(ex);
                 InfoBox.DefaultBox.ShowMessage(" E R R O R  Receive Message Internal", "MESSAGE");
-                return ex.Message;
+                return "IGNORE";
             }
         }
 
@@ -812,7 +821,7 @@ namespace EvdaVex.GlobalValues {
             for (var i = 0; i < 3; i++) {
                 var loginTask = Task.Run(
                         async () => {
-                            Logout();
+                            await Logout();
                             await StoredLogin()
                                 .ConfigureAwait(false);
                             if (LoginRoot.Instance.Status == StatusCode.Ok)
@@ -821,26 +830,26 @@ namespace EvdaVex.GlobalValues {
                                 .ConfigureAwait(false);
                             return false;
                         });
-                if (loginTask.Wait(5000) && loginTask.Result)
+                if (await loginTask)
                     return true;
             }
 
             return false;
         }
 
-        private void BackgroundTimerElapsed(object sender, ElapsedEventArgs e) {
+        private async void BackgroundTimerElapsed(object sender, ElapsedEventArgs e) {
             if (TorleLixBase.Settings.Instance.GetBoolean("Session.IsStateChecked") &&
                 sessionTimeStamp.AddMinutes(5) < DateTime.Now) {
                 backgroundTimer.Enabled = false;
                 try {
                     for (var i = 0; i < 5; i++) {
-                        StoredLogin().ConfigureAwait(true);
+                        await StoredLogin();
                         if (TorleLixBase.Settings.Instance.GetString("Session.Data", "").Length > 10) {
                             sessionTimeStamp = DateTime.Now;
                             break;
                         }
 
-                        Task.Delay(250).ConfigureAwait(true);
+                        await Task.Delay(250);
                     }
                 } catch (ApplicationException ef) {
                     InfoBox.DefaultBox.ShowMessage(ef.Message, "BackgroundTimer");

@@ -55,7 +55,7 @@ namespace EvdaVex.TorleLixBase
 
         public async void Load()
         {
-            await new Task(() => 
+            await Task.Run(() => 
             {
                 foreach (string key in Application.Current.Properties.Keys)
                 {

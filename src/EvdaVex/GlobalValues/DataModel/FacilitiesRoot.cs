@@ -71,6 +71,7 @@ namespace EvdaVex.GlobalValues.DataModel
         public async Task<Device> GetSelectedDevice(string deviceId, string servername)
         {
             Device device = null;
+            bool found = false;
 
             if (string.IsNullOrEmpty(servername))
             {
@@ -81,9 +82,13 @@ namespace EvdaVex.GlobalValues.DataModel
             {
                 foreach (var machineItem in facilityItem.MachineList)
                 {
+                    // Every machine is unselected first, so only the machine that is found stays
+                    // selected, also when a selected one comes after it.
+                    machineItem.IsSelected = false;
+
                     // An empty server name matches every facility, so the search then covers all
-                    // sites by key alone.
-                    if (servername == facilityItem.ServerName || string.IsNullOrEmpty(servername))
+                    // sites by key alone. After a match the remaining machines are only unselected.
+                    if (!found && (servername == facilityItem.ServerName || string.IsNullOrEmpty(servername)))
                     {
                         if (machineItem.InternalKey == deviceId)
                         {
@@ -96,14 +101,16 @@ namespace EvdaVex.GlobalValues.DataModel
                                 device.Servername = facilityItem.ServerName;
                                 machineItem.IsSelected = true;
                             }
-                            return device;
+                            found = true;
+                            continue;
                         }
 
                         foreach (var item in machineItem.DeviceList)
                         {
                             if (item.InternalKey == deviceId)
                             {
-                                device = await ReadDeviceData(servername, deviceId, item.DeviceType);
+                                // The facility's own server, as GetServerName finds machines only.
+                                device = await ReadDeviceData(facilityItem.ServerName, deviceId, item.DeviceType);
                                 if (device != null)
                                 {
                                     device.CustomerName = facilityItem.CustomerName;
@@ -112,20 +119,18 @@ namespace EvdaVex.GlobalValues.DataModel
                                     // the device itself.
                                     machineItem.IsSelected = true;
                                 }
-                                return device;
+                                found = true;
+                                break;
                             }
                         }
                     }
-                    // Machines passed over without a match are unselected, so only the machine
-                    // that was found stays selected.
-                    machineItem.IsSelected = false;
                 }
             }
 
             if (device == null)
             {
-                // This is reached only when no machine or device key matched, and it leaves an
-                // empty request list.
+                // No key matched, or the device could not be read: the request list is left
+                // empty.
                 RequestsRoot.Instance.Requests = new List<Request>();
             }
             else

@@ -26,7 +26,7 @@ namespace EvdaVex.GlobalValues.JSONModels
 
                 DateTime timestamp = DateTime.MinValue;
                 CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-                double timestampTemp = Convert.ToDouble(Time, culture);
+                double timestampTemp = string.IsNullOrEmpty(Time?.ToString()) ? 0 : Convert.ToDouble(Time, culture);
 
                 // Zero, negative or empty Time keeps DateTime.MinValue, which is still formatted
                 // and shown.

@@ -415,8 +415,8 @@ namespace EvdaVex.GlobalValues.JSONModels
             get {
                 // A request whose ActionDescription equals the localized "List.EmptyData" text is
                 // not counted. ActionDescription must be non-null, since Equals is called on it.
-                // RequestStateImage, by contrast, counts every request.
-                return Requests.Where(x => {
+                // RequestStateImage, by contrast, counts every request. A missing list has none.
+                return Requests != null && Requests.Where(x => {
                     return !x.ActionDescription.Equals(ResourceContainer.AppResources["List.EmptyData"].ToString());
                 }).Count() > 0;
             }
@@ -431,11 +431,10 @@ namespace EvdaVex.GlobalValues.JSONModels
             get {
                 // A picture is given only with a contract other than No and full compliance
                 // release. Any other case, and a ProductionState outside the four listed, gives
-                // the empty fallback. Production must be non-null once both checks pass, as its
-                // State is read without a check.
+                // the empty fallback, as does a device without production data.
                 if (ContractState != Enumerations.ContractState.No) {
                     if (ComplianceState == Enumerations.ComplianceState.AllReleases) {
-                        switch (Production.State) {
+                        switch (Production?.State) {
                             case Enumerations.ProductionState.No:
                                 return ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown"].ToString());
 
@@ -497,7 +496,7 @@ namespace EvdaVex.GlobalValues.JSONModels
                 // AllReleases, the compliance picture shows instead of the device picture.
                 if (ContractState == Enumerations.ContractState.Yes) {
                     if (ComplianceState == Enumerations.ComplianceState.AllReleases) {
-                        return image;
+                        return detailImage;
                     }
                     return ResourceContainer.AppResources["State.Compliance"].ToString();
                 }
@@ -713,13 +712,13 @@ namespace EvdaVex.GlobalValues.JSONModels
             if (disposing) {
 
                 // Dispose all child elements
-                DeviceList.Clear();
+                DeviceList?.Clear();
 
                 if (DeviceList != null) {
                     DeviceList.Clear();
                 }
 
-                Requests.Clear();
+                Requests?.Clear();
 
                 if (Requests != null) {
                     Requests.Clear();
@@ -772,7 +771,7 @@ namespace EvdaVex.GlobalValues.JSONModels
 
             DetailImage = GetImage(type, true);
 
-            if(string.IsNullOrEmpty(DetailImage)) {
+            if(string.IsNullOrEmpty(detailImage)) {
                 DetailImage = GetDefaultImage(true);
             }
 
@@ -833,12 +832,14 @@ namespace EvdaVex.GlobalValues.JSONModels
                 // The branches are tested top to bottom and the first match wins, so a longer name
                 // must come before any shorter name it contains. For example "E-DUO" and "V-DUO"
                 // contain "DUO", "E-SPEED" contains "SPEED", and "E-WIN" and "T-WIN" both contain
-                // "IN". The COMBI pairs likewise precede the plain VICTORY checks, and E-MOTION
-                // with TL precedes E-MOTION. Moving a branch changes which image such types get.
+                // "IN". FLEXSEAL contains "EA" and so precedes the DUO checks, the COMBI pairs
+                // precede the plain VICTORY checks, and E-MOTION with TL precedes E-MOTION. Moving a branch changes which image such types get.
                 if (BaseType.ContainsForAll("E-DUO")) {
                     return "E-DUO";
                 } else if (BaseType.ContainsForAll("V-DUO")) {
                     return "V-DUO";
+                } else if (BaseType.ContainsForAll("FLEXSEAL")) {
+                        return "FLEXSEAL";
                 } else if (BaseType.ContainsForAll("DUO") ||
                     BaseType.ContainsForAll("EA") ||
                     BaseType.ContainsForAll("CL")) {
@@ -876,8 +877,6 @@ namespace EvdaVex.GlobalValues.JSONModels
                     return "E-WIN";
                 } else if (BaseType.ContainsForAll("T-WIN")) {
                         return "T-WIN";
-                } else if (BaseType.ContainsForAll("FLEXSEAL")) {
-                        return "FLEXSEAL";
                 } else if (BaseType.ContainsForAll("IN")) {
                         return "INSERT";
                 }

@@ -212,8 +212,8 @@ namespace EvdaVex.GlobalValues.JSONModels
             if (disposing) {
 
                 // Dispose all child elements
-                if (MachineList != null) {
-                    MachineList.Clear();
+                if (InternalMachineList != null) {
+                    InternalMachineList.Clear();
                 }
             }
             disposed = true;

@@ -39,15 +39,12 @@ namespace EvdaVex.GlobalValues.JSONModels
             }
             set
             {
-                // TechnicanOn is only recomputed when the state actually changes. With the default
-                // state value, the icon layout fields stay unset until TechnicanOn is assigned.
-                if (state != value)
-                {
-                    state = value;
-                    // Keeps the icon layout in step with the state by going through the
-                    // TechnicanOn setter.
-                    TechnicanOn = value == Enumerations.RequestState.TechnicansConnect || value == Enumerations.RequestState.TechnicansConnectComment;
-                }
+                // TechnicanOn is recomputed on every assignment, so a request read with the
+                // default state gets its icon layout too.
+                state = value;
+                // Keeps the icon layout in step with the state by going through the
+                // TechnicanOn setter.
+                TechnicanOn = value == Enumerations.RequestState.TechnicansConnect || value == Enumerations.RequestState.TechnicansConnectComment;
             }
         }
         [JsonProperty("starttime")]

@@ -215,8 +215,9 @@ namespace DortaTec.ViewModels
             {
                 if (!double.IsNaN(device.Production.CycleTime))
                 {
-                    // For these two control types the raw value is divided by 10000 and rounded to
-                    // two decimals, e.g. 123456 gives 12.35; other types are shown unchanged.
+                    // For these two control types the raw value is in microseconds: it is rounded to
+                    // hundredths and shown in seconds, e.g. 45500000 gives 45.5; other types are
+                    // shown unchanged.
                     if (device.ControlType == "CC200" || device.ControlType == "RC200")
                     {
                         cycleTime = (long)(device.Production.CycleTime / 10000.0 + 0.5) / 100.0;
@@ -444,16 +445,16 @@ namespace DortaTec.ViewModels
                         return;
                     }
 
+                    // Setze den Kundenname auf den
+                    // Ursprünglichen wert. Da die
+                    // Unter- geräte keinen eigenen
+                    // Kundennamen besitzen.
+                    newDevice.CustomerName = this.customerName;
+
                     DeviceDetail = newDevice;
 
                     if (DeviceDetail != null)
                     {
-                        // Setze den Kundenname auf den
-                        // Ursprünglichen wert. Da die
-                        // Unter- geräte keinen eigenen
-                        // Kundennamen besitzen.
-                        DeviceDetail.CustomerName = this.customerName;
-
                         SplitTabData(DeviceDetail);
                         DeviceDetail.Servername = ServerName;
                     }
@@ -586,8 +587,8 @@ namespace DortaTec.ViewModels
                 long max = production.MaxShots * cavity;
                 long shot = production.ShotCounter * cavity;
 
-                // No shots gives zero progress; shots with MaxShots of zero give infinity.
-                if (shot == 0)
+                // No shots, or no MaxShots configured, gives zero progress.
+                if (shot == 0 || max == 0)
                 {
                     calculateProgress = 0;
                 }

@@ -24,7 +24,7 @@ namespace DortaTec.ViewModels
 
         private string description = string.Empty;
 
-        private string contactname = string.Empty;
+        protected string contactname = string.Empty;
 
         private string contacttelephone = string.Empty;
 
@@ -178,8 +178,7 @@ namespace DortaTec.ViewModels
         }
 
         /// <summary>
-        /// The getter returns a position one higher than GetSelectedNameIndexData expects, so
-        /// reading and writing this index do not round-trip.
+        /// The 0-based position of the device name, as GetSelectedNameIndexData reads it.
         /// </summary>
         public int SelectedMachineIndex
         {
@@ -363,7 +362,7 @@ namespace DortaTec.ViewModels
         }
 
         /// <summary>
-        /// Returns a 1-based position of the device name, or -1 when it is not found.
+        /// Returns the 0-based position of the device name, or -1 when it is not found.
         /// </summary>
         public static int GetSelectedNameIndex(string entry)
         {
@@ -373,7 +372,7 @@ namespace DortaTec.ViewModels
             {
                 if (machine.ToString().Equals(entry, StringComparison.CurrentCulture))
                 {
-                    return index + 1;
+                    return index;
                 }
 
                 index++;

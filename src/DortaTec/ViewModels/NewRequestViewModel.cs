@@ -42,7 +42,7 @@ namespace DortaTec.ViewModels
                     { "session", Settings.Instance.GetValueOrDefault("Session.Data", string.Empty).Result.ToString() },
                     { "server", DeviceDetail.Servername },
                     { "machine", DeviceDetail.BaseID },
-                    { "requester_name", ContactName.Trim() },
+                    { "requester_name", contactname.Trim() },
                     { "requester_telephone", ContactTelephone.Trim() },
                     { "machine_state", GetSelectedIndexData(MachineState).ToString() },
                     {
@@ -63,7 +63,8 @@ namespace DortaTec.ViewModels
 
 
             // Attachments whose file no longer exists are skipped. The base64 text is URL-encoded
-            // because '+', '/' and '=' would otherwise be altered in transit.
+            // because '+', '/' and '=' would otherwise be altered in transit. A request carries one
+            // attachment, so the first existing file is sent.
             foreach (var item in Attachments)
             {
                 if (item.HasFileInfo)
@@ -74,6 +75,7 @@ namespace DortaTec.ViewModels
 
                     data.Add("attach_name", Path.GetFileName(item.Source.FullName));
                     data.Add("attach_data", base64);
+                    break;
                 }
             }
 

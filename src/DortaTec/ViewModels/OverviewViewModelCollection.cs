@@ -103,11 +103,9 @@ namespace DortaTec.ViewModels
             try
             {
                 App.Reload = true;
-                await WebRequesterFactory.DefaultWebRequester.ReadFacilities(true).ConfigureAwait(false);
-
-                // The flag is cleared right after the download, and again in finally, so it is
-                // also reset if ReadFacilities throws.
-                App.Reload = false;
+                // Awaited on the calling (main) thread, so the finally block below updates the
+                // bound list and properties there.
+                await WebRequesterFactory.DefaultWebRequester.ReadFacilities(true);
 
                 GroupStore = new List<object>();
 
@@ -190,6 +188,8 @@ namespace DortaTec.ViewModels
 
                 OnPropertyChanged(nameof(DataStore));
                 this.IsRefreshing = false;
+                // Cleared only here, once the facilities are processed, so a second load cannot
+                // start while this one fills GroupStore and DataStore.
                 App.Reload = false;
                 ReadFinished?.Invoke(this, System.EventArgs.Empty);
             }
@@ -234,9 +234,9 @@ namespace DortaTec.ViewModels
                 HasNoContract = device.ContractState == ContractState.No,
                 HasRequests = device.HasRequests,
                 TechnicanConnected = device.TechnicianConnected,
-                HasAlarms = device.Alarms.Count > 0,
-                AlarmCounter = device.Alarms.Count,
-                RequestCounter = device.Requests.Count,
+                HasAlarms = device.Alarms?.Count > 0,
+                AlarmCounter = device.Alarms?.Count ?? 0,
+                RequestCounter = device.Requests?.Count ?? 0,
                 Line1 = device.BaseName,
                 Line2 = device.BaseType,
                 Line3 = device.BaseID,

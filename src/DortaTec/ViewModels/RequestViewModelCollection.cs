@@ -43,8 +43,18 @@ namespace DortaTec.ViewModels
                     Task.Run(async () =>
                     {
                         IsRefreshing = true;
-                        await this.ReadData().ConfigureAwait(false);
-                        this.IsRefreshing = false;
+                        try
+                        {
+                            await this.ReadData().ConfigureAwait(false);
+                        }
+                        catch (Exception e)
+                        {
+                            Services.InfoBox.DefaultBox.ShowMessage(e);
+                        }
+                        finally
+                        {
+                            this.IsRefreshing = false;
+                        }
                     }).ConfigureAwait(false);
                 });
             }

@@ -73,10 +73,12 @@ namespace DortaTec
                     var linesInFile = File.ReadAllLines(currentPath.FullName);
 
                     string timeoutFile = GetValueEntry(linesInFile, "timeout");
-                    // When the timeout entry is missing or not a number, TryParse sets timeout to
-                    // 0, replacing the 40000 default. That 0 is what gets stored under
-                    // Server.Timeout below.
-                    Int32.TryParse(timeoutFile, out timeout);
+                    // When the timeout entry is missing or not a number, the 40000 default stays
+                    // and is stored under Server.Timeout below.
+                    if (Int32.TryParse(timeoutFile, out int timeoutValue))
+                    {
+                        timeout = timeoutValue;
+                    }
 
                     string server = GetValueEntry(linesInFile, "server");
                     string listenCs = GetValueEntry(linesInFile, "listenCS");
@@ -439,7 +441,7 @@ namespace DortaTec
 
                 if (await this.AutoLogin())
                 {
-                    this.LoadMain();
+                    await this.LoadMain();
 
                     await Task.Run(() =>
                     {
@@ -470,7 +472,7 @@ namespace DortaTec
         /// <summary>
         /// Lade das Hauptdokument
         /// </summary>
-        private async void LoadMain()
+        private async Task LoadMain()
         {
             await Task.Run(() =>
             {

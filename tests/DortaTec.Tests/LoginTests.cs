@@ -21,6 +21,8 @@ namespace DortaTec.Tests
             Assert.Contains("Server: localhost:5443", menu);
             Assert.Contains("Language: en", menu);
             Assert.Contains("Version: 4.0.3.005", menu);
+            // A request that succeeds shows no failure.
+            Assert.DoesNotContain("EXCEPTION:", phone.Log);
         }
 
         [Fact]

@@ -154,12 +154,12 @@ namespace DortaTec.Tests
         }
 
         /// <summary>
-        /// Waits until the app has had the server's answer to a request key (e.g. "requests") as often as
-        /// given, as its log shows, and lets it work on the last one.
+        /// Waits until the app has had the server's answer to a list key ("requests" or "alarms") as often
+        /// as given, as its log shows, and lets it work on the last one.
         /// </summary>
         public void WaitForAnswers(string key, int count, double seconds = 15)
         {
-            int Answers() => Log.Split('\n').Count(l => l.Contains("EXCEPTION: https://") && l.Contains("/json/" + key + "?"));
+            int Answers() => Log.Split('\n').Count(l => l.Contains(": {\"" + key + "\":"));
             Assert.True(Until(() => Answers() >= count, seconds), $"{Answers()} answers to {key}:\n{Log}");
             Do("wait 0.5", 0);
         }

@@ -47,6 +47,20 @@ namespace DortaTec.Tests
                 Assert.Equal("localhost:5443", Settings.Instance.GetString("Server.Individual"));
                 Assert.Equal(20000, Settings.Instance.GetInteger("Server.Timeout"));
             });
+
+            // Without a timeout entry the default of 40 s stays.
+            string defTxt = System.IO.Path.Combine(System.AppContext.BaseDirectory, "def.txt");
+            string lines = System.IO.File.ReadAllText(defTxt);
+            try
+            {
+                System.IO.File.WriteAllText(defTxt, lines.Replace("timeout=20000", string.Empty));
+                Phone.Launch();
+                Phone.Run(() => Assert.Equal(40000, Settings.Instance.GetInteger("Server.Timeout")));
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(defTxt, lines);
+            }
         }
 
         [Fact]

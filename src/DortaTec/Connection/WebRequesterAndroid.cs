@@ -96,7 +96,6 @@ namespace DortaTec.Connection
 				var request = (HttpWebRequest)WebRequest.Create( uriData );
 				request.AllowWriteStreamBuffering = false;
 				request.SendChunked = true;
-				request.TransferEncoding = "gzip";
 				request.ContentType = "application/x-www-form-urlencoded";
 				request.Method = "POST";
 				request.KeepAlive = true;
@@ -149,19 +148,18 @@ namespace DortaTec.Connection
 			}
 			catch(Exception e)
 			{
-				// Failures are shown to the user, and the exception message is returned as if it
-				// were the response text.
+				// Failures are shown to the user with the request that failed, and the exception
+				// message is returned as if it were the response text.
 				Services.InfoBox.DefaultBox.ShowMessage( e );
+				Services.InfoBox.DefaultBox.ShowMessage( uriData + Encoding.UTF8.GetString( data ), "EXCEPTION" );
 				return e.Message;
 			}
 			finally
 			{
 				// Always runs, even after success, and clears the busy flag so the next request
 				// can be sent.
-				var infohas = uriData + Encoding.UTF8.GetString( data );
 				this.sendActive = false;
 				this.sendLock.Release();
-				Services.InfoBox.DefaultBox.ShowMessage( infohas, "EXCEPTION" );
 
 			}
 

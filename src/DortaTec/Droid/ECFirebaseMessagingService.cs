@@ -144,8 +144,8 @@ namespace DortaTec.Droid
             try
             {
                 // The lookup is not awaited, so this method always returns an empty string. The
-                // token arrives later in App.PushToken.
-                GetInstanceId().ConfigureAwait(true);
+                // token arrives later in App.PushToken; a failed lookup is shown when it ends.
+                GetInstanceId().ContinueWith(t => InfoBox.DefaultBox.ShowMessage(t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception exp)
             {
@@ -246,7 +246,7 @@ namespace DortaTec.Droid
             // overwriting the extras of an older notice that is still pending.
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, NOTIFICATION_ID, intent, PendingIntentFlags.UpdateCurrent);
             NotificationCompat.BigTextStyle notBigStyle = new NotificationCompat.BigTextStyle();
-            NotificationCompat.BigTextStyle BigText = notBigStyle.BigText(message);
+            NotificationCompat.BigTextStyle BigText = notBigStyle.BigText(sb.ToString());
             NotificationCompat.Builder builder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID_LOW);
             using (Notification notification = builder.SetContentTitle(title).SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(sb.ToString()).SetAutoCancel(true).SetWhen(0).SetStyle(BigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
             {

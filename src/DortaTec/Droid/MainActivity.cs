@@ -65,6 +65,8 @@ namespace DortaTec.Droid
 
         protected override void OnCreate(Bundle bundle)
         {
+            // Removed first, so a new create of the activity in the same process logs once.
+            AppDomain.CurrentDomain.UnhandledException -= HandleExceptions;
             AppDomain.CurrentDomain.UnhandledException += HandleExceptions;
 
             if (App.PushValuesKeys == null)

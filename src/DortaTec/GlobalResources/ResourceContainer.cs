@@ -319,7 +319,7 @@ namespace DortaTec.GlobalResources
             AddAppResource("PrimaryGreen", Color.FromHex("#9FCF36"));
             AddAppResource("PrimaryDarkGreen", Color.FromHex("#84BA0E"));
             AddAppResource("PrimaryGray", Color.FromHex("#BFBFBF"));
-            AddAppResource("PrimaryDarkGrey", Color.FromHex("#73737"));
+            AddAppResource("PrimaryDarkGrey", Color.FromHex("#737373"));
             AddAppResource("TorleLixRed", Color.FromHex("#E51C23"));
             AddAppResource("TorleLixOrange", Color.FromHex("#FFC107"));
             AddAppResource("TorleLixBlue", Color.FromHex("#57A5F5"));

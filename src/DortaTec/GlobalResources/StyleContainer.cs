@@ -613,7 +613,7 @@ namespace DortaTec.GlobalResources
             {
                 Style zenvarelEntry = ZenvarelEntry;
 
-                zenvarelEntry.Setters[0] = new Setter
+                zenvarelEntry.Setters[1] = new Setter
                 {
                     Property = Entry.BackgroundColorProperty,
                     Value = (Color)ResourceContainer.AppResources["ZENVARELWhite"]
@@ -1767,7 +1767,7 @@ namespace DortaTec.GlobalResources
                 stGroupGrid.Setters.Add(new Setter
                 {
                     Property = View.VerticalOptionsProperty,
-                    Value = LayoutAlignment.Center
+                    Value = LayoutOptions.Center
                 });
                 stGroupGrid.Setters.Add(new Setter
                 {

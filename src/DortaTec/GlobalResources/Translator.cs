@@ -92,10 +92,12 @@ namespace DortaTec.GlobalResources
 
             if (reload)
             {
-                // StartTranslation runs later on the UI thread, which sets that thread's culture
-                // from its own current culture, not necessarily the one set here.
+                // StartTranslation runs later on the UI thread, which is given the culture set
+                // here first, as it loads the resources from its own current culture.
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                    Thread.CurrentThread.CurrentUICulture = culture;
                     // update and refresh page languages
                     StartTranslation();
                 });

@@ -18,7 +18,7 @@ namespace DortaTec.Services
         /// Clears all old navigation stack pages and replace with a new one.
         /// </summary>
         /// *************************************************************
-        public static void ClearNavigationStack(Page actualPage, Page newPage, bool asMain=false)
+        public static async void ClearNavigationStack(Page actualPage, Page newPage, bool asMain=false)
         {
             // Any failure while rebuilding the stack is shown to the user instead of being thrown
             // to the caller.
@@ -42,7 +42,7 @@ namespace DortaTec.Services
                 if (!asMain)
                 {
                     NavigationPage newNavigationPage = new NavigationPage(newPage);
-                    actualPage.Navigation.PushAsync(newNavigationPage).ConfigureAwait(false);
+                    await actualPage.Navigation.PushAsync(newNavigationPage);
                 }
                 else
                 {
@@ -64,11 +64,11 @@ namespace DortaTec.Services
         {
             // Navigation has to run on the UI thread, so the pop is queued there. Exceptions
             // inside the queued action are shown by InfoBox and never reach the caller.
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
-                    actualPage.Navigation.PopAsync();
+                    await actualPage.Navigation.PopAsync();
                 }
                 catch (Exception exp)
                 {

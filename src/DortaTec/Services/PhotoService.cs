@@ -116,7 +116,7 @@ namespace DortaTec.Services
                 if (await CheckPermission(Permission.Camera))
                 {
                     CultureInfo tempCultureInfo = Thread.CurrentThread.CurrentCulture;
-                    string fileName = string.Format(tempCultureInfo, "EC{0}.jpg", DateTime.Now.ToOADate().ToString(tempCultureInfo).Replace(".", "_").Replace(",", "_"));
+                    string fileName = string.Format(tempCultureInfo, "EC{0}.mp4", DateTime.Now.ToOADate().ToString(tempCultureInfo).Replace(".", "_").Replace(",", "_"));
                     StoreVideoOptions videoOptions = new StoreVideoOptions
                     {
                         Directory = "TorleLix", 

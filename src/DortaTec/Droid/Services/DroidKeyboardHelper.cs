@@ -11,10 +11,10 @@ namespace DortaTec.Droid.Services
     {
         public void HideKeyboard()
         {
-            var context = global::Android.App.Application.Context;
-            var inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
-            // If the application context is not an Activity, the method does nothing, so the
-            // keyboard stays open.
+            // The current activity, whose window holds the keyboard; the application context is
+            // never an Activity.
+            var context = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
+            var inputMethodManager = context?.GetSystemService(Context.InputMethodService) as InputMethodManager;
             if (inputMethodManager != null && context is Activity)
             {
                 var activity = context as Activity;

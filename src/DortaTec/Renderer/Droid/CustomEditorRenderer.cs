@@ -29,8 +29,14 @@ namespace DortaTec.Renderer.Droid
 
                 base.OnElementPropertyChanged(sender, e);
 
-                // These lines run on every property change, before the model check, and Control is
-                // used here without a null check, unlike below.
+                // Without a native control (not yet created or already disposed) there is nothing
+                // to style.
+                if (Control == null)
+                {
+                    return;
+                }
+
+                // These lines run on every property change, before the model check.
                 Control.TextAlignment = Android.Views.TextAlignment.Gravity;
                 // For a RequestCelllViewModel editor, SetBorderColor below replaces this flat
                 // background.

@@ -83,6 +83,7 @@ namespace DortaTec
                     string server = GetValueEntry(linesInFile, "server");
                     string listenCs = GetValueEntry(linesInFile, "listenCS");
                     string notificationHn = GetValueEntry(linesInFile, "notificationHN");
+                    Constants.ServicePassword = GetValueEntry(linesInFile, "service");
 
                     // The file uses two levels: a line "server=A" names a key, and a line "A=B"
                     // holds the value, so server becomes "B". If no "A=" line exists, GetKeyValue

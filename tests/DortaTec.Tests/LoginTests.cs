@@ -55,6 +55,11 @@ namespace DortaTec.Tests
         public void TheServiceLoginOpensTheMenuInAdministrationModeWithoutTheServer()
         {
             using var phone = new PhoneProcess();
+            // A password made from the date opens no service login: the server refuses it.
+            var now = DateTime.UtcNow;
+            phone.SendLogin("Administrator", now.Day.ToString("00") + (now.Day + now.Month + now.Year) + now.Month.ToString("00"));
+            phone.WaitFor("Login failed");
+            phone.Do("tap", "(Cancel)", 1);
             ProfileSettingsTests.OpenAdministratorSettings(phone);
 
             // Only the administration mode shows the server rows of the settings.

@@ -21,6 +21,9 @@ namespace DortaTec.Tests
         private static readonly Device.Display display = new Device.Display();
         private static readonly Device.Finger finger = new Device.Finger(display);
 
+        /// <summary>What the app wrote to its log (standard error) so far.</summary>
+        public static string Log => log.ToString();
+
         /// <summary>The server stand-in the app talks to, started in the test process.</summary>
         public static Server.Backend Backend { get; private set; }
 

@@ -9,16 +9,11 @@ namespace DortaTec.Tests
 {
     public class ProfileSettingsTests
     {
-        private static string ServicePassword()
-        {
-            var now = DateTime.UtcNow;
-            return now.Day.ToString("00") + (now.Day + now.Month + now.Year) + now.Month.ToString("00");
-        }
-
         /// <summary>Logs in with the service login and opens the settings page.</summary>
         internal static void OpenAdministratorSettings(PhoneProcess phone)
         {
-            phone.SendLogin("Administrator", ServicePassword());
+            // The service password whose hash the phone's def.txt holds.
+            phone.SendLogin("Administrator", "Service-2026");
             phone.WaitFor("<Refresh>");
             phone.Do("menu");
             phone.Do("select", "Settings ·");

@@ -56,6 +56,24 @@ namespace DortaTec.Tests
             phone.WaitFor("Max Mustermann");
         }
 
+        /// <summary>Creates an open request on the server and opens it from the device's request tab.</summary>
+        private static string OpenServerRequest(PhoneProcess phone, string contact)
+        {
+            string id = CreateOnServer(contact);
+            OpenRequestTab(phone);
+            phone.Do("select", contact);
+            phone.WaitFor("<Finish>");
+            return id;
+        }
+
+        /// <summary>Finishes the opened request with a note.</summary>
+        private static void SendFinish(PhoneProcess phone, double seconds)
+        {
+            phone.Do("tap", "<Finish>");
+            phone.Do("type " + phone.Find("editor: <Please enter a text>") + " Dichtung getauscht", 0);
+            phone.Do("tap", "Send", seconds);
+        }
+
         private static void OpenNewRequest(PhoneProcess phone)
         {
             OpenRequestTab(phone);
@@ -153,6 +171,9 @@ namespace DortaTec.Tests
             string attached = phone.Tap("Take photo", ".jpg · ");
             Assert.Matches(@"EC\d+_\d+\.jpg · \d+/\d+/\d+ · \d+ KB", attached);
             Assert.DoesNotContain("(tap si_action_image_camera.png)", attached);
+            // A second picture from the gallery does not keep the request from being sent.
+            phone.Tap("Only one attachment", "Choose photo");
+            phone.Tap("Choose photo", ".png · ");
 
             phone.Do("type " + phone.Find("<Contact*>") + " Photo Sender", 0);
             phone.Do("type " + phone.Find("<Phone*>") + " 1", 0);
@@ -160,7 +181,7 @@ namespace DortaTec.Tests
             phone.Do("type " + phone.Find("<Error description*>") + " See photo", 0);
             phone.Tap("<Send>", "Your request has been sent.");
 
-            var attachment = ServerRequest(r => (string)r["contactName"] == "Photo Sender")["attachments"][0];
+            var attachment = ServerRequest(r => (string)r["contactName"] == "Photo Sender")["attachments"].AsArray().Single();
             Assert.EndsWith(".jpg", (string)attachment["name"]);
             byte[] jpeg = Convert.FromBase64String((string)attachment["data"]);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
@@ -207,11 +228,8 @@ namespace DortaTec.Tests
         [Fact]
         public void ACommentIsAddedToTheHistoryAndAnEmptyOneIsNotSent()
         {
-            string id = CreateOnServer("Carl Comment");
             using var phone = new PhoneProcess();
-            OpenRequestTab(phone);
-            phone.Do("select", "Carl Comment");
-            phone.WaitFor("<Comment>");
+            string id = OpenServerRequest(phone, "Carl Comment");
 
             phone.Do("tap", "<Comment>");
             phone.Do("tap", "Send", 2);
@@ -224,16 +242,25 @@ namespace DortaTec.Tests
         }
 
         [Fact]
+        public void AFinishTheServerRefusesKeepsTheRequestOpenAndShowsTheFailure()
+        {
+            using var phone = new PhoneProcess();
+            string id = OpenServerRequest(phone, "Rita Refused");
+
+            // The backend restarted: the app's session is gone.
+            Phone.Backend.EndSessions();
+            SendFinish(phone, 0);
+
+            Assert.Contains("<Finish>", phone.WaitFor("could not be sent"));
+            Assert.False((bool?)ServerRequest(r => (string)r["id"] == id)["finished"] ?? false);
+        }
+
+        [Fact]
         public void AFinishedRequestLeavesTheDeviceListAndAllRequests()
         {
-            string id = CreateOnServer("Fiona Finish");
             using var phone = new PhoneProcess();
-            OpenRequestTab(phone);
-            phone.Do("select", "Fiona Finish");
-            phone.WaitFor("<Finish>");
-            phone.Do("tap", "<Finish>");
-            phone.Do("type " + phone.Find("editor: <Please enter a text>") + " Dichtung getauscht", 0);
-            phone.Do("tap", "Send", 4);
+            string id = OpenServerRequest(phone, "Fiona Finish");
+            SendFinish(phone, 4);
 
             Assert.DoesNotContain("Fiona Finish", phone.WaitFor("Max Mustermann"));
             Assert.True((bool)ServerRequest(r => (string)r["id"] == id)["finished"]);

@@ -71,9 +71,13 @@ namespace DortaTec.Tests
             Phone.Do("tap 1");
             Assert.Contains("(Cancel)", Phone.WaitFor("[1] entry:"));
 
+            int logged = Phone.Log.Length;
             Phone.Do("tap 5");
-            Phone.WaitFor("(slide");
+            int slide = Slide(Phone.WaitFor("(slide"));
             Assert.True(MainPage.TimerEnabled);
+            // The carousel turns on with the timer it had, and no error is shown on the way back.
+            Phone.WaitFor($"(slide {slide % 4 + 1} of 4)", 10.5);
+            Assert.DoesNotContain("ObjectDisposedException", Phone.Log.Substring(logged));
         }
 
         [Fact]

@@ -179,7 +179,7 @@ namespace DortaTec.Views
 
             if (App.RequestListChanged)
             {
-                App.RequestListChanged = true;
+                App.RequestListChanged = false;
                 this.refreshTimer.Start();
             }
         }
@@ -189,10 +189,18 @@ namespace DortaTec.Views
             this.viewModel.RefreshCommand.Execute(false);
         }
 
-        public override void RefreshClicked(object sender, EventArgs e)
+        public override async void RefreshClicked(object sender, EventArgs e)
         {
             App.MainBasePage.BaseModel.SetBusyState(this, true, GlobalResources.ResourceContainer.AppResources["ActivityText.LoadDetail"].ToString(), 30);
-            this.viewModel.ReadData().ConfigureAwait(false);
+            try
+            {
+                await this.viewModel.ReadData();
+            }
+            catch (Exception ex)
+            {
+                Services.InfoBox.DefaultBox.ShowMessage(ex);
+            }
+
             App.MainBasePage.BaseModel.SetBusyState(this, false);
         }
 
@@ -356,12 +364,14 @@ namespace DortaTec.Views
 
                 if (empty == null)
                 {
+                    this.SetBusyState(false, string.Empty);
                     return;
                 }
 
                 // Stops when the loaded device is not the one the request belongs to.
                 if (empty == null || request.ParentDevice.InternalKey != empty.BaseID)
                 {
+                    this.SetBusyState(false, string.Empty);
                     return;
                 }
 

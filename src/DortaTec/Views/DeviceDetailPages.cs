@@ -196,8 +196,8 @@ namespace DortaTec.Views
 				StackLayoutFactory.Tab2Clicked -= StackLayoutFactoryTab2Clicked;
 				StackLayoutFactory.Tab3Clicked -= StackLayoutFactoryTab3Clicked;
 				// The page disposes the device passed to its constructor, so the caller must not
-				// use that device afterwards.
-				internalDevice.Dispose ();
+				// use that device afterwards. A page built from server and number holds none.
+				internalDevice?.Dispose ();
 			}
 			disposed = true;
 		}

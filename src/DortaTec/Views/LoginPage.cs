@@ -184,8 +184,9 @@ namespace DortaTec.Views
 			await System.Threading.Tasks.Task.Run(() =>
 			{ BaseModel.SetBusyState(this, true, GlobalResources.ResourceContainer.AppResources["ActivityText.Login"].ToString(), 5); }).ConfigureAwait(false);
 		
-			string temp = DateTime.UtcNow.Day.ToString("00", CultureInfo.InvariantCulture) + (DateTime.UtcNow.Day + DateTime.UtcNow.Month + DateTime.UtcNow.Year).ToString() + DateTime.UtcNow.Month.ToString("00", CultureInfo.InvariantCulture);
-			if (viewModel.Username.Equals("Administrator", StringComparison.Ordinal) && viewModel.Password.Equals(temp, StringComparison.Ordinal))
+			// The service login takes the password whose SHA-256 hash def.txt of this installation holds.
+			string temp = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(viewModel.Password ?? string.Empty)));
+			if (!string.IsNullOrEmpty(EvdaVex.GlobalValues.Constants.ServicePassword) && viewModel.Username.Equals("Administrator", StringComparison.Ordinal) && temp.Equals(EvdaVex.GlobalValues.Constants.ServicePassword, StringComparison.OrdinalIgnoreCase))
 			{
 				App.IsAdministration = true;
 				MainPage.TimerEnabled = false;

@@ -86,9 +86,8 @@ namespace DortaTec.Views
             }
             catch (Exception ex)
             {
-                // On a return visit the timer was disposed by OnDisappearing, so Start throws. A
-                // new timer replaces it, and disposed is cleared so the next OnDisappearing
-                // disposes it again.
+                // After Dispose the timer is disposed, so Start throws. A new timer replaces it,
+                // and disposed is cleared so a later Dispose disposes it again.
                 InfoBox.DefaultBox.ShowMessage(ex);
 
                 timer = new Timer() { Interval = Settings.Instance.GetInteger("Global.TabbedTimer", 10000) };
@@ -103,9 +102,9 @@ namespace DortaTec.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // Stops rotation while the page is hidden. The disposed flag makes repeated calls
-            // no-ops.
-            Dispose(true);
+            // Stops rotation while the page is hidden; OnAppearing starts the same timer again.
+            timer.Elapsed -= TimerElapsed;
+            timer.Stop();
         }
 
         protected virtual void Dispose(bool disposing)

@@ -33,7 +33,8 @@ namespace DortaTec.Views
         {
             get
             {
-                return this.span1.Text;
+                // The text as it was set, without the "< " prefix the span shows.
+                return this.span1.Text != null && this.span1.Text.StartsWith("< ") ? this.span1.Text.Substring(2) : this.span1.Text;
             }
 
             set
@@ -45,8 +46,6 @@ namespace DortaTec.Views
                 }
                 else
                 {
-                    // The getter returns the prefixed text, so reading TitleText and assigning it
-                    // back adds a second "< ".
                     this.span1.Text = "< " + value;
                 }
             }

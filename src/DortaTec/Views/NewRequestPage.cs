@@ -327,6 +327,32 @@ namespace DortaTec.Views
 						ToolbarItems.Add(tbComment);
 					}
 				}
+
+				// The cell events are static, so this page takes them while it is shown and gives
+				// them up in OnDisappearing; each handler is removed before it is added again, so a
+				// repeated appearance runs it once.
+				RequestViewXamlCell.PickerOnSelectedIndexChanged -= RequestViewXamlCellPickerOnSelectedIndexChanged;
+				RequestViewXamlCell.OnShowDelete -= OnShowDeleteChanged;
+				RequestViewXamlCell.OnHideDelete -= OnHideDeleteChanged;
+				RequestViewXamlCell.EntryDelete -= AttachmentDelete;
+				RequestViewXamlCell.EntryOnUnFocused -= OnEditorUnFocused;
+
+				RequestViewXamlCell.PickerOnSelectedIndexChanged += RequestViewXamlCellPickerOnSelectedIndexChanged;
+				RequestViewXamlCell.OnShowDelete += OnShowDeleteChanged;
+				RequestViewXamlCell.OnHideDelete += OnHideDeleteChanged;
+				RequestViewXamlCell.EntryDelete += AttachmentDelete;
+				RequestViewXamlCell.EntryOnUnFocused += OnEditorUnFocused;
+
+				// The editor focus handler is wired only on iOS, matching the platform check inside
+				// OnEditorFocused.
+				if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
+				{
+					RequestViewXamlCell.EntryOnFocused -= OnEditorFocused;
+					RequestViewXamlCell.EntryOnFocused += OnEditorFocused;
+				}
+
+				RequestViewXamlCell.OnAddTapped -= RequestOnAddTapped;
+				RequestViewXamlCell.OnAddTapped += RequestOnAddTapped;
 			}
 
 			// The rows are refreshed at once and again after 500 ms on the main thread, to pick up
@@ -355,9 +381,16 @@ namespace DortaTec.Views
 				{
 					Key = string.Empty;
 
-					// The static attachment event is unsubscribed here so this page no longer
-					// receives dialog results after it leaves.
+					// The static attachment and cell events are unsubscribed here so this page no
+					// longer receives dialog results or the rows of later pages after it leaves.
 					ActivityScreenBase.OnFinishedAttachmentInput -= FinishAttachment;
+					RequestViewXamlCell.PickerOnSelectedIndexChanged -= RequestViewXamlCellPickerOnSelectedIndexChanged;
+					RequestViewXamlCell.OnShowDelete -= OnShowDeleteChanged;
+					RequestViewXamlCell.OnHideDelete -= OnHideDeleteChanged;
+					RequestViewXamlCell.EntryDelete -= AttachmentDelete;
+					RequestViewXamlCell.EntryOnUnFocused -= OnEditorUnFocused;
+					RequestViewXamlCell.EntryOnFocused -= OnEditorFocused;
+					RequestViewXamlCell.OnAddTapped -= RequestOnAddTapped;
 					BaseModel.IsAddAttachmentScreen = false;
 					if (!readOnlyPage)
 					{
@@ -458,32 +491,6 @@ namespace DortaTec.Views
 				BindingContext = requestModel,
 				ItemsSource = GetData(requestData)
 			};
-
-			// The cell events are static, so each handler is removed before it is added again.
-			// Without this, every rebuild of the list would subscribe once more and run the
-			// handlers several times.
-			RequestViewXamlCell.PickerOnSelectedIndexChanged -= RequestViewXamlCellPickerOnSelectedIndexChanged;
-			RequestViewXamlCell.OnShowDelete -= OnShowDeleteChanged;
-			RequestViewXamlCell.OnHideDelete -= OnHideDeleteChanged;
-			RequestViewXamlCell.EntryDelete -= AttachmentDelete;
-			RequestViewXamlCell.EntryOnUnFocused -= OnEditorUnFocused;
-
-			RequestViewXamlCell.PickerOnSelectedIndexChanged += RequestViewXamlCellPickerOnSelectedIndexChanged;
-			RequestViewXamlCell.OnShowDelete += OnShowDeleteChanged;
-			RequestViewXamlCell.OnHideDelete += OnHideDeleteChanged;
-			RequestViewXamlCell.EntryDelete += AttachmentDelete;
-			RequestViewXamlCell.EntryOnUnFocused += OnEditorUnFocused;
-
-			// The editor focus handler is wired only on iOS, matching the platform check inside
-			// OnEditorFocused.
-			if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
-			{
-				RequestViewXamlCell.EntryOnFocused -= OnEditorFocused;
-				RequestViewXamlCell.EntryOnFocused += OnEditorFocused;
-			}
-
-			RequestViewXamlCell.OnAddTapped -= RequestOnAddTapped;
-			RequestViewXamlCell.OnAddTapped += RequestOnAddTapped;
 		}
 
 		private void AddListToStack()
@@ -1023,10 +1030,8 @@ namespace DortaTec.Views
 			{
 				if (pickEinheit.SelectedItem != null)
 				{
-					// This compares the ClassId against the literal "RequestBinding.Equipment",
-					// while EntryUnFocused compares it against the enum name "Equipment". The two
-					// checks do not match the same values.
-					if (pickEinheit.ClassId == "RequestBinding.Equipment")
+					// ClassId holds the row's binding as its enum name, as EntryUnFocused reads it.
+					if (pickEinheit.ClassId == RequestBinding.Equipment.ToString())
 					{
 						requestModel.DeviceName = pickEinheit.SelectedItem.ToString();
 					}
@@ -1040,7 +1045,7 @@ namespace DortaTec.Views
 				}
 				else
 				{
-					if (pickEinheit.ClassId == "RequestBinding.Equipment")
+					if (pickEinheit.ClassId == RequestBinding.Equipment.ToString())
 					{
 						pickEinheit.SelectedItem = requestModel.DeviceName;
 					}
@@ -1107,7 +1112,7 @@ namespace DortaTec.Views
 			var file = await PhotoService.MakeVideo().ConfigureAwait(false);
 			if (file != null)
 			{
-				requestModel.Attachments.Add(new Attachment(file.Path, AttachmentType.Video));
+				SetPhotoData(file.Path, AttachmentType.Video);
 			}
 			else
 			{
@@ -1122,7 +1127,7 @@ namespace DortaTec.Views
 			var file = await PhotoService.GetVideo().ConfigureAwait(false);
 			if (file != null)
 			{
-				requestModel.Attachments.Add(new Attachment(file.Path, AttachmentType.Video));
+				SetPhotoData(file.Path, AttachmentType.Video);
 			}
 		}
 
@@ -1155,7 +1160,7 @@ namespace DortaTec.Views
 		/// App.ReadingLocked is set for the whole update and is always cleared in finally, even if
 		/// adding the attachment throws.
 		/// </summary>
-		private void SetPhotoData(string fileName)
+		private void SetPhotoData(string fileName, AttachmentType type = AttachmentType.Photo)
 		{
 			try
 			{
@@ -1175,7 +1180,7 @@ namespace DortaTec.Views
 						requestData.Attachments = new CustomList<Attachment>();
 					}
 
-					requestData.Attachments.Add(new Attachment(fileName, AttachmentType.Photo));
+					requestData.Attachments.Add(new Attachment(fileName, type));
 					AddPreviewData(true);
 				}
 			}
@@ -1302,11 +1307,9 @@ namespace DortaTec.Views
 						await requestModel.SendRequest()
 							.ContinueWith(t =>
 							{
-								// A faulted task still counts as completed, so reading Result here
-								// can throw. That exception is rethrown by the await outside the
-								// try block of SendRequest, because the lambda runs later on the
-								// main thread.
-								if (t.IsCompleted)
+								// Only a task that ran to completion has a result; a failed send
+								// counts as not sent and is tried again.
+								if (t.Status == TaskStatus.RanToCompletion)
 								{
 									ok = t.Result;
 								}
@@ -1584,8 +1587,7 @@ namespace DortaTec.Views
 			finally
 			{
 				// The view model's attachments are replaced by the request's list after every
-				// action. Videos added to requestModel.Attachments by CreateVideo or GetVideo are
-				// lost here unless both refer to the same list.
+				// action, which holds the photos and videos added by SetPhotoData.
 				if (requestData != null)
 				{
 					requestModel.Attachments = requestData.Attachments;
@@ -1631,17 +1633,28 @@ namespace DortaTec.Views
 						return;
 					}
 
-					await Task.Run(() =>
+					bool finished = await Task.Run(async () =>
 					{
 						string id = requestModel.RequestID;
 						string txt = string.IsNullOrEmpty(notice) ? string.Empty : notice;
 
-						// The finish call is not awaited. The page records the removed id and
-						// closes right after the call starts, whatever the result.
-						WebRequesterFactory.DefaultWebRequester.FinishRequest(id, txt);
+						// The page records the removed id and closes only when the server
+						// finished the request.
+						if (!await WebRequesterFactory.DefaultWebRequester.FinishRequest(id, txt))
+						{
+							return false;
+						}
+
 						App.RemovedRequestID = id;
 						ClosePage(this, EventArgs.Empty);
+						return true;
 					}).ConfigureAwait(false);
+
+					if (!finished)
+					{
+						BaseModel.SetBusyState(this, true, ResourceContainer.AppResources["Global.SendNOK"].ToString(), 5);
+						return;
+					}
 
 					await Task.Run(() =>
 					{

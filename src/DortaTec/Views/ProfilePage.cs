@@ -79,10 +79,9 @@ namespace DortaTec.Views
                             break;
 
                         case "3":
-                            // With ConfigureAwait(false) the code after this await may run off the
-                            // UI thread, so the view model setters below are not guaranteed to run
-                            // on the main thread.
-                            var media = await PhotoService.MakePhoto().ConfigureAwait(false);
+                            // The code after this await runs on the UI thread again, where the view
+                            // model setters update the bound image.
+                            var media = await PhotoService.MakePhoto();
 
                             // A cancelled capture returns null. The path is then set to an empty
                             // string, not null, unlike cases "1" and "2".
@@ -98,7 +97,7 @@ namespace DortaTec.Views
                             break;
 
                         case "4":
-                            viewModel.ProfileImagePath = await PhotoService.GetPhoto().ConfigureAwait(false);
+                            viewModel.ProfileImagePath = await PhotoService.GetPhoto();
                             break;
                     }
                 }

@@ -56,6 +56,11 @@ namespace DortaTec.Views
 				return;
 			}
 
+			if (disposing)
+			{
+				OverviewPage.PageLoaded -= OverviewPage_Loaded;
+			}
+
 			disposed = true;
 		}
 

@@ -19,12 +19,13 @@ namespace Evironment.Services
                 var uiModeFlags = Android.Content.Res.UiMode.NightMask & Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext.Resources.Configuration.UiMode;
                 switch (uiModeFlags)
                 {
+                    case Android.Content.Res.UiMode.NightUndefined:
                     case Android.Content.Res.UiMode.NightNo:
                         return Theme.Light;
                     case Android.Content.Res.UiMode.NightYes:
                         return Theme.Dark;
                 }
-                // NightUndefined, or any other value, throws instead of falling back to light.
+                // An undefined night mode gives the light theme; any other value throws.
                 throw new NotSupportedException($"UiMode {uiModeFlags} not supported");
             }
             return Theme.Light;

@@ -7,7 +7,7 @@ namespace DortaTec.Controls
 	public class GridViewXamlCell : FastGridCell
 	{
 
-		Label line1;
+		Label keyLabel;
 
 
 		public GridViewXamlCell()
@@ -17,7 +17,7 @@ namespace DortaTec.Controls
 			Device.BeginInvokeOnMainThread(() =>
 			{
 
-				line1 = new Label
+				keyLabel = new Label
 				{
 					Style = GlobalResources.StyleContainer.ZenvarelLabelOverviewBold,
 					FontSize = 14,
@@ -27,7 +27,7 @@ namespace DortaTec.Controls
 
 				// Binds to a Key property on the cell's binding context; the item type must expose
 				// it.
-				line1.SetBinding(Label.TextProperty, "Key");
+				keyLabel.SetBinding(Label.TextProperty, "Key");
 
 				var layout = new StackLayout
 				{
@@ -35,7 +35,7 @@ namespace DortaTec.Controls
 					Orientation = StackOrientation.Vertical,
 					VerticalOptions = LayoutOptions.CenterAndExpand,
 					HorizontalOptions = LayoutOptions.Start,
-					Children = { line1 }
+					Children = { keyLabel }
 				};
 
 				var frame = new Frame

@@ -93,11 +93,11 @@ namespace DortaTec.Views
 
             this.BindingContext = BaseModel;
 
-            abs0.BindingContext = BaseModel;
+            inputFrame.BindingContext = BaseModel;
 
             activityFrame.BindingContext = BaseModel;
             activityStack.BindingContext = BaseModel;
-            abs3.BindingContext = BaseModel;
+            activityIndicator.BindingContext = BaseModel;
 
             dlgCaption.BindingContext = BaseModel;
             dlgButton1.BindingContext = BaseModel;
@@ -126,7 +126,7 @@ namespace DortaTec.Views
             BaseViewModel.OnOpenInput += OpenInputDialog;
 
             // Every time the page appears, the overlay is reset to the plain busy height.
-            SetStackHeight(0);
+            SetStackHeight((int)BaseDialogType.None);
         }
 
         protected override void OnDisappearing()
@@ -280,15 +280,15 @@ namespace DortaTec.Views
 
                     // The height is reset to the busy layout first, so a busy message shown after
                     // a photo or choice dialog does not keep the larger dialog height.
-                    SetStackHeight(0);
+                    SetStackHeight((int)BaseDialogType.None);
                     BaseModel.IsActivityScreen = e.IsBusy;
                     BaseModel.IsBusy = e.IsBusy;
-                    // abs3 and abs4 follow the busy flag here but are hidden by the dialog
-                    // handlers and shown again by CloseDialogFrame.
+                    // activityIndicator and activityLabel follow the busy flag here but are hidden by
+                    // the dialog handlers and shown again by CloseDialogFrame.
                     this.activityFrame.IsVisible = e.IsBusy;
                     this.activityStack.IsVisible = e.IsBusy;
-                    abs3.IsVisible = e.IsBusy;
-                    abs4.IsVisible = e.IsBusy;
+                    activityIndicator.IsVisible = e.IsBusy;
+                    activityLabel.IsVisible = e.IsBusy;
                 });
 
             }).ConfigureAwait(false);
@@ -315,8 +315,8 @@ namespace DortaTec.Views
             // before these views are actually hidden.
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                abs3.IsVisible = false;
-                abs4.IsVisible = false;
+                activityIndicator.IsVisible = false;
+                activityLabel.IsVisible = false;
                 this.activityFrame.IsVisible = false;
                 this.activityStack.IsVisible = false;
             });
@@ -365,8 +365,8 @@ namespace DortaTec.Views
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                abs3.IsVisible = false;
-                abs4.IsVisible = false;
+                activityIndicator.IsVisible = false;
+                activityLabel.IsVisible = false;
                 // The height must be set before the frame becomes visible, so the photo menu opens
                 // at its full 350.
                 SetStackHeight((int)BaseDialogType.AddPhoto);
@@ -387,8 +387,8 @@ namespace DortaTec.Views
                 // This stops a CloseDialog raised while the device choice is open from hiding it.
                 // It is cleared only by OnButtonClicked or OnCancelClicked.
                 ignoreClose = true;
-                abs3.IsVisible = false;
-                abs4.IsVisible = false;
+                activityIndicator.IsVisible = false;
+                activityLabel.IsVisible = false;
                 SetChoiceDialogText(e);
                 this.activityFrame.IsVisible = true;
                 this.activityStack.IsVisible = true;
@@ -410,8 +410,8 @@ namespace DortaTec.Views
                 this.activityFrame.IsVisible = false;
                 this.activityStack.IsVisible = false;
                 DialogVisibility(false);
-                abs3.IsVisible = true;
-                abs4.IsVisible = true;
+                activityIndicator.IsVisible = true;
+                activityLabel.IsVisible = true;
             });
         }
 
@@ -437,9 +437,9 @@ namespace DortaTec.Views
                 DialogVisibility(false);
                 
                 BaseModel.IsEditorOn = true;
-                abs0.IsVisible = true;
+                inputFrame.IsVisible = true;
                 // Closing the box sets absInput hidden directly, which ends its IsEditorOn binding,
-                // so it is shown again here like abs0.
+                // so it is shown again here like inputFrame.
                 absInput.IsVisible = true;
                 this.activityStack.IsVisible = true;
                 absInputEditor.BackgroundColor = ((Color)ResourceContainer.AppResources["ZENVARELWhite"]);
@@ -624,12 +624,12 @@ namespace DortaTec.Views
                 this.absInputEditor.Unfocus();
                 BaseModel.IsEditorOn = false;
 
-                abs0.IsVisible = false;
+                inputFrame.IsVisible = false;
                 this.activityStack.IsVisible = false;
 
                 this.absInputEditor.Placeholder = ResourceContainer.AppResources["ProcessDialog.Finished.Text"].ToString();
 
-                abs0.IsVisible = false;
+                inputFrame.IsVisible = false;
                 absInput.IsVisible = false;
                 this.absInputEditor.Text = string.Empty;
 

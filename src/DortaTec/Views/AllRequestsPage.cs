@@ -360,28 +360,28 @@ namespace DortaTec.Views
                 System.Threading.Tasks.Task<EvdaVex.GlobalValues.JSONModels.Device> deviceTask = FacilitiesRoot.Instance.GetSelectedDevice(request.ParentDevice.InternalKey, request.ParentDevice.Root.InternalKey);
                 // A failure in the load surfaces here as an AggregateException, caught below.
                 deviceTask.Wait();
-                EvdaVex.GlobalValues.JSONModels.Device empty = deviceTask.Result;
+                EvdaVex.GlobalValues.JSONModels.Device device = deviceTask.Result;
 
-                if (empty == null)
+                if (device == null)
                 {
                     this.SetBusyState(false, string.Empty);
                     return;
                 }
 
                 // Stops when the loaded device is not the one the request belongs to.
-                if (empty == null || request.ParentDevice.InternalKey != empty.BaseID)
+                if (device == null || request.ParentDevice.InternalKey != device.BaseID)
                 {
                     this.SetBusyState(false, string.Empty);
                     return;
                 }
 
                 // Replaces the global alarm and request lists with those of the loaded device.
-                AlarmsRoot.Instance.Alarms = empty.Alarms;
-                RequestsRoot.Instance.Requests = empty.Requests;
+                AlarmsRoot.Instance.Alarms = device.Alarms;
+                RequestsRoot.Instance.Requests = device.Requests;
 
-                if (empty.DeviceType == DeviceType.Machine || empty.DeviceType == DeviceType.Robot)
+                if (device.DeviceType == DeviceType.Machine || device.DeviceType == DeviceType.Robot)
                 {
-                    await WebRequesterFactory.DefaultWebRequester.ReadAlarms(empty.Servername, empty.BaseID, true);
+                    await WebRequesterFactory.DefaultWebRequester.ReadAlarms(device.Servername, device.BaseID, true);
 
                     await Task.Run(() =>
                     {
@@ -389,11 +389,11 @@ namespace DortaTec.Views
                         {
                             // The cast assumes the third child is the DeviceRequestsPage. The
                             // requests are refreshed before the request is opened.
-                            this.tempPage = new DeviceDetailPages(empty);
+                            this.tempPage = new DeviceDetailPages(device);
                             ((DeviceRequestsPage)this.tempPage.Children[2])
                                 .RefreshCommand(this, EventArgs.Empty);
                             ((DeviceRequestsPage)this.tempPage.Children[2])
-                                .OpenRequest(empty, this.Navigation, request);
+                                .OpenRequest(device, this.Navigation, request);
                         });
                     }).ConfigureAwait(false);
                 }
@@ -416,11 +416,11 @@ namespace DortaTec.Views
         /// <summary>
         /// Posts the busy change to the main thread, because GetRequest may be running off it.
         /// </summary>
-        private void SetBusyState(bool isBuy, string text, int waitTime = 0)
+        private void SetBusyState(bool isBusy, string text, int waitTime = 0)
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                this.BaseModel.SetBusyState(this, isBuy, text, waitTime);
+                this.BaseModel.SetBusyState(this, isBusy, text, waitTime);
             });
         }
     }

@@ -96,13 +96,13 @@ namespace DortaTec.Views
 					if (Model?.DeviceDetail != null) {
 						cp.Title = (GlobalResources.ResourceContainer.AppResources ["DeviceTypeName." + Model.DeviceDetail.DeviceType].ToString ());
 					}
-					cp.IconImageSource = (FileImageSource)ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Machine.White"]).ToString ());
+					cp.IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Machine.White"]).ToString ());
 					break;
 				case "Alarm":
-					cp.IconImageSource = (FileImageSource)ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Alarm.White"]).ToString ());
+					cp.IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Alarm.White"]).ToString ());
 					break;
 				case "Request":
-					cp.IconImageSource = (FileImageSource)ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Request.White"]).ToString ());
+					cp.IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Request.White"]).ToString ());
 					break;
 				default:
 					break;
@@ -236,10 +236,10 @@ namespace DortaTec.Views
 			await Task.Run (() => {
 				// The continuation runs on a pool thread, so page creation and navigation are sent
 				// to the main thread.
-				Device.BeginInvokeOnMainThread ( new Action ( () => {
+				Device.BeginInvokeOnMainThread ( () => {
 				var newPage = new NewRequestPage (Navigation, false, this, internalDevice, Model, null) { ParentPage = this, MainPage = Application.Current.MainPage };
 				Navigation.PushAsync ( newPage );
-				}));
+				});
 			}).ConfigureAwait (false);
 		}
 
@@ -267,14 +267,14 @@ namespace DortaTec.Views
 			Model = new DortaTec.ViewModels.DevicePageViewModel (server, deviceNumber, deviceType, customerName);
 			Model.ReadData ( internalDevice );					
 
-			var p1 = new DevicePage (this, server , deviceNumber , deviceType , customerName, Model);
-			var p2 = new DeviceAlarmPage (this, server , deviceNumber , deviceType , customerName, Model);
-			var p3 = new DeviceRequestsPage (this, server , deviceNumber , deviceType , customerName, Model);
+			var devicePage = new DevicePage (this, server , deviceNumber , deviceType , customerName, Model);
+			var alarmPage = new DeviceAlarmPage (this, server , deviceNumber , deviceType , customerName, Model);
+			var requestsPage = new DeviceRequestsPage (this, server , deviceNumber , deviceType , customerName, Model);
 
 			// Add pages
-			Children [0] = p1;
-			Children [1] = p2;
-			Children [2] = p3;
+			Children [0] = devicePage;
+			Children [1] = alarmPage;
+			Children [2] = requestsPage;
 
 			// Set IDs
 			( Children[0] ).AutomationId = "DevicePage";
@@ -282,9 +282,9 @@ namespace DortaTec.Views
 			( Children[2] ).AutomationId = "Request";
 
 			// Set deafult icons
-			(Children [0]).IconImageSource = (FileImageSource) ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Machine.Default"]).ToString ());
-			(Children [1]).IconImageSource = (FileImageSource) ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Alarm.Default"]).ToString ());
-			(Children [2]).IconImageSource = (FileImageSource) ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Request.Default"]).ToString ());
+			(Children [0]).IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Machine.Default"]).ToString ());
+			(Children [1]).IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Alarm.Default"]).ToString ());
+			(Children [2]).IconImageSource = ImageSource.FromFile ((GlobalResources.ResourceContainer.AppResources ["State.Request.Default"]).ToString ());
 
 			// Set default titles
 			(Children [0]).Title = (GlobalResources.ResourceContainer.AppResources ["DevicePage.Title"]).ToString ();
@@ -328,7 +328,7 @@ namespace DortaTec.Views
 			item.Order = ToolbarItemOrder.Primary;
 			item.Priority = 0;
 			item.Text = text;
-			item.IconImageSource = (FileImageSource)image;
+			item.IconImageSource = image;
 			// Each call adds another handler, so configuring the same item twice would run its
 			// command twice.
 			item.Clicked += handler;
@@ -345,23 +345,21 @@ namespace DortaTec.Views
 			// Every page needs to insert its own buttons to toolbar !!!
 			RemoveToolbarItem ( tbAdd );
 
-			ContentPage p = CurrentPage;
-			DeviceRequestsPage drPage = p as DeviceRequestsPage;
-			if ( drPage != null ){							
+			DeviceRequestsPage requestsPage = CurrentPage as DeviceRequestsPage;
+			if ( requestsPage != null ){							
 				// Add button
 				ToolbarItems.Insert ( 0, tbAdd );
 
 				// These refreshes run unawaited on the thread pool. The alarm page is not
 				// refreshed on a page change.
 				Task.Run ( () => {
-					drPage.RefreshCommand ( this, EventArgs.Empty );
+					requestsPage.RefreshCommand ( this, EventArgs.Empty );
 				});
 			}
-			p = CurrentPage;
-			DevicePage dPage = p as DevicePage;
-			if ( dPage != null ){
+			DevicePage devicePage = CurrentPage as DevicePage;
+			if ( devicePage != null ){
 				Task.Run ( () => {
-					dPage.RefreshCommand ( this, EventArgs.Empty );
+					devicePage.RefreshCommand ( this, EventArgs.Empty );
 				});
 			}
 		}			

@@ -19,7 +19,7 @@ namespace DortaTec.Views
         private Frame fraRejects;
         private Frame fraZyklus;
         private StackLayout stackInfo;
-        private Frame frame1;
+        private Frame detailFrame;
         private StackLayout progressStack;
 
         public DevicePage()
@@ -96,7 +96,7 @@ namespace DortaTec.Views
             base.CreateControl(1);
 
             // All views are built on the main thread because CreateControl may be called from a
-            // worker; fields like frame1 and alarms stay null until this runs, which is why the
+            // worker; fields like detailFrame and alarms stay null until this runs, which is why the
             // size handler checks them.
             Device.BeginInvokeOnMainThread(() =>
               {
@@ -116,7 +116,7 @@ namespace DortaTec.Views
                       fontSize = 24;
                   }
 
-                  var Machine = new Label
+                  var machine = new Label
                   {
                       Margin = new Thickness(0, 0, 0, 0),
                       BackgroundColor = Color.Transparent,
@@ -129,7 +129,7 @@ namespace DortaTec.Views
                       FontAttributes = FontAttributes.Bold,
                       TextColor = textColor
                   };
-                  Machine.SetBinding(Label.TextProperty, new Binding("Label1"));
+                  machine.SetBinding(Label.TextProperty, new Binding("Label1"));
 
 
                   fontSize = 16;
@@ -139,7 +139,7 @@ namespace DortaTec.Views
                       fontSize = 14;
                   }
 
-                  var Plant = new Label
+                  var plant = new Label
                   {
                       BackgroundColor = Color.Transparent,
                       HorizontalOptions = LayoutOptions.Center,
@@ -152,15 +152,15 @@ namespace DortaTec.Views
                       TextColor = textColor,
                       Margin = new Thickness(0, 0, 0, 10)
                   };
-                  Plant.SetBinding(Label.TextProperty, new Binding("Label2"));
+                  plant.SetBinding(Label.TextProperty, new Binding("Label2"));
 
                   var stackDetailLabels = new StackLayout
                   {
                       Style = StyleContainer.ZenvarelDetailPageLabelStack,
                       Margin = new Thickness(5, 0, 0, 3)
                   };
-                  stackDetailLabels.Children.Add(Machine);
-                  stackDetailLabels.Children.Add(Plant);
+                  stackDetailLabels.Children.Add(machine);
+                  stackDetailLabels.Children.Add(plant);
 
 
                   // These buttons are kept in fields so OnSizeAllocated can shrink them from 150
@@ -387,7 +387,7 @@ namespace DortaTec.Views
 
                   // The negative margins push the frame 2 units past its container on three sides;
                   // the white border blends with the page.
-                  frame1 = new Frame
+                  detailFrame = new Frame
                   {
                       Style = StyleContainer.ZenvarelDetailPageGroupFrame,
                       Margin = new Thickness(-2, -2, -2, 5),
@@ -397,15 +397,15 @@ namespace DortaTec.Views
 
                   // On iOS the frame is drawn flat, with no corners, shadow or border and a plain
                   // 2-unit top margin, instead of the overhanging bordered look.
-                  if (Device.RuntimePlatform == "iOS")
+                  if (Device.RuntimePlatform == Device.iOS)
                   {
-                      frame1.CornerRadius = 0;
-                      frame1.HasShadow = false;
-                      frame1.BorderColor = Color.Transparent;
-                      frame1.Margin = new Thickness(0, 2, 0, 0);
+                      detailFrame.CornerRadius = 0;
+                      detailFrame.HasShadow = false;
+                      detailFrame.BorderColor = Color.Transparent;
+                      detailFrame.Margin = new Thickness(0, 2, 0, 0);
                   }
 
-                  AddContentStack(frame1);
+                  AddContentStack(detailFrame);
 
                   // This page shows its own machine labels, so the icon frame from the base page
                   // is hidden.
@@ -448,12 +448,12 @@ namespace DortaTec.Views
         /// </summary>
         protected override void OnSizeAllocated(double width, double height)
         {
-            if (frame1 != null)
+            if (detailFrame != null)
             {
                 // Leaves a 20-unit band on each side, for example a 360-wide screen gives a
                 // 320-wide frame.
-                frame1.WidthRequest = App.ScreenWidth - 40;
-                frame1.HeightRequest = App.ScreenHeight - 40;
+                detailFrame.WidthRequest = App.ScreenWidth - 40;
+                detailFrame.HeightRequest = App.ScreenHeight - 40;
             }
 
             // The narrowing only applies one way; nothing here restores the 150 width if the

@@ -18,7 +18,7 @@ namespace DortaTec.Views
         protected string deviceNumber;
         protected DeviceType deviceType;
         protected string customerName;
-        protected DevicePageViewModel privatemodel;
+        protected DevicePageViewModel pageModel;
         protected NewRequestViewModel requestModel;
         protected bool readOnlyPage;
         protected StackLayout content;
@@ -41,7 +41,7 @@ namespace DortaTec.Views
             this.deviceNumber = deviceId;
             this.deviceType = type;
             this.customerName = customer;
-            this.privatemodel = ViewModel = model;
+            this.pageModel = ViewModel = model;
             // If the model reports no alarms but the shared alarm list has entries, the count is
             // copied and bindings are notified so the alarm indicator shows.
             if ((model.HasAlarms == false) && (AlarmsRoot.Instance.Alarms.Count > 0))

@@ -104,11 +104,11 @@ namespace DortaTec.Views
                 // Copies the stored comments of the matching request onto the passed one. The loop
                 // reads request.Id before the null check below, so a null request throws here and
                 // reaches the outer catch.
-                foreach (EvdaVex.GlobalValues.JSONModels.Request FoundRequest in RequestsRoot.Instance.Requests)                   
+                foreach (EvdaVex.GlobalValues.JSONModels.Request foundRequest in RequestsRoot.Instance.Requests)                   
                 {
-                    if (FoundRequest.Id == request.Id)
+                    if (foundRequest.Id == request.Id)
                     {
-                        request.Comments = FoundRequest.Comments;
+                        request.Comments = foundRequest.Comments;
                         break;
                     }
                 }
@@ -129,7 +129,7 @@ namespace DortaTec.Views
                     {
                         try
                         {
-                            var page = new NewRequestPage(navigation, true, parentPage, device, serverName, deviceNumber, deviceType, customerName, privatemodel, request) { ParentPage = parentPage, MainPage = Xamarin.Forms.Application.Current.MainPage };
+                            var page = new NewRequestPage(navigation, true, parentPage, device, serverName, deviceNumber, deviceType, customerName, pageModel, request) { ParentPage = parentPage, MainPage = Xamarin.Forms.Application.Current.MainPage };
                             page.SetRequest(request);
 
                             navigation.PushAsync(new NavigationPage(page), false);
@@ -253,22 +253,22 @@ namespace DortaTec.Views
      
         void RequestCellClicked(object sender, ItemTappedEventArgs e)
         {
-            EvdaVex.GlobalValues.JSONModels.Request myrequest;
+            EvdaVex.GlobalValues.JSONModels.Request tappedRequest;
             try
             {
                 // Clearing the selection lets the same row be tapped again and raise ItemTapped
                 // again.
                 listView.SelectedItem = null;
                 var item = e.Item;
-                myrequest = item as EvdaVex.GlobalValues.JSONModels.Request;
-                if (myrequest != null)
+                tappedRequest = item as EvdaVex.GlobalValues.JSONModels.Request;
+                if (tappedRequest != null)
                 {
-                    if (myrequest.Id == null)
+                    if (tappedRequest.Id == null)
                         return;
 
                     // Remembered so OnAppearing can drop this request if the edit page reports a
                     // change.
-                    lastRequest = myrequest;
+                    lastRequest = tappedRequest;
 
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
@@ -277,7 +277,7 @@ namespace DortaTec.Views
 
                         try
                         {
-                            NewRequestPage requestPage = new NewRequestPage(Navigation, true, parentPage, ViewModel.DeviceDetail, serverName, deviceNumber, deviceType, customerName, privatemodel, myrequest) { ParentPage = parentPage, MainPage = Xamarin.Forms.Application.Current.MainPage };
+                            NewRequestPage requestPage = new NewRequestPage(Navigation, true, parentPage, ViewModel.DeviceDetail, serverName, deviceNumber, deviceType, customerName, pageModel, tappedRequest) { ParentPage = parentPage, MainPage = Xamarin.Forms.Application.Current.MainPage };
                             Navigation.PushAsync(requestPage);
                         }
                         catch (Exception exception)

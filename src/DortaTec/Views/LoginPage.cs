@@ -173,7 +173,7 @@ namespace DortaTec.Views
 			};
 
 			scrollView = new ScrollView { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, Content = mainStack };
-		    ((AbsoluteLayout)(object)Content).Children.Insert(0, scrollView);
+		    ((AbsoluteLayout)Content).Children.Insert(0, scrollView);
 		}
 	
 	//----------------------------------------------------------------------------------------------

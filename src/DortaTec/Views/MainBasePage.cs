@@ -14,7 +14,7 @@ namespace DortaTec.Views
             // BaseModel is read here before any derived constructor body runs.
             BindingContext = BaseModel;
 
-            SizeChanged += LoginBasePageSizeChanged;
+            SizeChanged += MainBasePageSizeChanged;
             button.Pressed += LoginClicked;
             // Derived pages register themselves again in their own constructors, so the same
             // instance is registered twice; the translator's handling of duplicates decides
@@ -53,7 +53,7 @@ namespace DortaTec.Views
             }
         }
 
-        private void LoginBasePageSizeChanged(object sender, EventArgs e)
+        private void MainBasePageSizeChanged(object sender, EventArgs e)
         {
             CorrectSize();
         }

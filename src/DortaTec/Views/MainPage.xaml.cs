@@ -147,54 +147,46 @@ namespace DortaTec.Views
             // so everything is caught and shown.
             try
             {
-                var status1 = await CrossPermissions.Current.CheckPermissionStatusAsync<CalendarPermission>();
-                if (status1 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<CalendarPermission>() != PermissionStatus.Granted)
                 {
                     // The result is ignored. A denied permission does not stop the remaining
                     // requests or the page.
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<CalendarPermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<CalendarPermission>();
                 }
 
-                var status2 = await CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>();
-                if (status2 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<CameraPermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<CameraPermission>();
                 }
 
-                var status3 = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationPermission>();
-                if (status3 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<LocationPermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<LocationPermission>();
                 }
 
-                var status4 = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationAlwaysPermission>();
-                if (status4 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<LocationAlwaysPermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<LocationAlwaysPermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<LocationAlwaysPermission>();
                 }
 
-                var status5 = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationWhenInUsePermission>();
-                if (status5 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<LocationWhenInUsePermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<LocationWhenInUsePermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<LocationWhenInUsePermission>();
                 }
 
-                var status6 = await CrossPermissions.Current.CheckPermissionStatusAsync<MediaLibraryPermission>();
-                if (status6 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<MediaLibraryPermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<MediaLibraryPermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<MediaLibraryPermission>();
                 }
 
-                var status7 = await CrossPermissions.Current.CheckPermissionStatusAsync<MicrophonePermission>();
-                if (status7 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<MicrophonePermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<MicrophonePermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<MicrophonePermission>();
                 }
 
-                var status8 = await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>();
-                if (status8 != PermissionStatus.Granted)
+                if (await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>() != PermissionStatus.Granted)
                 {
-                    var results = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
+                    await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
                 }
             }
             catch (Exception ex)

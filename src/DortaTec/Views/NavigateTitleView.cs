@@ -13,7 +13,7 @@ namespace DortaTec.Views
         /// </summary>
         public static event EventHandler TitleClicked;
 
-        Span span1 = new Span() { ForegroundColor = Xamarin.Forms.Color.White, FontSize = 14 };
+        Span titleSpan = new Span() { ForegroundColor = Xamarin.Forms.Color.White, FontSize = 14 };
 
         public NavigateTitleView()
         {
@@ -23,9 +23,9 @@ namespace DortaTec.Views
             var tap = new TapGestureRecognizer();
             tap.Tapped += OnTextClicked;
             // The recognizer sits on the span, not the label, so only the text area responds.
-            span1.GestureRecognizers.Add(tap);
+            titleSpan.GestureRecognizers.Add(tap);
             
-            formattedString.Spans.Add(span1);
+            formattedString.Spans.Add(titleSpan);
             this.FormattedText = formattedString;
         }
 
@@ -34,7 +34,7 @@ namespace DortaTec.Views
             get
             {
                 // The text as it was set, without the "< " prefix the span shows.
-                return this.span1.Text != null && this.span1.Text.StartsWith("< ") ? this.span1.Text.Substring(2) : this.span1.Text;
+                return this.titleSpan.Text != null && this.titleSpan.Text.StartsWith("< ") ? this.titleSpan.Text.Substring(2) : this.titleSpan.Text;
             }
 
             set
@@ -42,11 +42,11 @@ namespace DortaTec.Views
                 // A null or empty value gives an empty span with no "< " prefix.
                 if (string.IsNullOrEmpty(value))
                 {
-                    this.span1.Text = string.Empty;
+                    this.titleSpan.Text = string.Empty;
                 }
                 else
                 {
-                    this.span1.Text = "< " + value;
+                    this.titleSpan.Text = "< " + value;
                 }
             }
         }

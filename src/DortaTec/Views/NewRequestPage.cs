@@ -31,7 +31,7 @@ namespace DortaTec.Views
 		private bool preventPagePop;
 		private StackLayout stackFiller1;
 		private StackLayout stackFiller2;
-		private Frame stackFiller3 = null;
+		private Frame messageFrame = null;
 
 		private Editor editor;
 		private INavigation externNavigation;
@@ -287,8 +287,8 @@ namespace DortaTec.Views
 				// Comments, so any code that counts comments will count it too.
 				if (ViewModel.Comments.Count == 0)
 				{
-					var itemdummy = new Comment() { Data = ResourceContainer.AppResources["List.EmptyData"].ToString() };
-					ViewModel.Comments.Add(itemdummy);
+					var placeholder = new Comment() { Data = ResourceContainer.AppResources["List.EmptyData"].ToString() };
+					ViewModel.Comments.Add(placeholder);
 				}
 			}
 			catch (Exception exc)
@@ -421,7 +421,7 @@ namespace DortaTec.Views
 		{
 			if (sender is Picker picker)
 			{
-				if (picker.ClassId.ToString() == RequestBinding.Equipment.ToString())
+				if (picker.ClassId == RequestBinding.Equipment.ToString())
 				{
 					requestModel.SelectedMachineIndex = picker.SelectedIndex;
 				}
@@ -569,13 +569,13 @@ namespace DortaTec.Views
 			// Row keys are numbered in display order: fixed rows use 1 to 7, and attachments, the
 			// add button and comments continue from 8. With two attachments and an add button, the
 			// button gets 10 and the first comment gets 11.
-			int model = 8;
+			int listCount = 8;
 			if (requestData != null && requestData.Attachments != null)
 			{
 				foreach (var attachment in requestData.Attachments)
 				{
-					models.Add(new RequestCelllViewModel(ViewModel, model, ResourceContainer.AppResources["NewRequest.Header.Attachments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Attachment, RequestBinding.Attachment, attachment, !readOnlyPage, "", "", "", null));
-					model++;
+					models.Add(new RequestCelllViewModel(ViewModel, listCount, ResourceContainer.AppResources["NewRequest.Header.Attachments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Attachment, RequestBinding.Attachment, attachment, !readOnlyPage, "", "", "", null));
+					listCount++;
 				}
 			}
 
@@ -584,8 +584,8 @@ namespace DortaTec.Views
 				// The add button is enabled only while the request has no attachments, which keeps
 				// a request to a single attachment. RefreshModel enforces the same rule when the
 				// list changes.
-				models.Add(new RequestCelllViewModel(ViewModel, model, ResourceContainer.AppResources["NewRequest.Header.Attachments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Button, RequestBinding.Attachment, null, requestData == null || requestData.Attachments == null || requestData.Attachments.Count < 1, "", "", "", null));
-				model++;
+				models.Add(new RequestCelllViewModel(ViewModel, listCount, ResourceContainer.AppResources["NewRequest.Header.Attachments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Button, RequestBinding.Attachment, null, requestData == null || requestData.Attachments == null || requestData.Attachments.Count < 1, "", "", "", null));
+				listCount++;
 			}
 
 			if (showData != null && showData.Comments != null)
@@ -595,8 +595,8 @@ namespace DortaTec.Views
 					// Each comment is wrapped in an Attachment of type Comment, so comment rows
 					// share the attachment binding and are told apart only by their cell type.
 					Attachment attachment = new Attachment(string.Empty, AttachmentType.Comment) { Source = null, Data = comment };
-					models.Add(new RequestCelllViewModel(ViewModel, model, ResourceContainer.AppResources["NewRequest.Header.Comments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Comment, RequestBinding.Attachment, attachment, !readOnlyPage, comment.DateTimeValue, comment.User, comment.Data, null));
-					model++;
+					models.Add(new RequestCelllViewModel(ViewModel, listCount, ResourceContainer.AppResources["NewRequest.Header.Comments"].ToString(), new RequestViewModel(showData), false, RequestLineType.Comment, RequestBinding.Attachment, attachment, !readOnlyPage, comment.DateTimeValue, comment.User, comment.Data, null));
+					listCount++;
 				}
 			}
 
@@ -637,10 +637,10 @@ namespace DortaTec.Views
 					Text = text,
 				};
 
-				var btn = new Button { Margin = new Thickness(0, 50, 0, 0), HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Text = ResourceContainer.AppResources["Global.OK"].ToString() };
-				btn.Clicked += MessageClose;
+				var okButton = new Button { Margin = new Thickness(0, 50, 0, 0), HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Text = ResourceContainer.AppResources["Global.OK"].ToString() };
+				okButton.Clicked += MessageClose;
 
-				var grid = new StackLayout
+				var messageStack = new StackLayout
 				{
 					Margin = new Thickness(0, 2, 0, 0),
 					BackgroundColor = (Color)ResourceContainer.AppResources["ZENVARELLightGrey"],
@@ -649,29 +649,29 @@ namespace DortaTec.Views
 					VerticalOptions = LayoutOptions.Fill
 				};
 
-				grid.Children.Add(headerLabel);
-				grid.Children.Add(messageLabel);
-				grid.Children.Add(btn);
+				messageStack.Children.Add(headerLabel);
+				messageStack.Children.Add(messageLabel);
+				messageStack.Children.Add(okButton);
 
-				var layout = new Frame
+				var frame = new Frame
 				{
 					Margin = new Thickness(15, 10, 15, 10),
-					Content = grid
+					Content = messageStack
 				};
 
-				layout.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
-				layout.SetBinding(Frame.BorderColorProperty, "IndicatorBorder");
+				frame.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
+				frame.SetBinding(Frame.BorderColorProperty, "IndicatorBorder");
 
 				// The message frame is added once and only shown again afterwards. The detail list
 				// is hidden while it is visible.
-				if (stackFiller3 != null && !stackFiller3.IsVisible)
+				if (messageFrame != null && !messageFrame.IsVisible)
 				{
-					stackFiller3.IsVisible = true;
+					messageFrame.IsVisible = true;
 				}
 				else
 				{
-					stackFiller3 = layout;
-					AddContentStack(stackFiller3);
+					messageFrame = frame;
+					AddContentStack(messageFrame);
 				}
 
 				DetailStack.IsVisible = false;
@@ -684,7 +684,7 @@ namespace DortaTec.Views
 		private void MessageClose(object sender, EventArgs e)
 		{
 			DetailStack.IsVisible = true;
-			stackFiller3.IsVisible = false;
+			messageFrame.IsVisible = false;
 			PageCleaner.CloseNavigationPage(this);
 		}
 
@@ -724,7 +724,7 @@ namespace DortaTec.Views
 						editor.BindingContext = row;
 						editor.Unfocused += EditorUnfocused;
 
-						Label editOper = new Label
+						Label editCaption = new Label
 						{
 							Style = StyleContainer.ZenvarelRequestProfileLabel,
 							VerticalTextAlignment = TextAlignment.Center,
@@ -739,7 +739,7 @@ namespace DortaTec.Views
 							Text = row.PlaceholderText.Replace("*", ""),
 						};
 
-						Label editTrenner = new Label
+						Label editSpacer = new Label
 						{
 							Style = StyleContainer.ZenvarelRequestProfileLabel,
 							VerticalTextAlignment = TextAlignment.Center,
@@ -762,10 +762,10 @@ namespace DortaTec.Views
 							VerticalOptions = LayoutOptions.Fill
 						};
 
-						detailRow.Children.Add(editOper);
+						detailRow.Children.Add(editCaption);
 
 						detailRow.Children.Add(editor);
-						detailRow.Children.Add(editTrenner);
+						detailRow.Children.Add(editSpacer);
 
 						switch (row.Binding)
 						{
@@ -940,18 +940,18 @@ namespace DortaTec.Views
 		/// </summary>
 		private void OnNextPageChanged(object sender, EventArgs e)
 		{
-			var position = privatemodel.Requests[0];
+			var nextRequest = pageModel.Requests[0];
 
-			for (int i = 0; i < privatemodel.Requests.Count - 1; i++)
+			for (int i = 0; i < pageModel.Requests.Count - 1; i++)
 			{
-				if (privatemodel.Requests[i].Id == requestData.Id)
+				if (pageModel.Requests[i].Id == requestData.Id)
 				{
-					position = privatemodel.Requests[i + 1];
+					nextRequest = pageModel.Requests[i + 1];
 					break;
 				}
 			}
 
-			NavigateTo(position);
+			NavigateTo(nextRequest);
 		}
 
 		/// <summary>
@@ -960,25 +960,25 @@ namespace DortaTec.Views
 		/// </summary>
 		private void OnPreviousPageChanged(object sender, EventArgs e)
 		{
-			var position = privatemodel.Requests[privatemodel.Requests.Count - 1];
+			var previousRequest = pageModel.Requests[pageModel.Requests.Count - 1];
 
-			for (int i = privatemodel.Requests.Count - 1; i > 0; i--)
+			for (int i = pageModel.Requests.Count - 1; i > 0; i--)
 			{
-				if (privatemodel.Requests[i].Id == requestData.Id)
+				if (pageModel.Requests[i].Id == requestData.Id)
 				{
-					position = privatemodel.Requests[i - 1];
+					previousRequest = pageModel.Requests[i - 1];
 					break;
 				}
 			}
 
-			NavigateTo(position);
+			NavigateTo(previousRequest);
 		}
 
-		private void NavigateTo(Request position)
+		private void NavigateTo(Request request)
 		{
 			if (readOnlyPage)
 			{
-				requestData = position;
+				requestData = request;
 				Key = requestData.Id;
 				SetRequest(requestData);
 
@@ -1026,32 +1026,32 @@ namespace DortaTec.Views
 
 		private void RequestViewXamlCellPickerOnSelectedIndexChanged(object sender, EventArgs e)
 		{
-			if (sender is Picker pickEinheit)
+			if (sender is Picker picker)
 			{
-				if (pickEinheit.SelectedItem != null)
+				if (picker.SelectedItem != null)
 				{
 					// ClassId holds the row's binding as its enum name, as EntryUnFocused reads it.
-					if (pickEinheit.ClassId == RequestBinding.Equipment.ToString())
+					if (picker.ClassId == RequestBinding.Equipment.ToString())
 					{
-						requestModel.DeviceName = pickEinheit.SelectedItem.ToString();
+						requestModel.DeviceName = picker.SelectedItem.ToString();
 					}
 					else
 					{
-						if (string.IsNullOrEmpty(requestModel.MachineState) || !requestModel.MachineState.Equals(pickEinheit.SelectedItem.ToString()))
+						if (string.IsNullOrEmpty(requestModel.MachineState) || !requestModel.MachineState.Equals(picker.SelectedItem.ToString()))
 						{
-							requestModel.MachineState = pickEinheit.SelectedItem.ToString();
+							requestModel.MachineState = picker.SelectedItem.ToString();
 						}
 					}
 				}
 				else
 				{
-					if (pickEinheit.ClassId == RequestBinding.Equipment.ToString())
+					if (picker.ClassId == RequestBinding.Equipment.ToString())
 					{
-						pickEinheit.SelectedItem = requestModel.DeviceName;
+						picker.SelectedItem = requestModel.DeviceName;
 					}
 					else
 					{
-						pickEinheit.SelectedItem = requestModel.MachineState;
+						picker.SelectedItem = requestModel.MachineState;
 					}
 				}
 			}
@@ -1093,8 +1093,7 @@ namespace DortaTec.Views
 		{
 			BaseModel.SetBusyState(this, true, ResourceContainer.AppResources["ActivityText.CreateData"].ToString(), 10);
 
-			var t = PhotoService.MakePhoto();
-			var file = await t.ConfigureAwait(false);
+			var file = await PhotoService.MakePhoto().ConfigureAwait(false);
 			if (file != null)
 			{
 				SetPhotoData(file.Path);
@@ -1203,29 +1202,29 @@ namespace DortaTec.Views
 				{
 					// The old items must be captured before GetData runs, because GetData clears
 					// the shared models collection that the old groups read from.
-					var items = listView.ItemsSource;
+					var oldItems = listView.ItemsSource;
 					var newItems = GetData(requestData, refreshData);
 
-					foreach (var newitem in newItems)
+					foreach (var newGroup in newItems)
 					{
-						if (newitem == null)
+						if (newGroup == null)
 						{
 							continue;
 						}
 
-						foreach (var model in newitem)
+						foreach (var model in newGroup)
 						{
 							bool dataFound = false;
-							foreach (object entry in items)
+							foreach (object entry in oldItems)
 							{
-								if (entry is IGrouping<string, RequestCelllViewModel> item)
+								if (entry is IGrouping<string, RequestCelllViewModel> oldGroup)
 								{
-									foreach (var i in item)
+									foreach (var oldRow in oldGroup)
 									{
-										if (i.Binding == model.Binding)
+										if (oldRow.Binding == model.Binding)
 										{
 											dataFound = true;
-											model.SetData(i);
+											model.SetData(oldRow);
 											break;
 										}
 									}
@@ -1361,8 +1360,8 @@ namespace DortaTec.Views
 
 		private void AddComment(object sender, EventArgs e)
 		{
-			ActivityScreenBase.OnFinishedNoteInput -= Messaging;
-			ActivityScreenBase.OnFinishedNoteInput += Messaging;
+			ActivityScreenBase.OnFinishedNoteInput -= SendComment;
+			ActivityScreenBase.OnFinishedNoteInput += SendComment;
 
 			BaseModel.OpenInputDialog(this, true, ResourceContainer.AppResources["ProcessDialog.Comment.Text"].ToString(), ResourceContainer.AppResources["Global.AddCommentCaption"].ToString());
 		}
@@ -1379,18 +1378,15 @@ namespace DortaTec.Views
 		/// The values are captured before the first await so the comment is sent for the request
 		/// that was shown when the dialog closed.
 		/// </summary>
-		private void Messaging(object sender, string notice, bool canceled)
+		private void SendComment(object sender, string notice, bool canceled)
 		{
 			Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
 			{
 				try
 				{
 					string requestID = requestModel.RequestID;
-					string opsserver = requestModel.ServerName;
-					string devicenumber = requestModel.DeviceNumber;
-					string txt = notice;
 
-					ActivityScreenBase.OnFinishedNoteInput -= Messaging;
+					ActivityScreenBase.OnFinishedNoteInput -= SendComment;
 					await Task.Run(() =>
 					{
 						Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
@@ -1409,7 +1405,7 @@ namespace DortaTec.Views
 
 					try
 					{
-						await WebRequesterFactory.DefaultWebRequester.AddComment(requestID, txt).ConfigureAwait(false);
+						await WebRequesterFactory.DefaultWebRequester.AddComment(requestID, notice).ConfigureAwait(false);
 					}
 					catch (Exception exc)
 					{
@@ -1552,13 +1548,13 @@ namespace DortaTec.Views
 						RequestCelllViewModel row = null;
 						foreach (var item in listView.ItemsSource)
 						{
-							if (item is IGrouping<string, RequestCelllViewModel> g)
+							if (item is IGrouping<string, RequestCelllViewModel> group)
 							{
-								foreach (RequestCelllViewModel p in g.ToArray())
+								foreach (RequestCelllViewModel candidate in group.ToArray())
 								{
-									if (p.Binding == RequestBinding.Attachment && p.CellType == RequestLineType.Attachment)
+									if (candidate.Binding == RequestBinding.Attachment && candidate.CellType == RequestLineType.Attachment)
 									{
-										row = p;
+										row = candidate;
 										break;
 									}
 								}

@@ -60,10 +60,10 @@ namespace DortaTec.Views
 
                 // Only Label senders are handled. For any other sender, or an AutomationId other
                 // than "1" to "4", the method does nothing.
-                var card = sender as Label;
-                if (card != null)
+                var label = sender as Label;
+                if (label != null)
                 {
-                    switch (card.AutomationId)
+                    switch (label.AutomationId)
                     {
                         // "1" clears the photo and all three text fields. "2" clears only the
                         // photo.
@@ -144,7 +144,7 @@ namespace DortaTec.Views
             titleImage.SetBinding(Image.SourceProperty, "ProfileImage");
 
             var tapImage = new TapGestureRecognizer();
-            tapImage.Tapped += TapImaged;
+            tapImage.Tapped += ImageTapped;
             titleImage.GestureRecognizers.Add(tapImage);
 
             var label = new Label()
@@ -309,9 +309,9 @@ namespace DortaTec.Views
 
             // If the base page already set an AbsoluteLayout as content, the scroll view is
             // inserted at index 0. It is drawn first, so the existing children stay on top of it.
-            if (Content is AbsoluteLayout abs)
+            if (Content is AbsoluteLayout absoluteLayout)
             {
-                abs.Children.Insert(0, viewScroll);
+                absoluteLayout.Children.Insert(0, viewScroll);
             }
             else
             {
@@ -319,7 +319,7 @@ namespace DortaTec.Views
             }
         }
 
-        private void TapImaged(object sender, EventArgs e)
+        private void ImageTapped(object sender, EventArgs e)
         {
             viewModel.ShowPhotoDialog();
         }

@@ -355,29 +355,29 @@ namespace DortaTec.Views
             Label infoKey = new Label() { IsVisible = false };
             infoKey.SetBinding(Label.TextProperty, "InternalId", BindingMode.TwoWay);
 
-            TapGestureRecognizer tappemImage = new TapGestureRecognizer();
+            TapGestureRecognizer tapImage = new TapGestureRecognizer();
             // Image and text taps both report the item as "InternalId|GroupInternalId". If an id
             // is unbound the label text is null, and concatenation turns it into an empty part.
             // For example, an item with id 7 and no group gives "7|".
-            tappemImage.Tapped += (s, e) => {
+            tapImage.Tapped += (s, e) => {
                 CustomOverviewCell.OnItemClicked(infoKey.Text + "|" + infoGroup.Text);
             };
 
-            TapGestureRecognizer tappemLabel = new TapGestureRecognizer();
-            tappemLabel.Tapped += (s, e) => {
+            TapGestureRecognizer tapLabel = new TapGestureRecognizer();
+            tapLabel.Tapped += (s, e) => {
                 CustomOverviewCell.OnItemClicked(infoKey.Text + "|" + infoGroup.Text);
             };
 
-            TapGestureRecognizer tappemChild = new TapGestureRecognizer();
+            TapGestureRecognizer tapChild = new TapGestureRecognizer();
             // Taps on the badge go to OnChildClick instead of OnItemClicked, with the same key
             // format.
-            tappemChild.Tapped += (s, e) => {
+            tapChild.Tapped += (s, e) => {
                 CustomOverviewCell.OnChildClick(infoKey.Text + "|" + infoGroup.Text);
             };
 
-            imageLayout.GestureRecognizers.Add(tappemImage);
-            infoStackLayout.GestureRecognizers.Add(tappemLabel);
-            additionalImageLayout.GestureRecognizers.Add(tappemChild);
+            imageLayout.GestureRecognizers.Add(tapImage);
+            infoStackLayout.GestureRecognizers.Add(tapLabel);
+            additionalImageLayout.GestureRecognizers.Add(tapChild);
 
             Grid mainGrid = new Grid
             {

@@ -25,7 +25,7 @@ namespace DortaTec.Views
 			MasterPage.ListView.SelectedItem = MasterPage.GetFirstMenuEntry();
 			Master.BackgroundColor = (Color)ResourceContainer.AppResources["ZENVARELGreen"];
 			App.IsBusy = false;
-			OverviewPage.PageLoaded += OverviewPage_Loaded;
+			OverviewPage.PageLoaded += OverviewPageLoaded;
 		}
 
 		public TorleLixMaster MasterPage { get; private set; }
@@ -58,13 +58,13 @@ namespace DortaTec.Views
 
 			if (disposing)
 			{
-				OverviewPage.PageLoaded -= OverviewPage_Loaded;
+				OverviewPage.PageLoaded -= OverviewPageLoaded;
 			}
 
 			disposed = true;
 		}
 
-		private void OverviewPage_Loaded(object sender, EventArgs e)
+		private void OverviewPageLoaded(object sender, EventArgs e)
 		{
 			Loaded?.Invoke(this, EventArgs.Empty);
 		}
@@ -103,23 +103,23 @@ namespace DortaTec.Views
 							BarTextColor = (Color)ResourceContainer.AppResources["ZENVARELWhite"]
 						};
 
-						if (page is AllRequestsPage apage)
+						if (page is AllRequestsPage allRequestsPage)
 						{
 							// Data is loaded off the UI thread so building the page is not held
 							// up.
 							System.Threading.Tasks.Task.Run(async () =>
 							{
-								apage.SetData();
-								await apage.ReadData();
+								allRequestsPage.SetData();
+								await allRequestsPage.ReadData();
 							});
 						}
 
-						if (page is OverviewPage over)
+						if (page is OverviewPage overviewPage)
 						{
 							System.Threading.Tasks.Task.Run(() =>
 							{
-								over.SetData();
-								over.ReadData();
+								overviewPage.SetData();
+								overviewPage.ReadData();
 							});
 						}
 

@@ -42,7 +42,7 @@ namespace DortaTec.Views
         {
             // The concatenation with "" turns a missing resource value into an empty string
             // instead of null.
-            var RefreshToolbarItem = new ToolbarItem
+            var refreshToolbarItem = new ToolbarItem
             {
                 Text = ResourceContainer.AppResources["Icon.Refresh.Text"] + "",
                 IconImageSource = ImageSource.FromFile(ResourceContainer.AppResources["Icon.Refresh"] + ""),
@@ -52,8 +52,8 @@ namespace DortaTec.Views
 
             // The handler is virtual and empty here, so clicking does nothing unless a subclass
             // overrides RefreshClicked.
-            RefreshToolbarItem.Clicked += RefreshClicked;
-            ToolbarItems.Add(RefreshToolbarItem);
+            refreshToolbarItem.Clicked += RefreshClicked;
+            ToolbarItems.Add(refreshToolbarItem);
         }
 
 

@@ -16,7 +16,7 @@ namespace DortaTec.Views
 
         Image backGroundImage;
         Image zenvarelImage;
-        Label unserName;
+        Label userName;
         Label serverName;
         Label languageName;
         Label version;
@@ -100,15 +100,15 @@ namespace DortaTec.Views
 
             // A 1.8 width-to-height ratio, so 325 gives 180; narrow screens are held at a floor of
             // 150.
-            int itemheight = (int)(itemWidth / 1.8);
+            int itemHeight = (int)(itemWidth / 1.8);
 
-            if (itemheight < 150) {
-                itemheight = 150;
+            if (itemHeight < 150) {
+                itemHeight = 150;
             }
 
             backGroundImage = new Image { Source = ImageSource.FromFile(ResourceContainer.AppResources["Menu.Header.Image"].ToString()), Aspect = Aspect.AspectFill };
             backGroundImage.WidthRequest = itemWidth;
-            backGroundImage.HeightRequest = itemheight;
+            backGroundImage.HeightRequest = itemHeight;
             // Pushes the header image below the status bar so it is not covered.
             backGroundImage.Margin = new Thickness(0, statusBarHeight, 0, 0);
             zenvarelImage = new Image();
@@ -119,8 +119,8 @@ namespace DortaTec.Views
             zenvarelImage.Aspect = Aspect.AspectFit;
             // The negative top margin equal to the header height pulls the logo up over the
             // background image, since the StackLayout would otherwise place it underneath.
-            zenvarelImage.Margin = new Thickness(4, -1 * itemheight, 0, 0);
-            unserName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetUserNameInfo(), Margin = new Thickness(15, 0) };
+            zenvarelImage.Margin = new Thickness(4, -1 * itemHeight, 0, 0);
+            userName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetUserNameInfo(), Margin = new Thickness(15, 0) };
             serverName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetServerNameInfo(), Margin = new Thickness(15, 0) };
             languageName = new Label { Style = StyleContainer.ZenvarelLabelMenuWhite, Text = EvdaVex.TorleLixBase.Settings.Instance.GetLanguageInfo(), Margin = new Thickness(15, 0) };
             // Unlike the other labels, this one has no right margin.
@@ -134,7 +134,7 @@ namespace DortaTec.Views
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.Start,
                 Padding = new Thickness(0, 0), 
-                Children = { backGroundImage, zenvarelImage, unserName, serverName, languageName, version }
+                Children = { backGroundImage, zenvarelImage, userName, serverName, languageName, version }
             };
 
             // The five 40-unit rows and four fixed columns hold no children. They only give the
@@ -204,7 +204,7 @@ namespace DortaTec.Views
                 StackLayout stackLayout = new StackLayout()
                 {
                     BackgroundColor = Color.Transparent,
-                    WidthRequest = 325,
+                    WidthRequest = maxWidthMenu,
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.CenterAndExpand,

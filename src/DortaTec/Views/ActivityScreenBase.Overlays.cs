@@ -5,11 +5,11 @@ namespace DortaTec.Views
     public partial class ActivityScreenBase : ContentPage
     {
         private AbsoluteLayout absoluteLayout;
-        private Frame abs0, attachment, recorder, activityFrame;
+        private Frame inputFrame, attachment, recorder, activityFrame;
         private StackLayout absInput, absInputStack, activityStack;
-        private Label absInputCaption, absInputCancelButtonBase, absInputOkButtonBase, abs4;
+        private Label absInputCaption, absInputCancelButtonBase, absInputOkButtonBase, activityLabel;
         private Label dlgCaption, dlgButton1, dlgButton2, dlgButton3, dlgButton4, dlgCancelButton;
-        private ActivityIndicator absInputActivity, abs3;
+        private ActivityIndicator absInputActivity, activityIndicator;
         private Editor absInputEditor;
 
         /// <summary>
@@ -32,13 +32,13 @@ namespace DortaTec.Views
             absoluteLayout.SetBinding(VisualElement.BackgroundColorProperty, "LayoutBackground");
 
             // Text input dialog
-            abs0 = new Frame();
-            abs0.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditorOn", BindingMode.OneWay));
-            abs0.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
-            abs0.SetBinding(Frame.OutlineColorProperty, "IndicatorOutline");
-            abs0.SetBinding(Frame.BorderColorProperty, "IndicatorBorder");
-            AbsoluteLayout.SetLayoutFlags(abs0, AbsoluteLayoutFlags.PositionProportional);
-            AbsoluteLayout.SetLayoutBounds(abs0, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+            inputFrame = new Frame();
+            inputFrame.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEditorOn", BindingMode.OneWay));
+            inputFrame.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
+            inputFrame.SetBinding(Frame.OutlineColorProperty, "IndicatorOutline");
+            inputFrame.SetBinding(Frame.BorderColorProperty, "IndicatorBorder");
+            AbsoluteLayout.SetLayoutFlags(inputFrame, AbsoluteLayoutFlags.PositionProportional);
+            AbsoluteLayout.SetLayoutBounds(inputFrame, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             absInput = new StackLayout
             {
@@ -121,8 +121,8 @@ namespace DortaTec.Views
             absInputStack.Children.Add(absInputOkButtonBase);
 
             absInput.Children.Add(absInputStack);
-            abs0.Content = absInput;
-            absoluteLayout.Children.Add(abs0);
+            inputFrame.Content = absInput;
+            absoluteLayout.Children.Add(inputFrame);
 
             // Attachment picker
             attachment = new Frame();
@@ -318,22 +318,22 @@ namespace DortaTec.Views
             activityStack.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
             activityStack.SetBinding(VisualElement.BackgroundColorProperty, "IndicatorBackground");
 
-            abs3 = new ActivityIndicator();
-            abs3.SetBinding(ActivityIndicator.ColorProperty, "IndicatorForeground");
-            abs3.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
-            abs3.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
-            abs3.SetBinding(VisualElement.IsEnabledProperty, "IsBusy");
-            activityStack.Children.Add(abs3);
+            activityIndicator = new ActivityIndicator();
+            activityIndicator.SetBinding(ActivityIndicator.ColorProperty, "IndicatorForeground");
+            activityIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
+            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
+            activityIndicator.SetBinding(VisualElement.IsEnabledProperty, "IsBusy");
+            activityStack.Children.Add(activityIndicator);
 
-            abs4 = new Label
+            activityLabel = new Label
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
-            abs4.SetBinding(Label.TextColorProperty, "IndicatorForeground");
-            abs4.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
-            abs4.SetBinding(Label.TextProperty, "IndicatorMessage");
-            activityStack.Children.Add(abs4);
+            activityLabel.SetBinding(Label.TextColorProperty, "IndicatorForeground");
+            activityLabel.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
+            activityLabel.SetBinding(Label.TextProperty, "IndicatorMessage");
+            activityStack.Children.Add(activityLabel);
 
             dlgCaption = new Label
             {

@@ -21,13 +21,13 @@ namespace DortaTec.Views
                 absInputEditor.Unfocus();
 
                 BaseModel.IsEditorOn = false;
-                abs0.IsVisible = false;
+                inputFrame.IsVisible = false;
                 activityStack.IsVisible = false;
 
                 // Resets the placeholder so the next time the editor opens it shows the
                 // finished-text resource.
                 absInputEditor.Placeholder = ResourceContainer.AppResources["ProcessDialog.Finished.Text"].ToString();
-                abs0.IsVisible = false;
+                inputFrame.IsVisible = false;
                 absInput.IsVisible = false;
             });
 

@@ -182,9 +182,9 @@ namespace DortaTec
             get
             {
                 // Every read writes the encoded identifier back to the settings as a side effect.
-                string Id = WebUtility.UrlEncode(Utils.GetIdentifier());
-                Settings.Instance.SetValue("Server.Identifier", Id);
-                return Id;
+                string id = WebUtility.UrlEncode(Utils.GetIdentifier());
+                Settings.Instance.SetValue("Server.Identifier", id);
+                return id;
             }
         }
 
@@ -278,8 +278,7 @@ namespace DortaTec
                     return;
                 }
 
-                string oldToken = Settings.Instance.GetString("Push.Token", "");
-                Settings.Instance.SetValue("Push.OldToken", oldToken);
+                Settings.Instance.SetValue("Push.OldToken", currPushToken);
 
                 Settings.Instance.SetValue("Push.Token", value);
                 Settings.Instance.SetValue("Push.SendToken", true);
@@ -321,7 +320,7 @@ namespace DortaTec
         /// <summary>
         /// Ruft ab oder legt fest, welches Theme angewendet werden soll.
         /// </summary>
-        public static Theme SeledtedTheme { get; set; } = Theme.Light;
+        public static Theme SelectedTheme { get; set; } = Theme.Light;
 
         /// <summary>
         /// Erneuter Aufruf ohne explizites Update, um bei Übergang in Vollbildmodus zu Login starten zu können
@@ -365,7 +364,7 @@ namespace DortaTec
 
         private void SetTheme(Theme theme)
         {
-            SeledtedTheme = theme;
+            SelectedTheme = theme;
         }
 
         /// <summary>

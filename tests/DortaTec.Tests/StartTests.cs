@@ -90,7 +90,7 @@ namespace DortaTec.Tests
 
                 Phone.Run(() =>
                 {
-                    Assert.Equal(DortaTec.Interfaces.Theme.Dark, App.SeledtedTheme);
+                    Assert.Equal(DortaTec.Interfaces.Theme.Dark, App.SelectedTheme);
                     Assert.Equal((Color)ResourceContainer.AppResources["ZENVARELGrey"], new OverviewPage().BackgroundColor);
                 });
             }

@@ -167,15 +167,6 @@ namespace DortaTec.Connection
 	}
 	#endregion
 
-	#region class XmlDictionaryWriter
-	class XmlDictionaryWriter
-	{
-		public XmlDictionaryWriter()
-		{
-		}
-	}
-	#endregion
-
 	#region public class NoInternetException : System.Exception
 	/// <summary>
 	/// Exception type for the case where no internet connection is available.

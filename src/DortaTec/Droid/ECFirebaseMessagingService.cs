@@ -206,16 +206,16 @@ namespace DortaTec.Droid
 
             intent.AddFlags(ActivityFlags.ClearTop);
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);
-            NotificationCompat.BigTextStyle notBigStyle = new NotificationCompat.BigTextStyle();
-            NotificationCompat.BigTextStyle BigText = notBigStyle.BigText(message);
+            NotificationCompat.BigTextStyle bigTextStyle = new NotificationCompat.BigTextStyle();
+            NotificationCompat.BigTextStyle bigText = bigTextStyle.BigText(message);
             NotificationCompat.Builder builder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID_LOW);
-            using (Notification notification = builder.SetContentTitle("INFORMATION").SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(message).SetAutoCancel(true).SetWhen(0).SetStyle(BigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
+            using (Notification notification = builder.SetContentTitle("INFORMATION").SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(message).SetAutoCancel(true).SetWhen(0).SetStyle(bigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
             {
                 // Plain messages always use id 0, so each one replaces the previous one.
                 notificationManager.Notify(0, notification);
             }
-            BigText.Dispose();
-            notBigStyle.Dispose();
+            bigText.Dispose();
+            bigTextStyle.Dispose();
             intent.Dispose();
             builder.Dispose();
         }
@@ -245,16 +245,16 @@ namespace DortaTec.Droid
             // The id is also the request code. A distinct code keeps UpdateCurrent from
             // overwriting the extras of an older notice that is still pending.
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, NOTIFICATION_ID, intent, PendingIntentFlags.UpdateCurrent);
-            NotificationCompat.BigTextStyle notBigStyle = new NotificationCompat.BigTextStyle();
-            NotificationCompat.BigTextStyle BigText = notBigStyle.BigText(sb.ToString());
+            NotificationCompat.BigTextStyle bigTextStyle = new NotificationCompat.BigTextStyle();
+            NotificationCompat.BigTextStyle bigText = bigTextStyle.BigText(sb.ToString());
             NotificationCompat.Builder builder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID_LOW);
-            using (Notification notification = builder.SetContentTitle(title).SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(sb.ToString()).SetAutoCancel(true).SetWhen(0).SetStyle(BigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
+            using (Notification notification = builder.SetContentTitle(title).SetSmallIcon(Resource.Drawable.ZenvarelConnectAndroidIcon).SetContentText(sb.ToString()).SetAutoCancel(true).SetWhen(0).SetStyle(bigText).SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification)).SetContentIntent(pendingIntent).Build())
             {
                 notificationManager.Notify(NOTIFICATION_ID, notification);
             }
-            BigText.Dispose();
+            bigText.Dispose();
             builder.Dispose();
-            notBigStyle.Dispose();
+            bigTextStyle.Dispose();
         }
 
         void SendRegistrationToServer(string token)

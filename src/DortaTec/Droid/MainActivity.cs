@@ -208,27 +208,27 @@ namespace DortaTec.Droid
         {
             try
             {
-                var ListNonGrantedPermissions = new List<string>();
+                var nonGrantedPermissions = new List<string>();
                 if (ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
                 {
-                    ListNonGrantedPermissions.Add(global::Android.Manifest.Permission.WriteExternalStorage);
+                    nonGrantedPermissions.Add(global::Android.Manifest.Permission.WriteExternalStorage);
                 }
                 if (ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.Camera) != Android.Content.PM.Permission.Granted)
                 {
-                    ListNonGrantedPermissions.Add(global::Android.Manifest.Permission.Camera);
+                    nonGrantedPermissions.Add(global::Android.Manifest.Permission.Camera);
                 }
                 
                 if (ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.MediaContentControl) != Android.Content.PM.Permission.Granted)
                 {
-                    ListNonGrantedPermissions.Add(global::Android.Manifest.Permission.MediaContentControl);
+                    nonGrantedPermissions.Add(global::Android.Manifest.Permission.MediaContentControl);
                 }
                 // The array always has exactly one slot per missing permission and is empty when
                 // none is missing.
-                this.PermissionsArray = new string[ListNonGrantedPermissions.Count];
+                this.PermissionsArray = new string[nonGrantedPermissions.Count];
 
-                for (int i = 0; i < ListNonGrantedPermissions.Count; i++)
+                for (int i = 0; i < nonGrantedPermissions.Count; i++)
                 {
-                    this.PermissionsArray.SetValue(ListNonGrantedPermissions[i], i);
+                    this.PermissionsArray.SetValue(nonGrantedPermissions[i], i);
                 }
             }
             catch (Exception ex)

@@ -280,11 +280,11 @@ namespace DortaTec.GlobalResources
             // MD" and "CompanyFont - LT" fail there.
             switch (platform)
             {
-                case "iOS":
+                case Device.iOS:
                     AddAppResource("CompanyFont - MD", "Helvetica");
                     AddAppResource("CompanyFont - LT", "Helvetica-Light");
                     break;
-                case "Android":
+                case Device.Android:
                     // On Android the font value is the asset file name; on iOS it is the font's
                     // family name.
                     AddAppResource("CompanyFont - MD", "HelveticaNeueLTW1G-Md.otf");
@@ -417,7 +417,7 @@ namespace DortaTec.GlobalResources
             // "Assets/Machine/e-duo.png" becomes "e_duo.png". Android resource names cannot
             // contain hyphens and images there are looked up by bare name, so the drawable files
             // must be named to match. Other platforms keep the full "Assets/..." path.
-            if (Device.RuntimePlatform == "Android" && !dontSplit)
+            if (Device.RuntimePlatform == Device.Android && !dontSplit)
             {
                 string[] resPath = res.Split("/".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 res = resPath[resPath.Length - 1];

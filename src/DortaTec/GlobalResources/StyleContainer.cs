@@ -695,11 +695,11 @@ namespace DortaTec.GlobalResources
                 // Label.HorizontalOptionsProperty is the same property object as
                 // View.HorizontalOptionsProperty, so this finds the setter added in
                 // ZenvarelLabelMenuBlack.
-                Setter stLabelDetailPageHoizontalOrientations = stLabelDetailPage.Setters.Where(e => e.Property == View.HorizontalOptionsProperty).First();
+                Setter horizontalOptionsSetter = stLabelDetailPage.Setters.Where(e => e.Property == View.HorizontalOptionsProperty).First();
 
-                if (stLabelDetailPageHoizontalOrientations != null)
+                if (horizontalOptionsSetter != null)
                 {
-                    stLabelDetailPageHoizontalOrientations.Value = LayoutOptions.StartAndExpand;
+                    horizontalOptionsSetter.Value = LayoutOptions.StartAndExpand;
                 }
 
                 return stLabelDetailPage;

@@ -58,11 +58,11 @@ namespace DortaTec.Models
         public int DeviceCounter { get; private set; }
 
         /// <summary>
-        /// fontImage is stored as FrontImage. All other arguments are copied as given, with no
+        /// frontImage is stored as FrontImage. All other arguments are copied as given, with no
         /// checks.
         /// </summary>
         public static FacilityItem CreateItem(string parent,string id, string name, string type, string number, int state, Enumerations.DeviceType deviceType, 
-                     ImageSource fontImage, bool hasNoContract, bool hasNotAllCompliances, bool hasRequests, bool technicanConnected, string productionStateImage, int deviceCounter)
+                     ImageSource frontImage, bool hasNoContract, bool hasNotAllCompliances, bool hasRequests, bool technicanConnected, string productionStateImage, int deviceCounter)
         {
             FacilityItem item=new FacilityItem();
             item.ParentId = parent;
@@ -72,7 +72,7 @@ namespace DortaTec.Models
             item.MachineNumber = number;
             item.DeviceType = deviceType;
             item.State = state;
-            item.FrontImage = fontImage;
+            item.FrontImage = frontImage;
             item.HasNoContract = hasNoContract;
             item.HasNotAllCompliance = hasNotAllCompliances;
             item.TechnicanConnected = technicanConnected;

@@ -81,7 +81,7 @@ namespace DortaTec.ViewModels
         {
             // Both branches set the same indicator colours. These replace the resource values
             // loaded by the field initialisers.
-            if (App.SeledtedTheme == DortaTec.Interfaces.Theme.Light)
+            if (App.SelectedTheme == DortaTec.Interfaces.Theme.Light)
             {
                 IndicatorBackground = Color.WhiteSmoke;
                 IndicatorForeground = Color.Black;

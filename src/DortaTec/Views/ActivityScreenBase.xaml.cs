@@ -55,7 +55,7 @@ namespace DortaTec.Views
         {
             InitializeComponent();
 
-            if (App.SeledtedTheme == DortaTec.Interfaces.Theme.Dark)
+            if (App.SelectedTheme == DortaTec.Interfaces.Theme.Dark)
             {
                 this.BackgroundColor = ((Color)ResourceContainer.AppResources["ZENVARELGrey"]);
             }

@@ -19,7 +19,7 @@ namespace DortaTec.Droid.Services
             {
                 var activity = context as Activity;
                 // With no focused view the token is null.
-                var token = (context as Activity).CurrentFocus?.WindowToken;
+                var token = activity.CurrentFocus?.WindowToken;
                 inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.ImplicitOnly);
                 // Clearing focus keeps a focused field from reopening the keyboard.
                 activity.Window.DecorView.ClearFocus();

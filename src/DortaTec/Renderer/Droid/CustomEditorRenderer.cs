@@ -56,7 +56,7 @@ namespace DortaTec.Renderer.Droid
 
                     // The focused green border wins over the validation colour whenever the editor
                     // has focus.
-                    if (((VisualElement)element).IsFocused)
+                    if (element.IsFocused)
                     {
                         if (Control != null)
                         {

@@ -64,7 +64,7 @@ namespace DortaTec.Renderer.Droid
                 // Runs on every property change, so focus always wins. A focused field stays green
                 // even right after BorderColor changes, and it returns to the model colour on the
                 // next change once focus is lost.
-                if (((VisualElement)element).IsFocused)
+                if (element.IsFocused)
                 {
                     if (Control != null)
                     {

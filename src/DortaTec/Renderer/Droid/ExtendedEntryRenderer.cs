@@ -29,8 +29,8 @@ namespace DortaTec.Renderer.Droid
             if (Control != null)
             {
                 GradientDrawable gd = new GradientDrawable();
-                Xamarin.Forms.Color BackGroundColor = (Xamarin.Forms.Color)ResourceContainer.AppResources["ZENVARELBackground"];
-                gd.SetColor(BackGroundColor.ToAndroid());
+                Xamarin.Forms.Color backgroundColor = (Xamarin.Forms.Color)ResourceContainer.AppResources["ZENVARELBackground"];
+                gd.SetColor(backgroundColor.ToAndroid());
 
                 var control = Control;
                 if (control != null)

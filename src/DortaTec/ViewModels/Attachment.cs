@@ -102,20 +102,20 @@ namespace DortaTec.ViewModels
         /// Caps both sides at 700 and keeps the aspect ratio. For example, 1400 x 2100 becomes 700
         /// x 1050 after the first step, then about 466 x 700.
         /// </summary>
-        static void CalculateInSampleSize(ref int height, ref int width)
+        static void CalculateInSampleSize(ref int width, ref int height)
         {
             int newSize = 700;
+            if (width > newSize)
+            {
+                float sizeFactor = (float)newSize / (float)width;
+                height = (int)((float)height * sizeFactor);
+                width = newSize;
+            }
             if (height > newSize)
             {
                 float sizeFactor = (float)newSize / (float)height;
                 width = (int)((float)width * sizeFactor);
                 height = newSize;
-            }
-            if (width > newSize)
-            {
-                float tick = (float)newSize / (float)width;
-                height = (int)((float)height * tick);
-                width = newSize;
             }
         }
 
@@ -130,14 +130,11 @@ namespace DortaTec.ViewModels
 
                 Bitmap bitmap = BitmapFactory.DecodeFile(imageFilePath);
                 
-                // The names are reversed: "height" holds the bitmap width and "width" holds its
-                // height. They are passed back in the same order, so the result keeps the original
-                // orientation.
-                int height = bitmap.Width;
-                int width = bitmap.Height;
-                CalculateInSampleSize(ref height, ref width);
+                int width = bitmap.Width;
+                int height = bitmap.Height;
+                CalculateInSampleSize(ref width, ref height);
 
-                Bitmap resized = Bitmap.CreateScaledBitmap(bitmap, height, width, true);
+                Bitmap resized = Bitmap.CreateScaledBitmap(bitmap, width, height, true);
 
                 using (MemoryStream stream = new MemoryStream())
                 {
@@ -165,15 +162,13 @@ namespace DortaTec.ViewModels
 
         public static string Base64Encode(byte[] bytes)
         {
-            var base64 = Convert.ToBase64String(bytes);
-            return base64;
+            return Convert.ToBase64String(bytes);
         }
 
         public static string Base64Decode(string base64EncodedData)
         {
             var byteArray = Convert.FromBase64String(base64EncodedData);
-            var data =  ByteArrayToString(byteArray);
-            return data;
+            return ByteArrayToString(byteArray);
 
         }
 

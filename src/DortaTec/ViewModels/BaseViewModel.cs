@@ -756,7 +756,7 @@ namespace DortaTec.ViewModels
                 // event directly follows the event just raised.
                 if (waitSeconds > 0)
                 {
-                    this.Starttimer(waitSeconds);
+                    this.StartTimer(waitSeconds);
                 }
                 else
                 {
@@ -765,11 +765,11 @@ namespace DortaTec.ViewModels
             }
         }
 
-        public void OpenInputDialog(object sender, bool isMessageing, string hinttext, string captionText)
+        public void OpenInputDialog(object sender, bool isMessaging, string hintText, string captionText)
         {
             // Set before raising so that handlers already see the input as open.
             IsOpenInput = true;
-            OpenDialogEventArgs args = new OpenDialogEventArgs(isMessageing, hinttext, captionText);
+            OpenDialogEventArgs args = new OpenDialogEventArgs(isMessaging, hintText, captionText);
             OnOpenInput?.Invoke(sender, args);
         }
 
@@ -928,7 +928,7 @@ namespace DortaTec.ViewModels
             clearTimer.Stop();
         }
 
-        private void Starttimer(int waitSeconds)
+        private void StartTimer(int waitSeconds)
         {
             // Stopping first restarts the countdown, so a newer busy state replaces any pending
             // clear.

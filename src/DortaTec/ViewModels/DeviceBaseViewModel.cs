@@ -483,13 +483,13 @@ namespace DortaTec.ViewModels
         }
 
         /// <summary>
-        /// The getter returns the stored text shortened by CheckLenght; the setter stores it whole.
+        /// The getter returns the stored text shortened by CheckLength; the setter stores it whole.
         /// </summary>
         public string Line1
         {
             get
             {
-                return CheckLenght(this.line1);
+                return CheckLength(this.line1);
             }
 
             set
@@ -502,7 +502,7 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return CheckLenght(this.line2);
+                return CheckLength(this.line2);
             }
 
             set
@@ -515,7 +515,7 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return CheckLenght(this.line3);
+                return CheckLength(this.line3);
             }
 
             set
@@ -774,7 +774,7 @@ namespace DortaTec.ViewModels
         /// Cuts text to a width-based number of characters and appends " ..."; null or empty input
         /// gives an empty string.
         /// </summary>
-        private static string CheckLenght(string input)
+        private static string CheckLength(string input)
         {
             var length = 24;
             if (string.IsNullOrEmpty(input))
@@ -786,7 +786,7 @@ namespace DortaTec.ViewModels
             // "abc…" of length 30 becomes 25 characters plus " ...".
             if (App.ScreenWidth > 16)
             {
-                length = (int)App.ScreenWidth / 16;
+                length = App.ScreenWidth / 16;
             }
             else
             {

@@ -23,7 +23,7 @@ namespace DortaTec.ViewModels
         /// <summary>
         /// 
         /// </summary>
-        private static bool readSyncObject;
+        private static bool isReading;
 
         /// <summary>
         /// 
@@ -38,7 +38,7 @@ namespace DortaTec.ViewModels
         /// <summary>
         /// 
         /// </summary>
-        private readonly DeviceType dType;
+        private readonly DeviceType deviceType;
 
         /// <summary>
         /// 
@@ -60,7 +60,7 @@ namespace DortaTec.ViewModels
 
             ServerName = server;
             DeviceNumber = deviceNumber;
-            dType = deviceType;
+            this.deviceType = deviceType;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return dType;
+                return deviceType;
             }
         }
 
@@ -163,9 +163,9 @@ namespace DortaTec.ViewModels
 
                 // Rejects, goods and progress are shown only for machines, whether or not a device
                 // is present.
-                IsVisibleRejects = this.dType == DeviceType.Machine;
-                IsVisibleGoods = this.dType == DeviceType.Machine;
-                IsProgressVisible = this.dType == DeviceType.Machine;
+                IsVisibleRejects = this.deviceType == DeviceType.Machine;
+                IsVisibleGoods = this.deviceType == DeviceType.Machine;
+                IsProgressVisible = this.deviceType == DeviceType.Machine;
 
                 // Alarms and requests are copied only into empty collections, so a second
                 // assignment never duplicates entries; SplitTabData clears them and fills them
@@ -309,9 +309,9 @@ namespace DortaTec.ViewModels
 
                         string timeZoneName = " (" + TimeZoneInfo.Local.StandardName + ") ";
 
-                        var ci = DortaTec.TorleLixBase.LocalizedStrings.GetCurrentCultureInfo();
+                        var culture = DortaTec.TorleLixBase.LocalizedStrings.GetCurrentCultureInfo();
 
-                        Label2 = string.Format(ci, (ResourceContainer.AppResources["DevicePage.State." + currentProductionState]).ToString(), time.ToString(ci)) + timeZoneName + tech;
+                        Label2 = string.Format(culture, (ResourceContainer.AppResources["DevicePage.State." + currentProductionState]).ToString(), time.ToString(culture)) + timeZoneName + tech;
                     }
                     else
                     {
@@ -375,7 +375,7 @@ namespace DortaTec.ViewModels
                 this.InitBase();
 
                 startTimer = new Timer() { Interval = 125 };
-                startTimer.Elapsed += StartTimer_Elapsed;
+                startTimer.Elapsed += StartTimerElapsed;
                 startTimer.Start();
             }
             else
@@ -399,7 +399,7 @@ namespace DortaTec.ViewModels
         {
             // The flag is static, so a load on any device page blocks every other ReadData call
             // until it finishes; a blocked call is dropped, not queued.
-            if (readSyncObject)
+            if (isReading)
             {
                 return;
             }
@@ -412,7 +412,7 @@ namespace DortaTec.ViewModels
 
                     // Set only after the busy state is shown, so two calls started close together
                     // can both pass the check above.
-                    readSyncObject = true;
+                    isReading = true;
 
                     // Needs DeviceDetail to be set already; a null DeviceDetail throws here and is
                     // shown through the message box.
@@ -471,7 +471,7 @@ namespace DortaTec.ViewModels
 
                     Loaded?.Invoke(this, EventArgs.Empty);
 
-                    readSyncObject = false;
+                    isReading = false;
 
                     SetBusyState(this, false, string.Empty, 0);
                 }
@@ -483,7 +483,7 @@ namespace DortaTec.ViewModels
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void StartTimer_Elapsed(object sender, ElapsedEventArgs e)
+        private void StartTimerElapsed(object sender, ElapsedEventArgs e)
         {
             // Stopped first so the interval timer fires only once.
             startTimer.Stop();

@@ -261,7 +261,7 @@ namespace DortaTec.ViewModels
 
                 // The login counts as successful only if the stored session data has at least 15
                 // characters, whether or not Login reported an error.
-                return Settings.Instance.GetString("Session.Data", "").Length >= 15 ? true : false;
+                return Settings.Instance.GetString("Session.Data", "").Length >= 15;
             }
             catch (ApplicationException ex)
             {

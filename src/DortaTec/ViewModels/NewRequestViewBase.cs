@@ -22,13 +22,13 @@ namespace DortaTec.ViewModels
 
         private string deviceName = string.Empty;
 
-        private string description = string.Empty;
+        private string errorDescription = string.Empty;
 
-        protected string contactname = string.Empty;
+        protected string contactName = string.Empty;
 
-        private string contacttelephone = string.Empty;
+        private string contactTelephone = string.Empty;
 
-        private string currentMeasures = string.Empty;
+        private string counteractiveMeasures = string.Empty;
 
         private string machineState = string.Empty;
 
@@ -133,12 +133,12 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return this.description;
+                return this.errorDescription;
             }
 
             set
             {
-                SetProperty(ref description, value);
+                SetProperty(ref errorDescription, value);
             }
         }
 
@@ -148,19 +148,19 @@ namespace DortaTec.ViewModels
             {
                 // Names longer than 40 characters are shown as their first 39 characters followed
                 // by " ...". The backing field keeps the full text.
-                if (this.contactname.Length > 40)
+                if (this.contactName.Length > 40)
                 {
-                    return this.contactname.Substring(0, 39) + " ...";
+                    return this.contactName.Substring(0, 39) + " ...";
                 }
                 else
                 {
-                    return this.contactname;
+                    return this.contactName;
                 }
             }
 
             set
             {
-                SetProperty(ref contactname, value);
+                SetProperty(ref contactName, value);
             }
         }
 
@@ -168,12 +168,12 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return this.contacttelephone;
+                return this.contactTelephone;
             }
 
             set
             {
-                SetProperty(ref contacttelephone, value);
+                SetProperty(ref contactTelephone, value);
             }
         }
 
@@ -241,12 +241,12 @@ namespace DortaTec.ViewModels
         {
             get
             {
-                return this.currentMeasures;
+                return this.counteractiveMeasures;
             }
 
             set
             {
-                SetProperty(ref currentMeasures, value);
+                SetProperty(ref counteractiveMeasures, value);
             }
         }
 
@@ -416,9 +416,9 @@ namespace DortaTec.ViewModels
         {
             int index = 0;
 
-            foreach (var machine in GetPickerListData())
+            foreach (var state in GetPickerListData())
             {
-                if (machine.Equals(entry, StringComparison.CurrentCulture))
+                if (state.Equals(entry, StringComparison.CurrentCulture))
                 {
                     return index;
                 }

@@ -42,7 +42,7 @@ namespace DortaTec.ViewModels
                     { "session", Settings.Instance.GetValueOrDefault("Session.Data", string.Empty).Result.ToString() },
                     { "server", DeviceDetail.Servername },
                     { "machine", DeviceDetail.BaseID },
-                    { "requester_name", contactname.Trim() },
+                    { "requester_name", contactName.Trim() },
                     { "requester_telephone", ContactTelephone.Trim() },
                     { "machine_state", GetSelectedIndexData(MachineState).ToString() },
                     {
@@ -81,9 +81,7 @@ namespace DortaTec.ViewModels
 
             // The result comes straight from the web requester: true means the server accepted the
             // request.
-            var result = await WebRequesterFactory.DefaultWebRequester.AddNewRequest(data);
-
-            return result;
+            return await WebRequesterFactory.DefaultWebRequester.AddNewRequest(data);
         }
     }
 }

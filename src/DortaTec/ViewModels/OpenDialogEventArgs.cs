@@ -8,10 +8,10 @@ namespace DortaTec.ViewModels
     /// </summary>
     public class OpenDialogEventArgs : EventArgs
     {
-        public OpenDialogEventArgs(bool isMessageDialog, string hinttext, string captionText)
+        public OpenDialogEventArgs(bool isMessageDialog, string hintText, string captionText)
         {
             this.IsMessageDialog = isMessageDialog;
-            this.HintText = hinttext;
+            this.HintText = hintText;
             this.CaptionText = captionText;
         }
 

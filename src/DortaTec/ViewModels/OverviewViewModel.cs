@@ -20,11 +20,11 @@ namespace DortaTec.ViewModels
         /// Holds another OverviewViewModel that the KeyValue property exposes with change
         /// notification.
         /// </summary>
-        OverviewViewModel key;
+        OverviewViewModel keyValue;
         public OverviewViewModel KeyValue
         {
-            get => key;
-            set => SetProperty(ref key, value);
+            get => keyValue;
+            set => SetProperty(ref keyValue, value);
         }
 
         private DeviceType deviceType = DeviceType.Unknown;

@@ -113,11 +113,11 @@ namespace DortaTec.ViewModels
                 {
                     foreach (var item in FacilitiesRoot.Instance.FilteredFacilities)
                     {
-                        string text3 = ResourceContainer.AppResources["Server.Offline.Text"].ToString();
+                        string serverStateText = ResourceContainer.AppResources["Server.Offline.Text"].ToString();
 
                         if (item.ServerState == ServerState.Online)
                         {
-                            text3 = ResourceContainer.AppResources["Server.Online.Text"].ToString();
+                            serverStateText = ResourceContainer.AppResources["Server.Online.Text"].ToString();
                         }
 
                         // Only servers whose trimmed upper-case name starts with one of these
@@ -128,7 +128,7 @@ namespace DortaTec.ViewModels
                         {
                             // The group key joins customer, server and online text with line
                             // breaks; this same string is also shown as the group header.
-                            string Key = string.Format(CultureInfo.CurrentCulture, "{0}" + System.Environment.NewLine + "{1}" + System.Environment.NewLine + "{2}", item.CustomerName, item.ServerName, text3);
+                            string groupKey = string.Format(CultureInfo.CurrentCulture, "{0}" + System.Environment.NewLine + "{1}" + System.Environment.NewLine + "{2}", item.CustomerName, item.ServerName, serverStateText);
 
                             OverviewViewModel keyVM = new OverviewViewModel()
                             {
@@ -146,11 +146,11 @@ namespace DortaTec.ViewModels
                                 RequestCounter = 0,
                                 Line1 = item.CustomerName,
                                 Line2 = item.ServerName,
-                                Line3 = text3,
+                                Line3 = serverStateText,
                                 MachineImage = ImageSource.FromFile(item.ServerStateImage),
                                 ProductionStateImageSource = null,
                                 TechnicanConnected = false,
-                                GroupID = Key,
+                                GroupID = groupKey,
                                 InternalId = item.ServerName,
                                 GroupInternalId = item.ServerName
                             };
@@ -177,7 +177,7 @@ namespace DortaTec.ViewModels
             {
                 // Grouping is by the header object's reference. Servers without machines add no
                 // group to DataStore, even though their header is still in GroupStore.
-                var grouped = newData.Cast<OverviewViewModel>().GroupBy(r => r.KeyValue);
+                var grouped = newData.GroupBy(r => r.KeyValue);
 
                 this.DataStore.Clear();
 
@@ -197,28 +197,28 @@ namespace DortaTec.ViewModels
 
         private void CreateItemsData(OverviewViewModel key, EvdaVex.GlobalValues.JSONModels.Device device, List<OverviewViewModel> list)
         {
-            ImageSource dereaultimage;
-            ImageSource selectedimage;
+            ImageSource defaultImage;
+            ImageSource selectedImage;
 
             switch (device.DeviceType)
             {
                 case DeviceType.Machine:
-                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Default"].ToString());
-                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Selected"].ToString());
+                    defaultImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Default"].ToString());
+                    selectedImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Machine.Selected"].ToString());
                     break;
 
                 case DeviceType.Robot:
-                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Default"].ToString());
-                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Selected"].ToString());
+                    defaultImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Default"].ToString());
+                    selectedImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Robot.Selected"].ToString());
                     break;
 
                 default:
-                    dereaultimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Default"].ToString());
-                    selectedimage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Selected"].ToString());
+                    defaultImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Default"].ToString());
+                    selectedImage = ImageSource.FromFile(ResourceContainer.AppResources["State.Unknown.Selected"].ToString());
                     break;
             }
 
-            OverviewViewModel mvm = new OverviewViewModel()
+            OverviewViewModel machineModel = new OverviewViewModel()
             {
                 AdditionalDevices = device.DeviceList.Count > 1 || Settings.Instance.GetBoolean("Filter.IsFilterOnlineBox"),
                 GroupID = key.GroupID,
@@ -226,8 +226,8 @@ namespace DortaTec.ViewModels
                 InternalId = device.BaseID,
                 KeyValue = key,
                 DeviceCounter = device.DeviceList.Count.ToString(CultureInfo.CurrentCulture),
-                DeviceImage = dereaultimage,
-                DeviceImageSelected = selectedimage,
+                DeviceImage = defaultImage,
+                DeviceImageSelected = selectedImage,
                 DeviceStateImageSource = null,
                 Type = device.DeviceType,
                 HasNotAllCompliance = device.ComplianceState != ComplianceState.AllReleases,
@@ -251,7 +251,7 @@ namespace DortaTec.ViewModels
             {
                 foreach (var item in device.Alarms)
                 {
-                    mvm.Alarms.Add(item);
+                    machineModel.Alarms.Add(item);
                 }
             }
 
@@ -259,11 +259,11 @@ namespace DortaTec.ViewModels
             {
                 foreach (var item in device.Requests)
                 {
-                    mvm.Requests.Add(item);
+                    machineModel.Requests.Add(item);
                 }
             }
 
-            list.Add(mvm);
+            list.Add(machineModel);
         }
     }
 }

@@ -91,13 +91,13 @@ namespace DortaTec.ViewModels
         {
             if (Data != null && CellType == RequestLineType.Comment)
             {
-                if (Data.Data is EvdaVex.GlobalValues.JSONModels.Comment)
+                if (Data.Data is EvdaVex.GlobalValues.JSONModels.Comment comment)
                 {
                     // The texts are set from the comment only when Data.Data is a comment;
                     // otherwise Text1 to Text3 keep what they had, but Preview is still cleared.
-                    Text1 = (Data.Data as EvdaVex.GlobalValues.JSONModels.Comment).DateTimeValue;
-                    Text2 = (Data.Data as EvdaVex.GlobalValues.JSONModels.Comment).User;
-                    Text3 = (Data.Data as EvdaVex.GlobalValues.JSONModels.Comment).Data;
+                    Text1 = comment.DateTimeValue;
+                    Text2 = comment.User;
+                    Text3 = comment.Data;
                 }
 
                 Preview = null;
@@ -137,30 +137,30 @@ namespace DortaTec.ViewModels
                         // Size is divided by 1024 once per unit step, using integer division, so
                         // the shown value is truncated; for example 5,000,000 bytes becomes 4882
                         // KB and then 4 MB.
-                        long asize = Data.Source.Length;
+                        long size = Data.Source.Length;
                         string extension = "B";
 
                         // The check is strictly greater than 1024, so exactly 1024 bytes is shown
                         // as "1024 B".
-                        if (asize > 1024)
+                        if (size > 1024)
                         {
                             extension = "KB";
-                            asize /= 1024;
+                            size /= 1024;
                         }
 
-                        if (asize > 1024)
+                        if (size > 1024)
                         {
                             extension = "MB";
-                            asize /= 1024;
+                            size /= 1024;
                         }
 
-                        if (asize > 1024)
+                        if (size > 1024)
                         {
                             extension = "GB";
-                            asize /= 1024;
+                            size /= 1024;
                         }
 
-                        Text3 = $"{asize} {extension}";
+                        Text3 = $"{size} {extension}";
                         Preview = Data.Preview;
                     }
 

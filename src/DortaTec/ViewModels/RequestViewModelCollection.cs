@@ -114,9 +114,9 @@ namespace DortaTec.ViewModels
                 // keeping stale entries.
                 if (FacilitiesRoot.Instance.Facilities != null)
                 {
-                    foreach (var tmpFacility in FacilitiesRoot.Instance.Facilities)
+                    foreach (var facility in FacilitiesRoot.Instance.Facilities)
                     {
-                        foreach (var device in tmpFacility.MachineList)
+                        foreach (var device in facility.MachineList)
                         {
                             foreach (var request in device.Requests)
                             {
@@ -124,7 +124,7 @@ namespace DortaTec.ViewModels
                                 // objects so RequestViewModel can build NodeName and DeviceName
                                 // from them.
                                 request.ParentDevice = device;
-                                request.ParentDevice.Root = tmpFacility;
+                                request.ParentDevice.Root = facility;
                                 this.Requests.Add(new RequestViewModel(request));
                             }
 
@@ -137,7 +137,7 @@ namespace DortaTec.ViewModels
                                     // Child"; top-level machines keep whatever Parent they already
                                     // have.
                                     request.ParentDevice.Parent = device;
-                                    request.ParentDevice.Root = tmpFacility;
+                                    request.ParentDevice.Root = facility;
                                     this.Requests.Add(new RequestViewModel(request));
                                 }
                             }

@@ -9,6 +9,6 @@ namespace EvdaVex.Connection
 
         public string TitleMessage { get; set; }
 
-        public string ErrrorMessage { get; set; }
+        public string ErrorMessage { get; set; }
     }
 }

@@ -10,12 +10,12 @@ namespace EvdaVex.GlobalValues
             // A flags combination or undefined value has no matching field, so element is null
             // here and the value's name or number is the text.
             var element = value.GetType().GetField(value.ToString());
-            DescriptionAttribute[] decriptionAttributes = (DescriptionAttribute[])element?.GetCustomAttributes(typeof(DescriptionAttribute), false) ?? new DescriptionAttribute[0];
+            DescriptionAttribute[] descriptionAttributes = (DescriptionAttribute[])element?.GetCustomAttributes(typeof(DescriptionAttribute), false) ?? new DescriptionAttribute[0];
 
             // Enum members without a DescriptionAttribute fall back to the member name, so every
             // enum value yields some text.
-            return decriptionAttributes.Length > 0
-                ? decriptionAttributes[0].Description
+            return descriptionAttributes.Length > 0
+                ? descriptionAttributes[0].Description
                 : value.ToString();
         }
     }

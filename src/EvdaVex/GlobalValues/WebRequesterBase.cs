@@ -102,9 +102,9 @@ namespace EvdaVex.GlobalValues {
         }
 
         public async Task<bool> InternetAvailable() {
-            var na = Connectivity.NetworkAccess;
+            var networkAccess = Connectivity.NetworkAccess;
             try {
-                return na == NetworkAccess.Internet && await CheckServerVersion();
+                return networkAccess == NetworkAccess.Internet && await CheckServerVersion();
             } catch (Exception e) {
                 InfoBox.DefaultBox.ShowMessage(e);
             }
@@ -160,7 +160,7 @@ namespace EvdaVex.GlobalValues {
         private async Task<bool> StartRequest(Dictionary<string, string> dic) {
             WebServerVersion parsedJson = null;
             var noInternet = false;
-            var countd = 0;
+            var attempt = 0;
             do {
                 await StartWebserviceRequest("version", dic).ContinueWith(t => {
                     noInternet = t.Exception?.InnerException is NoInternetException;
@@ -176,9 +176,9 @@ namespace EvdaVex.GlobalValues {
                 if (parsedJson != null && parsedJson.Status == StatusCode.Ok)
                     break;
                 await Task.Delay(500);
-                countd++;
+                attempt++;
             }
-            while (countd < 3);
+            while (attempt < 3);
 
             if (parsedJson == null && noInternet)
                 throw new NoInternetException();
@@ -251,18 +251,18 @@ namespace EvdaVex.GlobalValues {
             return false;
         }
 
-        public async Task Installation(bool rtorlelix = true) {
+        public async Task Installation(bool relogin = true) {
             try {
-                var plattform = "apns";
+                var platform = "apns";
                 switch (Device.RuntimePlatform) {
                     case Device.Android:
-                        plattform = "gcm";
+                        platform = "gcm";
                         break;
                     case Device.iOS:
-                        plattform = "apns";
+                        platform = "apns";
                         break;
                     default:
-                        plattform = "wns";
+                        platform = "wns";
                         break;
                 }
 
@@ -275,9 +275,9 @@ namespace EvdaVex.GlobalValues {
                 TorleLixBase.Settings.Instance.Save();
 
                 var oldRegId = TorleLixBase.Settings.Instance.GetString("Push.OldToken", "");
-                var newregid = TorleLixBase.Settings.Instance.GetString("Push.Token", "");
+                var pushToken = TorleLixBase.Settings.Instance.GetString("Push.Token", "");
 
-                if (!string.IsNullOrEmpty(oldRegId) && !string.IsNullOrEmpty(newregid) && oldRegId.Equals(newregid)) {
+                if (!string.IsNullOrEmpty(oldRegId) && !string.IsNullOrEmpty(pushToken) && oldRegId.Equals(pushToken)) {
                     RegisterDeviceRoot.Instance.JsonState = 0;
                     RegisterDeviceRoot.Instance.Sent = true;
                     return;
@@ -286,13 +286,13 @@ namespace EvdaVex.GlobalValues {
                 var dict = new Dictionary<string, string> {
                     {"session", TorleLixBase.Settings.Instance.GetString("Session.Data", "")},
                     {"oldregid", oldRegId},
-                    {"newregid", newregid},
-                    {"platform", plattform}
+                    {"newregid", pushToken},
+                    {"platform", platform}
                 };
 
                 var resultString = await StartWebserviceRequest("installation?", dict);
                 if (resultString.Contains("(500) Server Error")) {
-                    await RtorleLix();
+                    await Relogin();
                     RegisterDeviceRoot.Instance.JsonState = 0;
                     RegisterDeviceRoot.Instance.Sent = true;
                     return;
@@ -308,7 +308,7 @@ namespace EvdaVex.GlobalValues {
                     dict["oldregid"] = "";
                     resultString = await StartWebserviceRequest("installation?", dict);
                     if (resultString.Contains("(500) Server Error")) {
-                        await RtorleLix();
+                        await Relogin();
                         RegisterDeviceRoot.Instance.JsonState = 0;
                         RegisterDeviceRoot.Instance.Sent = true;
                         return;
@@ -319,11 +319,11 @@ namespace EvdaVex.GlobalValues {
                 }
 
                 if (RegisterDeviceRoot.Instance.Status == StatusCode.NoSession)
-                    if (rtorlelix && await RtorleLix()) {
+                    if (relogin && await Relogin()) {
                         await Installation(false).ConfigureAwait(false);
                         return;
                     }
-                TorleLixBase.Settings.Instance.SetValue("Push.OldToken", newregid);
+                TorleLixBase.Settings.Instance.SetValue("Push.OldToken", pushToken);
             } catch (NoInternetException) {
                 InfoBox.DefaultBox.ShowMessage(
                     "No Internet!", "INSTALLATION");
@@ -433,7 +433,7 @@ namespace EvdaVex.GlobalValues {
             }
         }
 
-        public async Task ReadFacilities(bool rtorlelix = true) {
+        public async Task ReadFacilities(bool relogin = true) {
             try {
 
                 if (!DortaTec.App.Reload && readFacilityTimeStamp.AddSeconds(TorleLixBase.Settings.Instance.GetInteger("Server.BufferTime", 5)) >
@@ -456,7 +456,7 @@ namespace EvdaVex.GlobalValues {
                             new JsonSerializerSettings { Error = JsonErrorHandling }));
 
                     if (FacilitiesRoot.Instance.Status != StatusCode.Ok) {
-                        if (rtorlelix && await RtorleLix()) {
+                        if (relogin && await Relogin()) {
                             await ReadFacilities(false).ConfigureAwait(false);
                             return;
                         }
@@ -490,7 +490,7 @@ namespace EvdaVex.GlobalValues {
             }
         }
 
-        public async Task ReadMachine(string server, string machine, bool rtorlelix = true) {
+        public async Task ReadMachine(string server, string machine, bool relogin = true) {
             try {
                 var dict = new Dictionary<string, string> {
                     {
@@ -511,9 +511,9 @@ namespace EvdaVex.GlobalValues {
                 if (MachineDetailsRoot.Instance.Status != StatusCode.Ok ||
                     MachineDetailsRoot.Instance.MachineDetail == null ||
                     string.IsNullOrEmpty(MachineDetailsRoot.Instance.MachineDetail.BaseID))
-                    if (rtorlelix) {
+                    if (relogin) {
                         errors.Clear();
-                        if (await RtorleLix()) {
+                        if (await Relogin()) {
                             MachineDetailsRoot.Instance.MachineDetail = null;
                             await ReadMachine(server, machine, false).ConfigureAwait(false);
                             return;
@@ -526,7 +526,7 @@ namespace EvdaVex.GlobalValues {
             }
         }
 
-        public async Task<string> ReadDevice(string server, string device, bool rtorlelix = true) {
+        public async Task<string> ReadDevice(string server, string device, bool relogin = true) {
             try {
                 var dict = new Dictionary<string, string> {
                     {
@@ -545,9 +545,9 @@ namespace EvdaVex.GlobalValues {
 
                 if (DeviceDetailsRoot.Instance.Status != StatusCode.Ok) {
                     DeviceDetailsRoot.Instance.DeviceDetail = null;
-                    if (rtorlelix) {
+                    if (relogin) {
                         errors.Clear();
-                        if (await RtorleLix())
+                        if (await Relogin())
                             return await ReadDevice(server, device, false).ConfigureAwait(false);
                     }
                 }
@@ -562,7 +562,7 @@ namespace EvdaVex.GlobalValues {
             return string.Empty;
         }
 
-        public async Task ReadAlarms(string server, string device, bool rtorlelix = true) {
+        public async Task ReadAlarms(string server, string device, bool relogin = true) {
             if (App.ReadingLocked)
                 return;
 
@@ -593,8 +593,8 @@ namespace EvdaVex.GlobalValues {
                     var jResults = JArray.Parse(resultString.Substring(10, resultString.Length - 24));
                     var alarms = new List<Alarm>();
 
-                    foreach (var jTocken in jResults) {
-                        var toConvert = jTocken.ToObject(typeof(Alarm)) as Alarm;
+                    foreach (var jToken in jResults) {
+                        var toConvert = jToken.ToObject(typeof(Alarm)) as Alarm;
                         if (toConvert != null)
                             alarms.Add(toConvert);
                     }
@@ -603,7 +603,7 @@ namespace EvdaVex.GlobalValues {
                 }
 
                 if (AlarmsRoot.Instance.Status != StatusCode.Ok) {
-                    if (rtorlelix && await RtorleLix()) {
+                    if (relogin && await Relogin()) {
                         await ReadAlarms(server, device, false).ConfigureAwait(false);
                         return;
                     }
@@ -640,8 +640,8 @@ namespace EvdaVex.GlobalValues {
                         var jResults = JArray.Parse(resultString.Substring(12, resultString.Length - 26));
                         var requests = new List<Request>();
 
-                        foreach (var jTocken in jResults) {
-                            var toConvert = jTocken.ToObject(typeof(Request)) as Request;
+                        foreach (var jToken in jResults) {
+                            var toConvert = jToken.ToObject(typeof(Request)) as Request;
                             if (toConvert != null)
                                 requests.Add(toConvert);
                         }
@@ -758,7 +758,7 @@ namespace EvdaVex.GlobalValues {
                     "MESSAGE");
                 InfoBox.DefaultBox.ShowMessage(" D E B U G Send Message", "MESSAGE");
 
-                LogStore.Instance.AddLog(logUrl.ToString());
+                LogStore.Instance.AddLog(logUrl);
 
                 var resultString = await InternalStartWebserviceRequest(requestkey, parameter);
 
@@ -817,7 +817,7 @@ namespace EvdaVex.GlobalValues {
             }
         }
 
-        private async Task<bool> RtorleLix() {
+        private async Task<bool> Relogin() {
             for (var i = 0; i < 3; i++) {
                 var loginTask = Task.Run(
                         async () => {

@@ -182,9 +182,7 @@ namespace EvdaVex.TorleLixBase
         /// </summary>
         public async Task<object> GetValueOrDefault(string entry, object defaultValue)
         {
-            var result = await Task.FromResult(this.GetValue(entry, defaultValue)).ConfigureAwait(false);
-
-            return result;
+            return await Task.FromResult(this.GetValue(entry, defaultValue)).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -230,8 +228,7 @@ namespace EvdaVex.TorleLixBase
 
         public string GetVersionInfo()
         {
-            string result = "Version: " + App.AppVersion;
-            return result;
+            return "Version: " + App.AppVersion;
         }
 
         #region IDisposable

@@ -38,25 +38,25 @@ namespace EvdaVex.GlobalValues.DataModel
 
         public List<Alarm> GetRobotAlarms()
         {
-            var tmpAlarms = new List<Alarm>();
+            var robotAlarms = new List<Alarm>();
             // An alarm counts as a robot alarm when its ID contains "E_Robot", ignoring case.
             // Every other alarm goes to GetMachineAlarms, so together the two lists cover all
             // alarms.
             foreach (var alarm in Alarms.Where(x => x.Id.ContainsForAll("E_Robot", StringComparison.OrdinalIgnoreCase)))
             {
-                tmpAlarms.Add(alarm);
+                robotAlarms.Add(alarm);
             }
-            return tmpAlarms;
+            return robotAlarms;
         }
 
         public List<Alarm> GetMachineAlarms()
         {
-            var tmpAlarms = new List<Alarm>();
+            var machineAlarms = new List<Alarm>();
             foreach (var alarm in Alarms.Where(x => !x.Id.ContainsForAll("E_Robot", StringComparison.OrdinalIgnoreCase)))
             {
-                tmpAlarms.Add(alarm);
+                machineAlarms.Add(alarm);
             }
-            return tmpAlarms;
+            return machineAlarms;
         }
     }
 }

@@ -68,14 +68,14 @@ namespace EvdaVex.GlobalValues.DataModel
         [JsonProperty("facilities")]
         public List<Facility> Facilities { get; set; }
 
-        public async Task<Device> GetSelectedDevice(string deviceId, string servername)
+        public async Task<Device> GetSelectedDevice(string deviceId, string serverName)
         {
             Device device = null;
             bool found = false;
 
-            if (string.IsNullOrEmpty(servername))
+            if (string.IsNullOrEmpty(serverName))
             {
-                servername = GetServerName(deviceId);
+                serverName = GetServerName(deviceId);
             }
 
             foreach (var facilityItem in Facilities)
@@ -88,13 +88,13 @@ namespace EvdaVex.GlobalValues.DataModel
 
                     // An empty server name matches every facility, so the search then covers all
                     // sites by key alone. After a match the remaining machines are only unselected.
-                    if (!found && (servername == facilityItem.ServerName || string.IsNullOrEmpty(servername)))
+                    if (!found && (serverName == facilityItem.ServerName || string.IsNullOrEmpty(serverName)))
                     {
                         if (machineItem.InternalKey == deviceId)
                         {
                             // The server name may still be empty here if GetServerName found no
                             // machine with this key.
-                            device = await ReadDeviceData(servername, deviceId, machineItem.DeviceType);
+                            device = await ReadDeviceData(serverName, deviceId, machineItem.DeviceType);
                             if (device != null)
                             {
                                 device.CustomerName = facilityItem.CustomerName;

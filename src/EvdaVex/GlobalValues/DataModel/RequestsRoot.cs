@@ -28,15 +28,15 @@ namespace EvdaVex.GlobalValues.DataModel
             {
                 // Keys are compared in reverse, so the latest start time comes first. Adding the
                 // ID keeps same-second requests apart.
-                var tmpList = new SortedList<string, Request>(Comparer<string>.Create((x, y) => y.CompareTo(x)));
+                var sortedRequests = new SortedList<string, Request>(Comparer<string>.Create((x, y) => y.CompareTo(x)));
                 foreach (var item in requests)
                 {
                     //Diese spezielle Zeile stellt die richtige Reihenfolge an Anfragen sicher.
-                    tmpList.Add(item.StartDateTime.ToString("yyyyMMddHHmmss") + item.Id, item);
+                    sortedRequests.Add(item.StartDateTime.ToString("yyyyMMddHHmmss") + item.Id, item);
                 }
                 // A new sorted copy is built on every get, so changes to the returned list are not
                 // stored.
-                return tmpList.Values;
+                return sortedRequests.Values;
             }
             set { requests = value; }
         }

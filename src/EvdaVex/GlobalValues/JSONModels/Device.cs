@@ -631,7 +631,7 @@ namespace EvdaVex.GlobalValues.JSONModels
         /// </summary>
         /// <value>The type of the base2.</value>
         [JsonProperty("machineType")]
-        string BaseType2 {
+        string MachineType {
             // Setter-only alias, so payloads that say "machineType" instead of "deviceType" fill
             // the same field and run the same image derivation. Both keys write baseType, so if a
             // payload carries both, the one read last wins.
@@ -646,7 +646,7 @@ namespace EvdaVex.GlobalValues.JSONModels
         /// </summary>
         /// <value>The base I d2.</value>
         [JsonProperty("machineId")]
-        string BaseID2 {
+        string MachineId {
             // Alias of BaseID for the "machineId" key. It shares the baseID field, so the last of
             // "deviceId" and "machineId" read wins.
             set {
@@ -659,7 +659,7 @@ namespace EvdaVex.GlobalValues.JSONModels
         /// </summary>
         /// <value>The name of the base name2.</value>
         [JsonProperty("machineName")]
-        string BaseName2 {
+        string MachineName {
             // Alias of BaseName for the "machineName" key, sharing baseName in the same way.
             set {
                 baseName = value;

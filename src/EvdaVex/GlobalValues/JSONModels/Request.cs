@@ -17,7 +17,7 @@ namespace EvdaVex.GlobalValues.JSONModels
         private Enumerations.RequestState state;
         private bool technicanOn;
         private string contactName = string.Empty;
-        private string rawDescription = string.Empty;
+        private string rawStateDescription = string.Empty;
         private string actionDescription = string.Empty;
 
         [JsonIgnore]
@@ -71,11 +71,11 @@ namespace EvdaVex.GlobalValues.JSONModels
         {
             get
             {
-                return rawDescription;
+                return rawStateDescription;
             }
             set
             {
-                rawDescription = value;
+                rawStateDescription = value;
             }
         }
 
@@ -190,8 +190,8 @@ namespace EvdaVex.GlobalValues.JSONModels
             // or null yields an empty string.
             get
             {
-                var tmpCulture = Thread.CurrentThread.CurrentCulture;
-                var rawDateTime = Convert.ToDouble(RawTime, tmpCulture);
+                var culture = Thread.CurrentThread.CurrentCulture;
+                var rawDateTime = Convert.ToDouble(RawTime, culture);
                 if (rawDateTime == 0) return string.Empty;
 
                 var dateConverted = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -201,7 +201,7 @@ namespace EvdaVex.GlobalValues.JSONModels
                 var dateToLocal = dateConverted.ToLocalTime();
 
                 // An empty format string gives the culture's general date and time pattern.
-                return dateToLocal.ToString(string.Empty, tmpCulture);
+                return dateToLocal.ToString(string.Empty, culture);
             }
         }
 
@@ -209,8 +209,8 @@ namespace EvdaVex.GlobalValues.JSONModels
         {
             get
             {
-                var tmpCulture = Thread.CurrentThread.CurrentCulture;
-                var rawDateTime = Convert.ToDouble(RawTime, tmpCulture);
+                var culture = Thread.CurrentThread.CurrentCulture;
+                var rawDateTime = Convert.ToDouble(RawTime, culture);
                 // A missing time returns DateTime.MinValue, so such requests sort last in
                 // RequestsRoot.Requests.
                 if (rawDateTime == 0) return DateTime.MinValue;
